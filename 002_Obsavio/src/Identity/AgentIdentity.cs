@@ -1,0 +1,10 @@
+namespace Identity
+{
+    class AgentIdentity
+    {
+        public string Tag
+        {
+            get { return null; }
+        }
+    } // class
+} // namespace

@@ -1,0 +1,42 @@
+using System.Runtime.CompilerServices;
+
+namespace Obsavio.NetworkAccessClient.Common.Config.Generic
+{
+    /// <summary>
+    /// Subclasses supply the storage steps; Read and Write only fix the order in which the hooks
+    /// run around them.
+    /// </summary>
+    public abstract class CustomConfigEntity
+    {
+        protected abstract bool OnRead();
+        protected abstract bool OnWrite();
+        protected abstract void OnPostRead();
+        protected abstract void OnPreWrite();
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool Read()
+        {
+            bool success = true;
+
+            // OnPostRead runs after OnRead, so it sees the values just loaded.
+            OnRead();
+
+            OnPostRead();
+
+            return success;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool Write()
+        {
+            bool success = true;
+
+            // OnPreWrite runs before OnWrite, so its adjustments are what get stored.
+            OnPreWrite();
+
+            OnWrite();
+
+            return success;
+        }
+    }
+}

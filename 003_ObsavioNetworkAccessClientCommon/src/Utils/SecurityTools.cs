@@ -1,0 +1,45 @@
+using System;
+using System.Runtime.CompilerServices;
+
+namespace Obsavio.NetworkAccessClient.Common.Config.Utils
+{
+    /// <summary>
+    /// Extension methods, called as pw.IsEmpty() or text.FromUnsecureString().
+    /// </summary>
+    public static class SecurityTools
+    {
+        /// <summary>
+        /// Convert secure string to unsecure string
+        /// </summary>
+        /// <param name="secureString"></param>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string ToUnsecureString(this System.Security.SecureString secureString)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Convert unsecure string to secure string
+        /// </summary>
+        /// <param name="unsecureString"></param>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static System.Security.SecureString FromUnsecureString(this string unsecureString)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Check if securestring is null or has no characters
+        /// </summary>
+        /// <param name="secStr"></param>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool IsEmpty(this System.Security.SecureString secStr)
+        {
+            return true;
+        }
+
+    }
+}

@@ -1,0 +1,167 @@
+using Obsavio.NetworkAccessClient.Common.WebApi;
+using HtmlAgilityPack;
+using NLog;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Web;
+
+namespace Obsavio.NetworkAccessClient.Common.UI.Model
+{
+    /// <summary>
+    /// None is zero, so it is the default value of an uninitialised field.
+    /// </summary>
+    public enum CGWProfileTypeModel
+    {
+        None = 0,
+        Gateway,
+        Site
+    };
+
+    /// <summary>
+    /// Holds the refresh token captured from the browser callback and the resulting cloud session.
+    /// </summary>
+    public class CloudServiceLoginDialogModel
+    {
+        #region private imp 
+        
+        private static NLog.Logger _Logger = NLog.LogManager.GetLogger("CloudServiceLoginDialogModel");
+        private static string VPNAUTH_NAME = "vpnauth_name";
+        private static string REFRESH_TOKEN = "refreshToken";
+        private IDataProvider _CloudServiceLogin = null;
+
+        private string _AccessToken = null;
+        private string _RefreshToken = null;
+        private Uri _AuthURL = null;
+        private CloudServiceSession _CloudServiceSession = null;
+        
+        private static int cookieSize = 8192;
+        #endregion
+
+        #region DllImports
+        /// <summary>
+        /// SetLastError lets Marshal.GetLastWin32Error report why a wininet call failed.
+        /// </summary>
+        [DllImport("wininet.dll", SetLastError = true)]
+        private static extern bool InternetSetOption(IntPtr hInternet,
+            Int32 dwOption, IntPtr lpBuffer, Int32 dwBufferLength);
+
+        //Return the cookie data
+        [DllImport("wininet.dll", EntryPoint = "InternetGetCookieEx", SetLastError = true)]
+        static extern bool InternetGetCookieEx(string pchURL, string pchCookieName,
+               System.Text.StringBuilder pchCookieData,
+               ref uint pcchCookieData, int flags, IntPtr pReserved);
+        #endregion
+
+        #region helper method imp
+        public CloudServiceLoginDialogModel()
+        {
+        }
+
+        public Uri AuthURL
+        {
+            get { return _AuthURL; }
+            private set { _AuthURL = value; }
+        }
+
+        public CloudServiceSession Session
+        {
+            get 
+            {
+                return _CloudServiceSession; 
+            }
+            private set
+            {
+                _CloudServiceSession = value;
+            }
+        }
+
+        /// <summary>
+        /// Scans raw, still-encoded strings where "%3d" stands for '=' and "%26" for '&amp;'. Each
+        /// later match overwrites the stored token, so the last one wins.
+        /// </summary>
+        public void ProcessCookies(List<string> urlParamList)
+        {
+            if(urlParamList==null) 
+            {
+                return;
+            }
+            
+            foreach(string urlParam in urlParamList)
+            {
+                if(string.IsNullOrEmpty(urlParam))
+                {
+                    continue;
+                }
+
+                var startTokenIndex = urlParam.IndexOf(REFRESH_TOKEN + "%3d");
+                // A match at index 0 is not taken; the key must be preceded by something.
+                if(startTokenIndex > 0)
+                {
+                    int endTokenIndex = 0;
+                    // Skips the 12-character key plus the 3-character "%3d". Example:
+                    // "a=refreshToken%3dabc%26b" finds the key at 2, so the value starts at 17.
+                    startTokenIndex += (REFRESH_TOKEN.Length + 3);
+                    if(urlParam.Contains("%26"))
+                    {
+                        // Yields a length, not an end position: in the example "%26" sits at 20,
+                        // so the length is 3 and the token is "abc".
+                        endTokenIndex = urlParam.IndexOf("%26", startTokenIndex) - startTokenIndex;
+                    }
+                    else
+                    {
+                        endTokenIndex = urlParam.IndexOf('&', startTokenIndex) - startTokenIndex;
+                    }
+
+                    // No terminator after the value leaves a negative length, so the token runs to
+                    // the end of the string.
+                    if(endTokenIndex < 0)
+                    {
+                        endTokenIndex = urlParam.Length - startTokenIndex;
+                    }
+
+                    _RefreshToken = urlParam.Substring(startTokenIndex, endTokenIndex);
+                    continue;
+                }
+            }
+        }
+
+        /// <summary>
+        /// ParseQueryString URL-decodes the value. A query without the key, or with it empty,
+        /// leaves any earlier token in place.
+        /// </summary>
+        public void ProcessCookies(Uri strURL)
+        {
+            var query = HttpUtility.ParseQueryString(strURL.Query);
+            if (query != null && query.Count > 0)
+            {
+                if (!string.IsNullOrEmpty(query[REFRESH_TOKEN]))
+                {
+                    _RefreshToken = query[REFRESH_TOKEN];
+                }
+            }
+        }
+        
+        public bool IsCookiesValid()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Clears only the tokens; the session stays until EndBrowserSession.
+        /// </summary>
+        public void ResetCookies()
+        {
+            _AccessToken = null;
+            _RefreshToken = null;
+        }
+
+        public void EndBrowserSession()
+        {
+            _CloudServiceSession = null;
+        }
+    }
+    #endregion
+}

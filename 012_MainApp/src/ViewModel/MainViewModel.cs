@@ -1,0 +1,172 @@
+using Obsavio.NetworkAccessClient.Common.Analytics;
+using Obsavio.NetworkAccessClient.Common.Config;
+using Obsavio.NetworkAccessClient.Common.Helpers;
+using Obsavio.NetworkAccessClient.Common.Models.Pipe;
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.CommandWpf;
+using GalaSoft.MvvmLight.Messaging;
+using MainApp.Constants.Health;
+using MainApp.Constants.Settings;
+using MainApp.Events;
+using MainApp.Helpers;
+using MainApp.Helpers.MessageBuilder;
+using MainApp.Models;
+using MainApp.Models.Events;
+using NLog;
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Timers;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using Obsavio.NetworkAccessClient.Common.Helpers.Http;
+using System.ComponentModel;
+
+
+namespace MainApp.ViewModel
+{
+    /// <summary>
+    /// This class contains properties that the main View can data bind to.
+    /// </summary>
+    public partial class MainViewModel : ViewModelBase
+    {
+        private static Logger logger;
+
+        private string mainAppTitle;
+
+        private bool enableAdminInfoText;
+
+        private readonly ObservableCollection<ViewModelBase> tabViewModels;
+
+        private ViewModelBase selectedTabViewModel;
+
+        RelayCommand<CancelEventArgs> closingWindowCommand;
+
+        private RelayCommand closeSettingsTabCommand;
+
+        private RelayCommand settingsClick;
+
+        public string MainAppTitle
+        {
+            get { return mainAppTitle; }
+            set
+            {
+                mainAppTitle = value;
+                this.RaisePropertyChanged(nameof(this.MainAppTitle));
+            }
+        }
+        public bool EnableAdminInfoText
+        {
+            get { return enableAdminInfoText; }
+            set
+            {
+                enableAdminInfoText = value;
+                this.RaisePropertyChanged(nameof(this.EnableAdminInfoText));
+            }
+        }
+        public ObservableCollection<ViewModelBase> TabViewModels
+        {
+            get { return this.tabViewModels; }
+        }
+
+        public RelayCommand<CancelEventArgs> ClosingWindowCommand
+        {
+            get { return closingWindowCommand; }
+            private set { closingWindowCommand = value; }
+        }
+        public RelayCommand CloseSettingsTabCommand
+        {
+            get { return closeSettingsTabCommand; }
+            private set { closeSettingsTabCommand = value; }
+        }
+        public RelayCommand SettingsClick
+        {
+            get { return settingsClick; }
+            private set { settingsClick = value; }
+        }
+        public MainViewModel(string title)
+        {
+            ClosingWindowCommand = new RelayCommand<CancelEventArgs>(this.OnClosingWindow);            
+            // SettingsClick and CloseSettingsTabCommand run the same toggle, so the settings
+            // button and the close button each switch between the two states.
+            this.CloseSettingsTabCommand = new RelayCommand(this.CloseSettingsTab, () => true);           
+            this.SettingsClick = new RelayCommand(this.CloseSettingsTab, () => true);            
+        }
+
+        void OnSessionSwitch(object sender, EventArgs e)
+        {
+        }
+
+        public ViewModelBase SelectedTabViewModel
+        {
+            get { return selectedTabViewModel; }
+            set
+            {
+                this.selectedTabViewModel = value;
+                this.RaisePropertyChanged(nameof(this.SelectedTabViewModel));
+            }
+        }
+
+        
+        public bool _buttonCloseSettingsVisibility = true;
+        public bool ButtonCloseSettingsVisibility
+        {
+            get { return _buttonCloseSettingsVisibility; }
+            set
+            {
+                _buttonCloseSettingsVisibility = value;
+                this.RaisePropertyChanged(nameof(this.ButtonCloseSettingsVisibility));
+            }
+        }
+
+        /// <summary>
+        /// Each call toggles the visibility flag. When it becomes true the first non-settings tab
+        /// is selected; when it becomes false the settings tab is selected, or null if there is no
+        /// settings tab.
+        /// </summary>
+        private void CloseSettingsTab()
+        {
+            ObservableCollection<ViewModelBase> tempTabViewModels = this.tabViewModels;
+            ButtonCloseSettingsVisibility = !ButtonCloseSettingsVisibility;
+
+            if (ButtonCloseSettingsVisibility)
+            {
+                foreach (ViewModelBase tmodel in tempTabViewModels)
+                {
+                    if (tmodel.GetType() == typeof(TabSettingsViewModel))
+                    {
+                        ViewModelBase test = null;
+                        // First() throws if every tab is a settings tab, so at least one other tab
+                        // must exist.
+                        test = tabViewModels.Where(x => x.GetType() != typeof(TabSettingsViewModel)).First();
+                        SelectedTabViewModel = test;                       
+                    }
+                }
+            }
+            else
+            {
+                // SingleOrDefault throws if more than one settings tab is present.
+                SelectedTabViewModel = tabViewModels.SingleOrDefault(x => x.GetType() == typeof(TabSettingsViewModel));
+            }
+            this.RaisePropertyChanged(nameof(this.CloseSettingsTabCommand));
+        }
+    
+
+        private void OnClosingWindow(CancelEventArgs e)
+        {            
+            this.OnCloseApp();
+        }
+
+        private void Messenger_Default_Register(Message obj)
+        {
+            if (obj.Event == eventName.DoAuthentication)
+            {
+                // The handler unregisters itself on the first DoAuthentication message, so the
+                // status tab is selected only once.
+                Messenger.Default.Unregister<Message>(this, Messenger_Default_Register);
+                SelectedTabViewModel = tabViewModels.Where(x => x.GetType() == typeof(TabStatusViewModel)).SingleOrDefault();
+            }
+        }
+    }    
+}

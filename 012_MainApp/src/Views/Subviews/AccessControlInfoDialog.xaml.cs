@@ -1,0 +1,16 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace MainApp.Views.Subviews
+{
+    /// <summary>
+    /// Interaction logic for AccessControlInfoDialog.xaml
+    /// </summary>
+    public partial class AccessControlInfoDialog : Window
+    {
+        public AccessControlInfoDialog()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Obsavio.NetworkAccessClient.UI.View.Helpers;
+using System.Windows.Controls;
+
+namespace MainApp.Views.Subviews.Settings
+{
+    /// <summary>
+    /// Interaction logic for VPNUserControl.xaml
+    /// </summary>
+    public partial class VPNUserControl : UserControl
+    {
+        public VPNUserControl()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

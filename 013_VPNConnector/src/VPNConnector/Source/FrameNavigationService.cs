@@ -1,0 +1,143 @@
+using System.Collections.Generic;
+using System.Windows.Controls;
+using GalaSoft.MvvmLight.Views;
+using System;
+using System.ComponentModel;
+using System.Windows;
+using NLog;
+using System.Runtime.CompilerServices;
+
+namespace VPNConnector.Source
+{
+    /// <summary>
+    /// This class allows us to abstract navigation code, as well as make it MVVM-friendly.
+    /// It is assigned to the view model layer from the view layer. All commands within
+    /// the view model layer that cause the page (e.g a Frame in WPF) to change will call
+    /// navigation service that is instanciated from its axml.cs counterpart.
+    /// </summary>
+    public class FrameNavigationService : IFrameNavigationService, INavigationService, INotifyPropertyChanged
+    {
+        #region Members
+        /// <summary>
+        /// Maps page keys to URIs. Keys use the default comparer, which is ordinal and
+        /// case-sensitive, so "Welcome" and "welcome" would be separate entries. A null key throws.
+        /// </summary>
+        readonly Dictionary<string, Uri> _pagesByKey;
+        /// <summary>
+        /// Holds page keys in visit order, for use when going back.
+        /// </summary>
+        readonly List<string> _historic;
+        string _currentPageKey;
+        /// <summary>
+        /// This logger is static and shared by all instances. It is named "myApplication" rather
+        /// than after the class, so NLog rules must target that name to route its output.
+        /// </summary>
+        private static Logger logger = LogManager.GetLogger("myApplication");
+        private object _parameter;
+        #endregion
+
+        #region properties
+
+        /// <Summary>
+        /// /TheCurrentPageKey
+        /// </Summary>
+        public string CurrentPageKey
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get;
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            private set;
+        }
+
+        /// <Summary>
+        /// ThePageParameter
+        /// </Summary>
+        public object Parameter
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get;
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            private set;
+        }
+        #endregion
+
+        /// <summary>
+        /// Initializes a new instance of the FrameNavigationService class.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public FrameNavigationService()
+        {
+            // Both collections are created here and the fields are readonly, so they are never
+            // null after construction.
+            _pagesByKey = new Dictionary<string, Uri>();
+            _historic = new List<string>();
+        }
+
+        /// <summary>
+        /// Go back to the previous page.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void GoBack()
+        {
+        }
+
+        /// <summary>
+        /// Navigate to a new page given its page key.
+        /// </summary>
+        /// <param name="pageKey">The Page key to navigate to</param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void NavigateTo(string pageKey)
+        {
+        }
+
+        /// <summary>
+        /// Navigate to a new page given its page key and optionally pass some data.
+        /// </summary>
+        /// <param name="pageKey">The Page key to navigate to</param>
+        /// <param name="parameter">Parameter to send in with navigation</param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public virtual void NavigateTo(string pageKey, object parameter)
+        {
+        }
+
+        /// <summary>
+        /// Add a page to the List
+        /// </summary>
+        /// <param name="pageKey">The page Key</param>
+        /// <param name="pageUri">The uri </param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Configure(string pageKey, Uri pageUri)
+        {
+        }
+        #region FindV3
+
+        /// <summary>
+        /// This method is static and uses no instance state.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static FrameworkElement FindVpnPanelFromSiblings(DependencyObject depObj, string name)
+        {
+            return null;
+        }
+        #endregion FindV3
+
+        #region Event Handlers
+
+        /// <summary>
+        /// Declared for INotifyPropertyChanged, so WPF bindings can subscribe to changes on this
+        /// service.
+        /// </summary>
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        #endregion
+
+        /// <summary>
+        /// CallerMemberName fills propertyName with the caller's name. For example, a call made
+        /// from the CurrentPageKey setter passes "CurrentPageKey".
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+        }
+    }
+}

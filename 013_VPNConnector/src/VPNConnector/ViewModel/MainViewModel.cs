@@ -1,0 +1,195 @@
+using Obsavio.NetworkAccessClient.Common.UI;
+using VPNConnector.Source;
+using System;
+using GalaSoft.MvvmLight.CommandWpf;
+using GalaSoft.MvvmLight;
+using System.Windows.Controls;
+using System.Windows;
+using Obsavio.NetworkAccessClient.Common.IPC;
+using Obsavio.NetworkAccessClient.Common.Helpers;
+using NLog;
+using Obsavio.NetworkAccessClient.Common.Config;
+using Obsavio.NetworkAccessClient.Common.Helpers.Common;
+
+namespace VPNConnector.ViewModel
+{
+    /// <summary>
+    /// Switches the frame's pages, both from menu commands and from calls made outside the view
+    /// model.
+    /// </summary>
+    public class MainViewModel : GalaSoft.MvvmLight.ViewModelBase
+    {
+        IFrameNavigationService frameNavigationService;
+        public RelayCommand SettingsClick { get; private set; }
+
+        public RelayCommand ManageProfilesCommand { get; private set; }
+        public RelayCommand ClientDetailsCommand { get; private set; }
+        public RelayCommand ChangePasswordCommand { get; private set; }
+        Page displayPage;
+
+        public delegate void SettingsMenuClick();
+        public event SettingsMenuClick settingsMenuClick;
+
+        Visibility enableChangePasswordTabItem = Visibility.Hidden;
+        void SettingsCommandMethod()
+        {
+
+        }
+
+        public MainViewModel(IFrameNavigationService navigationService)
+        {
+            SettingsClick = new RelayCommand(OpenFromTemplate);
+            ManageProfilesCommand = new RelayCommand(ManageVPNProfilesCommandMethod, () => { return true; });
+            ClientDetailsCommand = new RelayCommand(ConnectionDetailsCommandMethod, () => { return true; });
+            ChangePasswordCommand = new RelayCommand(ChangePasswordCommandMethod, () => { return true; });
+            frameNavigationService = navigationService;
+        }
+
+        private void ManageVPNProfilesCommandMethod()
+        {
+            frameNavigationService.NavigateToPage(new Uri("/UI/View/ManageVPNProfiles.xaml", UriKind.Relative));
+        }
+
+        private void ConnectionDetailsCommandMethod()
+        {
+            frameNavigationService.NavigateToPage(new Uri("/UI/View/ConnectorView.xaml", UriKind.Relative));
+        }
+
+        private void ChangePasswordCommandMethod()
+        {
+            Uri targetUri;
+            // While a tunnel is up or coming up, the status page is shown instead of the password
+            // change page.
+            if ((TunnelManager.ClientConnectionStatus == ClientConnectionStatusType.Connected)
+                    || (TunnelManager.ClientConnectionStatus == ClientConnectionStatusType.Connecting))
+            {
+                targetUri = new Uri("/UI/View/VPNStatusView.xaml", UriKind.Relative);
+            }
+            else
+            {
+                targetUri = new Uri("/UI/View/PasswordChangeView.xaml", UriKind.Relative);
+            }
+
+            frameNavigationService.NavigateToPage(targetUri);
+        }
+
+        public void OpenConnectorPageWithCurrentProfile(Obsavio.NetworkAccessClient.Common.Config.VPNProfileContext context, int profileId)
+        {
+            Uri connectorUri = new Uri("/UI/View/ConnectorView.xaml", UriKind.Relative);
+
+            // If the current item is a page with a view model, the profile is pushed into it
+            // without navigating. Otherwise the connector page is loaded. The cast needs that view
+            // model to be a ConnectVPNViewModel.
+            if (frameNavigationService.ds is Page)
+            {
+                if (((Page)frameNavigationService.ds).DataContext == null)
+                {
+                    frameNavigationService.NavigateToPage(connectorUri);
+                }
+                else
+                {
+                    ConnectVPNViewModel connectViewModel = (ConnectVPNViewModel)((Page)frameNavigationService.ds).DataContext;
+                    connectViewModel.SetSelectedProfile(context, profileId);
+                }
+            }
+            else
+            {
+                frameNavigationService.NavigateToPage(connectorUri);
+            }
+        }
+
+        /// <summary>
+        /// Loads the connector page, then opens a dialog for the same URI. The dialog's DataContext
+        /// is cast to MOTDViewModel, so it must be one.
+        /// </summary>
+        public void OpenConnectorPageWithMOTD(string messageText, bool closeOnConfirmation)
+        {
+            Uri motdUri = new Uri("/UI/View/ConnectorView.xaml", UriKind.Relative);
+            frameNavigationService.NavigateToPage(motdUri);
+
+            MOTDViewModel motdViewModel = (MOTDViewModel)frameNavigationService.NavigateForDialog(motdUri).DataContext;
+            motdViewModel.SetMOTDProperties(messageText, closeOnConfirmation);
+        }
+        /// <summary>
+        /// These Switch methods navigate only when the current page has no DataContext. A page that
+        /// already has a view model is left in place.
+        /// </summary>
+        public void SwitchFromConnectToStatusPageIfRequired()
+        {
+            if (frameNavigationService.ds is Page)
+            {
+                if (((Page)frameNavigationService.ds).DataContext == null)
+                {
+                    frameNavigationService.NavigateToPage(new Uri("/UI/View/VPNStatusView.xaml", UriKind.Relative));
+                }
+            }
+        }
+
+        public void SwitchFromStatusToConnectPageIfRequired()
+        {
+            if (frameNavigationService.ds is Page)
+            {
+                if (((Page)frameNavigationService.ds).DataContext == null)
+                {
+                    frameNavigationService.NavigateToPage(new Uri("/UI/View/ConnectorView.xaml", UriKind.Relative));
+                }
+            }
+        }
+
+        public void SwitchToWelcomePageIfRequired()
+        {
+            if (frameNavigationService.ds is Page)
+            {
+                if (((Page)frameNavigationService.ds).DataContext == null)
+                {
+                    frameNavigationService.NavigateToPage(new Uri("/UI/View/WelcomeView.xaml", UriKind.Relative));
+                }
+            }
+        }
+
+        public void SwitchToConnectPageIfRequired()
+        {
+            if (frameNavigationService.ds is Page)
+            {
+                if (((Page)frameNavigationService.ds).DataContext == null)
+                {
+                    frameNavigationService.NavigateToPage(new Uri("/UI/View/ConnectVPNView.xaml", UriKind.Relative));
+                }
+            }
+        }
+
+        public void OpenStartPage()
+        {
+            OpenFromTemplate();
+        }
+
+        public Page DisplayPage
+        {
+            get
+            {
+                return displayPage;
+            }
+            set
+            {
+                displayPage = value;
+            }
+        }
+
+        public Visibility EnableChangePasswordTabItem
+        {
+            get { return enableChangePasswordTabItem; }
+            set
+            {
+                enableChangePasswordTabItem = value;
+            }
+        }
+
+        /// <summary>
+        /// Also used by OpenStartPage and the settings command as the start page.
+        /// </summary>
+        private void OpenFromTemplate()
+        {
+            frameNavigationService.NavigateToPage(new Uri("/UI/View/OurVpnConnect.xaml", UriKind.Relative));
+        }
+    }
+}

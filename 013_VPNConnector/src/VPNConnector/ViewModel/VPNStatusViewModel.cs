@@ -1,0 +1,187 @@
+using Obsavio.NetworkAccessClient.Common.UI.Model;
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.CommandWpf;
+using NLog;
+using System.Windows;
+using Obsavio.NetworkAccessClient.Common.UI;
+using Obsavio.NetworkAccessClient.Common.Helpers;
+using VPNConnector.Source;
+using Obsavio.NetworkAccessClient.Common.UI.ViewModels;
+using Obsavio.NetworkAccessClient.Common.IPC;
+using System.Net.NetworkInformation;
+using Obsavio.NetworkAccessClient.Common.Config;
+using System.Security;
+using System.Runtime.CompilerServices;
+
+namespace VPNConnector.ViewModel
+{
+    /// <summary>
+    /// ViewModel for our vpn status page
+    /// </summary>
+    public class VPNStatusViewModel : ViewModelBase
+    {
+        #region Members
+        /// <summary>
+        /// The container supplies this through the constructor, and it is kept for later page
+        /// changes.
+        /// </summary>
+        IFrameNavigationService _navigationService;
+
+        #endregion
+
+        /// <summary>
+        /// SimpleIoc fills this parameter when it builds the view model, so an
+        /// IFrameNavigationService must be registered before the first resolution.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public VPNStatusViewModel(IFrameNavigationService navigationService)
+        {
+            _navigationService = navigationService;
+        }
+
+        #region Commands
+
+        /// <summary>
+        /// Gets the LoadedCommand.
+        /// </summary>
+        public RelayCommand LoadedCommand { get; private set; }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void LoadedCommandMethod()
+        {
+        }
+
+        /// <summary>
+        /// Gets the ReconnectCommand.
+        /// </summary>
+        public RelayCommand ReconnectCommand { get; private set; }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ReconectCommandExecute(object variable)
+        {
+        }
+
+        /// <summary>
+        /// Gets the DisconnectAndCancelCommand.
+        /// </summary>
+        public RelayCommand<object> DisconnectAndCancelCommand { get; private set; }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void DisconnectAndCancelCommandExecute(object variable)
+        {
+        }
+
+        /// <summary>
+        /// Returns true for any argument, so this check never disables the command.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        bool DisconnectAndCancelCommandCan(object variable)
+        {
+            return true;
+        }
+        #endregion
+
+        #region properties
+        /// <summary>
+        /// Gets and sets the SelectedVpnProfile property.
+        /// </summary>
+        public VPNProfileModel SelectedVpnProfile { private get; set; }
+
+        /// <summary>
+        /// What is one Time password required.
+        /// </summary>
+        public bool IsOneTimePasswordRequired { private get; set; } = true;
+
+        /// <summary>
+        /// Gets and sets the UserName property.
+        /// </summary>
+        public string UserName { private get; set; }
+
+        /// <summary>
+        /// Gets and sets the UserPassword property.
+        /// </summary>
+        public SecureString UserPassword { private get; set; }
+
+        /// <summary>
+        /// Gets and sets the CertificateOrLicensePassword property.
+        /// </summary>
+        public SecureString CertificateOrLicensePassword { private get; set; }
+
+        /// <summary>
+        /// Gets and sets the OneTimePassword property.
+        /// </summary>
+        public SecureString OneTimePassword { private get; set; }
+
+        #endregion
+
+        #region dependencies
+
+        /// <summary>
+        /// Deal with any required navigation.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Navigate()
+        {
+        }
+
+        /// <summary>
+        /// Like DisconnectAndCancelCommandCan, any argument leaves reconnect enabled.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        bool ReconectCommandCan(object variable)
+        {
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetUIFromVPNStatus()
+        {
+        }
+
+        /// <summary>
+        /// The desired custom message on the ready screen.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetCustomStatusMessage(string customStatusMessage)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void ResetCustomStatusMessage()
+        {
+        }
+        #endregion
+
+        #region BindingFunctions
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void SetBindingStatusForUI()
+        {
+        }
+
+        /// <summary>
+        /// ProfileNameLabel and StatusMessage are plain auto-properties. Setting them does not
+        /// raise PropertyChanged through ViewModelBase, so a binding only picks up a new value when
+        /// it reads the property again.
+        /// </summary>
+        public string ProfileNameLabel
+        {
+            get;
+            set;
+        }
+
+        public string StatusMessage
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// This is an auto-property with no change notification, the same as the labels above.
+        /// </summary>
+        public int ConnectBindingStatus { get; set; }
+
+        /// <summary>
+        /// Both flags start as true before anything assigns them.
+        /// </summary>
+        public bool ServiceAvailable { get; set; } = true;
+        public bool HasErrorRetry { get; set; } = true;
+        #endregion
+    }
+}
