@@ -1,8 +1,6 @@
 using Obsavio.NetworkAccessClient.Common.Config.Generic;
 using System;
 using System.Xml.XPath;
-using Obsavio.NetworkAccessClient.Common.Crypto;
-using Obsavio.NetworkAccessClient.Common.Io;
 using Microsoft.Win32;
 using NLog;
 

@@ -23,7 +23,11 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static global::System.Resources.ResourceManager ResourceManager {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources", typeof(Resources).Assembly);
+                    resourceMan = temp;
+                }
+                return resourceMan;
             }
         }
         
@@ -2435,7 +2439,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string InstanceAlreadyRunningErrorMessage {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("InstanceAlreadyRunningErrorMessage", resourceCulture);
             }
         }
         
@@ -2736,14 +2740,14 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string ProgramTitle {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("ProgramTitle", resourceCulture);
             }
         }
         
         public static string ProgramTitleAdministrator {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("ProgramTitleAdministrator", resourceCulture);
             }
         }
         
@@ -3646,7 +3650,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string VPNConnectorWindowTitle {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("VPNConnectorWindowTitle", resourceCulture);
             }
         }
         

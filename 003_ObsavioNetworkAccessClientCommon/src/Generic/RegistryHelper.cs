@@ -34,6 +34,26 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Generic
         CUSettings
     }
 
+    public static class RegKeyNameExtensions
+    {
+        /// <summary>
+        /// Sub-key path of the key name, below the hive that the caller opens.
+        /// </summary>
+        public static string GetStrRepresentation(this RegKeyName keyName)
+        {
+            switch (keyName)
+            {
+                case RegKeyName.HASettings:
+                    return @"Software\Obsavio\ObsavioNAC";
+                case RegKeyName.PolSrv:
+                case RegKeyName.Unspecified:
+                    return @"Software\Obsavio\PolicyServer";
+                default:
+                    return @"Software\Obsavio\ObsavioVPN";
+            }
+        }
+    }
+
     /// <summary>
     /// Registry value type
     /// </summary>

@@ -350,7 +350,23 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Utils
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsAlgorithmSuiteSupported(X509Certificate2 cert)
         {
-            return true;
+            // RSA keys, and EC keys on the curves the VPN's key agreement offers (P-256, P-384,
+            // P-521), whose OID is the key's parameters.
+            switch (cert.PublicKey.Oid.Value)
+            {
+                case "1.2.840.113549.1.1.1":
+                    return true;
+                case "1.2.840.10045.2.1":
+                    int position = 0;
+                    byte tag;
+                    byte[] content;
+                    if (!ReadDerElement(cert.PublicKey.EncodedParameters.RawData, ref position, out tag, out content) || tag != DER_TAG_OID)
+                        return false;
+                    string curve = DecodeDerOid(content);
+                    return curve == "1.2.840.10045.3.1.7" || curve == "1.3.132.0.34" || curve == "1.3.132.0.35";
+                default:
+                    return false;
+            }
         }
     }
 }

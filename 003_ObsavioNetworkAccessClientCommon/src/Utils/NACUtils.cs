@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using Obsavio.NetworkAccessClient.Common.Config.Utils;
 using System.IO;
 using Microsoft.Win32;
+using Obsavio.NetworkAccessClient.Common.Config.Generic;
 
 namespace Obsavio.NetworkAccessClient.Common.Config.Utils
 {
@@ -22,18 +23,31 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Utils
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsSPACComponentInstalled()
         {
-            return true;
+            // The component's setup creates its settings key.
+            using (RegistryKey key = RegUtils.GetNativeLocalMachineBaseKey().OpenSubKey(RegKeyName.HASettings.GetStrRepresentation()))
+                return key != null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsHealthAgentServiceEnabled()
         {
-            return true;
+            // The DWORD that HealthAgentSettings.EnableHealthAgentService maps; absent means off.
+            return ReadValue("ServiceEnabled") is int enabled && enabled == 1;
+        }
+
+        private static object ReadValue(string valueName)
+        {
+            using (RegistryKey key = RegUtils.GetNativeLocalMachineBaseKey().OpenSubKey(RegKeyName.HASettings.GetStrRepresentation()))
+                return key?.GetValue(valueName);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetInstallationDirectory(bool throwExceptionOnError = false)
         {
+            string installDir = ReadValue("InstallationDirectory") as string;
+            if (!string.IsNullOrEmpty(installDir))
+                return installDir;
+
             // With the flag set it throws instead of returning null.
             if (throwExceptionOnError)
                 throw new MissingFieldException("Error reading InstallationDirectory from registry");

@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
 using Obsavio.NetworkAccessClient.Common.Config.Utils;
 using System.Management;
 using System.Runtime.CompilerServices;
@@ -20,6 +22,17 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Utils
         public static OSType GetOSType()
         {
             OSType oSType = OSType.Unknown;
+            try
+            {
+                // ProductType 1 is a workstation; 2 (domain controller) and 3 are servers.
+                using (var searcher = new ManagementObjectSearcher("SELECT ProductType FROM Win32_OperatingSystem"))
+                    foreach (ManagementBaseObject os in searcher.Get())
+                        oSType = Convert.ToUInt32(os["ProductType"]) == 1 ? OSType.Workstation : OSType.Server;
+            }
+            catch (Exception)
+            {
+                // No WMI on this host.
+            }
             return oSType;
         }
 
@@ -27,7 +40,20 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Utils
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static OSVersion GetOSVersion()
         {
-            return OSVersion.Unknown;
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                return OSVersion.Unknown;
+
+            // Environment.OSVersion reports 6.2 to applications without a manifest, so the
+            // version is read from the registry. Windows 11 keeps major version 10 and starts at
+            // build 22000.
+            using (RegistryKey key = RegUtils.GetNativeLocalMachineBaseKey().OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion"))
+            {
+                int build;
+                if (key == null || !(key.GetValue("CurrentMajorVersionNumber") is int major) || major != 10
+                    || !int.TryParse(key.GetValue("CurrentBuildNumber") as string, out build))
+                    return OSVersion.Unknown;
+                return build >= 22000 ? OSVersion.Windows11 : OSVersion.Windows10;
+            }
         }
 
         /// <summary>
@@ -40,7 +66,32 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Utils
         {
             // Registry helpers treat every result except x86 as 64-bit, so Unknown selects the
             // 64-bit registry view.
-            return OSPlatform.Unknown;
+            try
+            {
+                ushort processMachine, nativeMachine;
+                if (IsWow64Process2(Process.GetCurrentProcess().Handle, out processMachine, out nativeMachine))
+                {
+                    switch (nativeMachine)
+                    {
+                        case 0x014c: return OSPlatform.x86;
+                        case 0x8664: return OSPlatform.AMD64;
+                        case 0xAA64: return OSPlatform.ARM64;
+                        default: return OSPlatform.Unsupported;
+                    }
+                }
+            }
+            catch (Exception ex) when (ex is EntryPointNotFoundException || ex is DllNotFoundException)
+            {
+                // Before Windows 10, or not on Windows: fall back to the processor architecture.
+            }
+
+            switch (RuntimeInformation.OSArchitecture)
+            {
+                case Architecture.X86: return OSPlatform.x86;
+                case Architecture.X64: return OSPlatform.AMD64;
+                case Architecture.Arm64: return OSPlatform.ARM64;
+                default: return OSPlatform.Unsupported;
+            }
         }
     }
 }

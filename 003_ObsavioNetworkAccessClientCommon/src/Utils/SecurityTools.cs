@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 
 namespace Obsavio.NetworkAccessClient.Common.Config.Utils
 {
@@ -16,7 +17,16 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Utils
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string ToUnsecureString(this System.Security.SecureString secureString)
         {
-            return null;
+            IntPtr unmanagedString = IntPtr.Zero;
+            try
+            {
+                unmanagedString = Marshal.SecureStringToGlobalAllocUnicode(secureString);
+                return Marshal.PtrToStringUni(unmanagedString);
+            }
+            finally
+            {
+                Marshal.ZeroFreeGlobalAllocUnicode(unmanagedString);
+            }
         }
 
         /// <summary>
@@ -27,7 +37,10 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Utils
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static System.Security.SecureString FromUnsecureString(this string unsecureString)
         {
-            return null;
+            var secureString = new System.Security.SecureString();
+            foreach (char c in unsecureString)
+                secureString.AppendChar(c);
+            return secureString;
         }
 
         /// <summary>
@@ -38,7 +51,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Utils
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsEmpty(this System.Security.SecureString secStr)
         {
-            return true;
+            return secStr == null || secStr.Length == 0;
         }
 
     }

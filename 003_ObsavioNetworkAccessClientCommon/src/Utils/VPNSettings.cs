@@ -36,6 +36,10 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Utils
         /// </summary>
         Unsupported = 5,
 
+        /// <summary>
+        /// x86 (32-bit)
+        /// </summary>
+        x86 = 6
     }
 
     /// <summary>
@@ -51,8 +55,12 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Utils
         /// <summary>
         /// Windows 11 Family
         /// </summary>
-        Windows11 = 1
+        Windows11 = 1,
 
+        /// <summary>
+        /// Not a supported Windows version, or not detected
+        /// </summary>
+        Unknown = 2
     }
 
     /// <summary>
@@ -68,6 +76,11 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Utils
         /// <summary>
         /// Server - Win 2012R2/2016 supported
         /// </summary>
-        Server = 1
+        Server = 1,
+
+        /// <summary>
+        /// Not detected
+        /// </summary>
+        Unknown = 2
     }
 }
