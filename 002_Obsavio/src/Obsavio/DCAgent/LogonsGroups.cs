@@ -12,6 +12,10 @@ namespace Obsavio.DCAgent
         /// Group lists cached per address string.
         /// </summary>
         private Dictionary<string, LogonGroupList> cachedGroups;
+        /// <summary>
+        /// The newest logon on each IP address: one logon per IP.
+        /// </summary>
+        private Dictionary<string, Logon> logons = new Dictionary<string, Logon>();
         private static NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();
 
         public List<Group> GetUserGroups(Logon logon, List<DirectoryServices> dsList)
@@ -40,21 +44,37 @@ namespace Obsavio.DCAgent
 
         public void AddNewLogon(Logon logon)
         {
+            lock (logons)
+            {
+                logons[logon.IPAddress] = logon;
+            }
         }
 
         public Logon GetMatchingLogon(Logon logon)
         {
-            return null;
+            lock (logons)
+            {
+                Logon known;
+                if (logons.TryGetValue(logon.IPAddress, out known)
+                    && String.Equals(known.UserName, logon.UserName, StringComparison.OrdinalIgnoreCase))
+                {
+                    return known;
+                }
+                return null;
+            }
         }
 
         public List<Logon> GetLogonsSince(DateTime since)
         {
-            return null;
+            return GetLogons().FindAll(l => l.LogonDate > since);
         }
 
         public List<Logon> GetLogons()
         {
-            return null;
+            lock (logons)
+            {
+                return new List<Logon>(logons.Values);
+            }
         }
         #endregion
     }

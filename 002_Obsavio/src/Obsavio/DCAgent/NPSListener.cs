@@ -438,7 +438,7 @@ namespace Obsavio.DCAgent
         private CsvReader OpenCurrentNPSLog()
         {
             // NPS Log format does not have a header row
-            var config = new CsvConfiguration()
+            var config = new CsvConfiguration(System.Globalization.CultureInfo.InvariantCulture)
             {
                 HasHeaderRecord = false,
             };
@@ -463,7 +463,7 @@ namespace Obsavio.DCAgent
                 }
                 // A row that NPS is still writing has fewer fields than 66, so it counts as
                 // incomplete rather than as bad data.
-                if (csv.Parser.FieldCount == NPS_COLUMN_COUNT)
+                if (csv.Parser.Count == NPS_COLUMN_COUNT)
                 {
                     return true;
                 }

@@ -44,7 +44,7 @@ namespace Obsavio.DCAgent
         {
             get
             {
-                return Assembly.GetEntryAssembly().GetName().Version.ToString();
+                return Global.ApplicationVersion;
             }
         }
     }

@@ -10,7 +10,6 @@ using System.Threading;
 using System.Timers;
 using NLog;
 using Newtonsoft.Json;
-using Agents;
 
 namespace Obsavio.DCAgent
 {
@@ -66,7 +65,7 @@ namespace Obsavio.DCAgent
     public class Service : ServiceBase
     {
         private static NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();
-        private DirectoryAgent logonMonitor = null;
+        private Controller logonMonitor = null;
         private System.ComponentModel.IContainer components = null;
         private FileSystemWatcher fileSystemWatcher;
 
@@ -81,9 +80,9 @@ namespace Obsavio.DCAgent
             {
                 logger.Info("OnStart: begin");
                 // Asks the Service Control Manager for 60000 ms more before it treats startup as
-                // hung.
-                RequestAdditionalTime(60000);
-                DirectoryAgent agent = new DirectoryAgent();
+                // hung. Mono's service runner has no Service Control Manager to ask.
+                try { RequestAdditionalTime(60000); } catch (NotImplementedException) { }
+                Controller agent = new Controller();
                 agent.Start();
                 // Assigned only after Start returns, so OnStop never stops an agent whose start
                 // threw.
@@ -148,7 +147,7 @@ namespace Obsavio.DCAgent
         {
             try
             {
-                logonMonitor = new DirectoryAgent();
+                logonMonitor = new Controller();
                 logonMonitor.Start();
                 logger.Info("Worker: started");
             }
