@@ -1,0 +1,29 @@
+// Console host of the system service stand-in (see SystemService.cs).
+using System;
+using System.Threading;
+
+namespace VPNService
+{
+    public static class Program
+    {
+        public static void Main()
+        {
+            SystemService service = new SystemService();
+            service.Start();
+            Console.WriteLine("VPNService stand-in listening on 127.0.0.1:8132.");
+            Console.WriteLine("Type a connect state (name or number of EVPNConnectState) to announce it to the clients.");
+
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                EVPNConnectState state;
+                if (!Enum.TryParse(line.Trim(), true, out state))
+                    continue;
+                service.ConnectState = state;
+                service.Broadcast(SystemService.Frame(new VPNIPCMessage { Command = VPNCommands.CmdStatus, Int32Val = (int)state }));
+                Console.WriteLine($"Connect state is {state}");
+            }
+            Thread.Sleep(Timeout.Infinite);
+        }
+    }
+}

@@ -1,0 +1,146 @@
+// Stand-in for the client's system service, the host that the apps reach through
+// ServiceConnection: it is not in this code base. It listens on 127.0.0.1:8132 and speaks the
+// same framing as PlbClient (base64 protobuf VPNIPCMessage, "\r\n", then a "." line).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Google.Protobuf;
+
+namespace VPNService
+{
+    public class SystemService
+    {
+        private class Client
+        {
+            public TcpClient Tcp;
+            public VPNIdentities Identity;
+        }
+
+        public readonly object SendLock = new object();
+        private readonly List<Client> m_clients = new List<Client>();
+        private TcpListener m_listener;
+
+        public EVPNConnectState ConnectState { get; set; }
+
+        public void Start()
+        {
+            m_listener = new TcpListener(IPAddress.Loopback, 8132);
+            m_listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            m_listener.Start();
+            new Thread(Accept) { IsBackground = true }.Start(m_listener);
+        }
+
+        public void Stop()
+        {
+            m_listener.Stop();
+            lock (m_clients)
+            {
+                m_clients.ForEach(c => c.Tcp.Close());
+                m_clients.Clear();
+            }
+        }
+
+        public bool HasClient(VPNIdentities identity)
+        {
+            lock (m_clients)
+                return m_clients.Any(c => c.Identity == identity);
+        }
+
+        public static string Frame(VPNIPCMessage msg)
+        {
+            return Convert.ToBase64String(msg.ToByteArray()) + "\r\n.\r\n";
+        }
+
+        /// <summary>Writes framed text to every client.</summary>
+        public void Broadcast(string text)
+        {
+            lock (SendLock)
+                lock (m_clients)
+                    m_clients.ForEach(c => Write(c, text));
+        }
+
+        private void Write(Client client, string text)
+        {
+            byte[] data = Encoding.ASCII.GetBytes(text);
+            lock (SendLock)
+            {
+                try
+                {
+                    client.Tcp.GetStream().Write(data, 0, data.Length);
+                }
+                catch (Exception e) when (e is IOException || e is InvalidOperationException)
+                {
+                }
+            }
+        }
+
+        private void Accept(object listener)
+        {
+            try
+            {
+                while (true)
+                {
+                    Client client = new Client { Tcp = ((TcpListener)listener).AcceptTcpClient() };
+                    lock (m_clients)
+                        m_clients.Add(client);
+                    new Thread(Serve) { IsBackground = true }.Start(client);
+                }
+            }
+            catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
+            {
+                // the listener was stopped
+            }
+        }
+
+        private void Serve(object state)
+        {
+            Client client = (Client)state;
+            try
+            {
+                StreamReader reader = new StreamReader(client.Tcp.GetStream(), Encoding.ASCII);
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                {
+                    if (line == "." || line.Length == 0)
+                        continue;
+                    Handle(client, VPNIPCMessage.Parser.ParseFrom(Convert.FromBase64String(line)));
+                }
+            }
+            catch (Exception e) when (e is IOException || e is ObjectDisposedException)
+            {
+            }
+            lock (m_clients)
+                m_clients.Remove(client);
+            client.Tcp.Close();
+            Console.WriteLine($"Client {client.Identity} disconnected");
+        }
+
+        private void Handle(Client client, VPNIPCMessage request)
+        {
+            if (request.Ident != VPNIdentities.IdUnknown)
+            {
+                client.Identity = request.Ident;
+                Console.WriteLine($"Client identified as {request.Ident}");
+            }
+
+            VPNIPCMessage reply = new VPNIPCMessage { Ident = VPNIdentities.IdSystemService, Command = request.Command, Channel = request.Channel };
+            switch (request.Command)
+            {
+                case VPNCommands.CmdKeepalive:
+                    reply.Int32Val = request.Int32Val + 1;
+                    break;
+                case VPNCommands.CmdStatus:
+                    reply.Int32Val = (int)ConnectState;
+                    break;
+                default:
+                    return;
+            }
+            Write(client, Frame(reply));
+        }
+    }
+}

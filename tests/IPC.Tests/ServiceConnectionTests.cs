@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using Obsavio.NetworkAccessClient.Common.IPC;
+using VPNService;
+using Xunit;
+
+namespace IPC.Tests
+{
+    /// <summary>One stand-in and one connection for all tests: PlbClient is a singleton on a fixed port.</summary>
+    public sealed class ServiceFixture : IDisposable
+    {
+        public SystemService Service = new SystemService();
+        public readonly ConcurrentQueue<VPNIPCMessage> Received = new ConcurrentQueue<VPNIPCMessage>();
+        public readonly ServiceConnection Connection;
+
+        public ServiceFixture()
+        {
+            Service.Start();
+            Connection = new ServiceConnection(VPNIdentities.IdMainApp, Received.Enqueue);
+            Connection.Connect();
+        }
+
+        public void Dispose()
+        {
+            Service.Stop();
+        }
+    }
+
+    public class ServiceConnectionTests : IClassFixture<ServiceFixture>
+    {
+        private readonly ServiceFixture f;
+
+        public ServiceConnectionTests(ServiceFixture fixture)
+        {
+            f = fixture;
+        }
+
+        private static bool WaitFor(Func<bool> condition, int seconds)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed.TotalSeconds < seconds)
+                Thread.Sleep(50);
+            return condition();
+        }
+
+        private bool Unsolicited(int marker)
+        {
+            return WaitFor(() => f.Received.Any(m => m.Channel == 0 && m.Int32Val == marker), 5);
+        }
+
+        [Fact]
+        public void Connect_StandInSeesIdentity()
+        {
+            Assert.True(WaitFor(() => f.Service.HasClient(VPNIdentities.IdMainApp), 5));
+        }
+
+        [Fact]
+        public void StatusRequest_IsAnsweredOnItsChannel_AndKeepaliveSucceeds()
+        {
+            f.Service.ConnectState = EVPNConnectState.ConnectstateConnected;
+            VPNIPCMessage request = new VPNIPCMessage { Command = VPNCommands.CmdStatus };
+            VPNIPCMessage reply = f.Connection.SendMessage(request, 5000);
+            Assert.Equal(request.Channel, reply.Channel);
+            Assert.Equal((int)EVPNConnectState.ConnectstateConnected, reply.Int32Val);
+
+            reply = f.Connection.SendMessage(new VPNIPCMessage { Command = VPNCommands.CmdKeepalive, Int32Val = 41 }, 5000);
+            Assert.Equal(42, reply.Int32Val);
+        }
+
+        [Fact]
+        public void Unsolicited_MessageSplitOverTwoReads_ReachesCallback()
+        {
+            string frame = SystemService.Frame(new VPNIPCMessage { Command = VPNCommands.CmdStatus, Int32Val = 1001 });
+            lock (f.Service.SendLock)
+            {
+                f.Service.Broadcast(frame.Substring(0, 3));
+                Thread.Sleep(400);
+                f.Service.Broadcast(frame.Substring(3));
+            }
+            Assert.True(Unsolicited(1001));
+        }
+
+        [Fact]
+        public void Unsolicited_TwoMessagesInOneRead_BothReachCallback()
+        {
+            f.Service.Broadcast(SystemService.Frame(new VPNIPCMessage { Command = VPNCommands.CmdStatus, Int32Val = 2001 })
+                + SystemService.Frame(new VPNIPCMessage { Command = VPNCommands.CmdStatus, Int32Val = 2002 }));
+            Assert.True(Unsolicited(2001));
+            Assert.True(Unsolicited(2002));
+        }
+
+        [Fact]
+        public void ServiceRestarted_ConnectionConnectsAgain()
+        {
+            f.Service.Stop();
+            Thread.Sleep(500);
+            f.Service = new SystemService();
+            f.Service.Start();
+
+            Assert.True(WaitFor(() => f.Service.HasClient(VPNIdentities.IdMainApp), 30));
+            Assert.NotNull(f.Connection.SendMessage(new VPNIPCMessage { Command = VPNCommands.CmdStatus }, 5000));
+        }
+    }
+}
