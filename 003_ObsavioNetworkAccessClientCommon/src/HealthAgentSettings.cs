@@ -1,6 +1,7 @@
 using Obsavio.NetworkAccessClient.Common.Config.Generic;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Obsavio.NetworkAccessClient.Common.Config
 {
@@ -17,7 +18,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         /// <summary>
         /// Gets or sets the allowed local policy server addresses.
         /// </summary>
-        public List<String> PolicyServerAddressesLocal{ get => null; set => value = null; }
+        public List<String> PolicyServerAddressesLocal{ get => _PolicyServerAddressesLocal; set => _PolicyServerAddressesLocal = value; }
         
         /// <summary>
         /// This list carries no RegMap attribute, unlike the flags below.
@@ -29,9 +30,16 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         /// </summary>
         public List<String> PolicyServerAddressesDHCP
         {
-            get => null;
-            private set{}
+            get => _PolicyServerAddressesDHCP;
+            private set{ _PolicyServerAddressesDHCP = value; }
         }
+
+        private string _PolicyServerAddressesLocalString;
+        /// <summary>
+        /// The stored form of PolicyServerAddressesLocal: the addresses separated by ';'.
+        /// </summary>
+        [RegMap(RegKeyName.HASettings, "PolicyServerAddressesLocal", RegValueType.String, "")]
+        private string PolicyServerAddressesLocalString { get => _PolicyServerAddressesLocalString; set => _PolicyServerAddressesLocalString = value; }
 
         /// <summary>
         /// Enable or disable the Health Agent service
@@ -42,7 +50,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         /// quarantine and notification values below use the VPN settings key.
         /// </summary>
         [RegMap(RegKeyName.HASettings, "ServiceEnabled", RegValueType.DWORD, false)]
-        public bool EnableHealthAgentService { get => true; set => value = true; }
+        public bool EnableHealthAgentService { get => _EnableHealthAgentService; set => _EnableHealthAgentService = value; }
         
 
         /// <summary>
@@ -50,7 +58,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         /// </summary>
         private bool _ICMPConnectivityProbing;
         [RegMap(RegKeyName.HASettings, "ICMPProbing", RegValueType.DWORD, true)]
-        public bool ICMPConnectivityProbing { get => true; set => value = true; }
+        public bool ICMPConnectivityProbing { get => _ICMPConnectivityProbing; set => _ICMPConnectivityProbing = value; }
 
         /// <summary>
         /// Disable connection state information.
@@ -61,7 +69,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         /// Search by the registry name when tracing this setting.
         /// </summary>
         [RegMap(RegKeyName.HASettings, "UseConnectionState", RegValueType.DWORD, true)]
-        public bool NoOfflineCheck { get => true; set => value = true; }
+        public bool NoOfflineCheck { get => _NoOfflineCheck; set => _NoOfflineCheck = value; }
 
         /// <summary>
         /// Use Basic Authentication fallback for health token retrieval.
@@ -71,14 +79,14 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         /// Basic fallback and NTLM are separate flags, both declared on by default.
         /// </summary>
         [RegMap(RegKeyName.HASettings, "UseBasicAuthFallback", RegValueType.DWORD, true)]
-        public bool UseBasicAuthentication { get => true; set => value = true; }
+        public bool UseBasicAuthentication { get => _UseBasicAuthentication; set => _UseBasicAuthentication = value; }
         
         /// <summary>
         /// Use NTLM Authentication for health token retrieval.
         /// </summary>
         private bool _UseNTLMAuthentication;
         [RegMap(RegKeyName.HASettings, "UseNTLM", RegValueType.DWORD, true)]
-        public bool UseNTLMAuthentication { get => true; set => value = true; }
+        public bool UseNTLMAuthentication { get => _UseNTLMAuthentication; set => _UseNTLMAuthentication = value; }
 
         /// <summary>
         /// Enable certificate chain verification on server check.
@@ -88,7 +96,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         /// Declared off by default, like ServiceEnabled.
         /// </summary>
         [RegMap(RegKeyName.HASettings, "X509TrustChain", RegValueType.DWORD, false)]
-        public bool CheckAccessControlTrustRelationship { get => true; set => value = true; }
+        public bool CheckAccessControlTrustRelationship { get => _CheckAccessControlTrustRelationship; set => _CheckAccessControlTrustRelationship = value; }
 
         /// <summary>
         /// Use default quarantine ruleset.
@@ -98,14 +106,14 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         /// From here on the values are stored under the VPN settings key, not the HA key.
         /// </summary>
         [RegMap(RegKeyName.VPNSettings, "UseDefaultQuarantineRuleset", RegValueType.DWORD, false)]
-        public bool UseDefaultQuarantineRuleset { get => true; set => value = true; }
+        public bool UseDefaultQuarantineRuleset { get => _UseDefaultQuarantineRuleset; set => _UseDefaultQuarantineRuleset = value; }
 
         /// <summary>
         /// Automatically enter quarantine if system resumes after sleep or hibernate modes.
         /// </summary>
         private bool _OnPowerResumeAutoQuarantine;
         [RegMap(RegKeyName.VPNSettings, "OnPowerResumeAutoQuarantine", RegValueType.DWORD, false)]
-        public bool OnPowerResumeAutoQuarantine { get => true; set => value = true; }
+        public bool OnPowerResumeAutoQuarantine { get => _OnPowerResumeAutoQuarantine; set => _OnPowerResumeAutoQuarantine = value; }
 
         /// <summary>
         /// Include installed OS hotfixes.
@@ -115,7 +123,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         /// The registry name uses the Sysreport prefix rather than the property name.
         /// </summary>
         [RegMap(RegKeyName.VPNSettings, "SysreportIncludeHotfixes", RegValueType.DWORD, true)]
-        public bool DetectInstalledOSHotfixes { get => true; set => value = true; }
+        public bool DetectInstalledOSHotfixes { get => _DetectInstalledOSHotfixes; set => _DetectInstalledOSHotfixes = value; }
         
 
         /// <summary>
@@ -126,7 +134,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         /// Declared on by default, whereas OnPowerResumeAutoQuarantine is declared off.
         /// </summary>
         [RegMap(RegKeyName.VPNSettings, "OnPowerResumeQuarantineLoadOnly", RegValueType.DWORD, true)]
-        public bool OnPowerResumeQuarantineLoadOnly { get => true; set => value = true; }
+        public bool OnPowerResumeQuarantineLoadOnly { get => _OnPowerResumeQuarantineLoadOnly; set => _OnPowerResumeQuarantineLoadOnly = value; }
 
         /// <summary>
         /// Enable reminder notifications when healthy.
@@ -136,36 +144,41 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         /// Both notification value names begin lowercase, unlike the other names in this class.
         /// </summary>
         [RegMap(RegKeyName.VPNSettings, "notifyHealthy", RegValueType.DWORD, true)]
-        public bool NotifyHealthy { get => true; set => value = true; }
+        public bool NotifyHealthy { get => _NotifyHealthy; set => _NotifyHealthy = value; }
 
         /// <summary>
         /// Enable reminder notifications when in quarantine.
         /// </summary>
         private bool _NotifyQuarantine;
         [RegMap(RegKeyName.VPNSettings, "notifyQuarantine", RegValueType.DWORD, true)]
-        public bool NotifyQuarantine { get => true; set => value = true; }
+        public bool NotifyQuarantine { get => _NotifyQuarantine; set => _NotifyQuarantine = value; }
 
         protected override bool OnRead()
         {
+            RegistryMapping.Load(this);
             return true;
         }
 
         protected override bool OnWrite()
         {
+            RegistryMapping.Write(this);
             return true;
         }
 
         protected override void OnPostRead()
         {
+            _PolicyServerAddressesLocal = parseLocalListFromString();
         }
 
         protected override void OnPreWrite()
         {
+            _PolicyServerAddressesLocalString = string.Join(";", _PolicyServerAddressesLocal ?? new List<string>());
         }
 
         private List<string> parseLocalListFromString()
         {
-            return null;
+            return (_PolicyServerAddressesLocalString ?? string.Empty).Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(a => a.Trim()).Where(a => a.Length > 0).ToList();
         }
     }
 }

@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Win32;
+using Obsavio.NetworkAccessClient.Common.Config.Generic;
 
 namespace Obsavio.NetworkAccessClient.Common.Config
 {   
@@ -17,18 +20,31 @@ namespace Obsavio.NetworkAccessClient.Common.Config
 
         public PolicyServer(int id, string addr)
         {
+            ID = id;
+            Address = addr;
         }
+
+        /// <summary>
+        /// Each server is a string value named "Server" and its ID under the policy server key.
+        /// </summary>
+        private const string IDPrefix = "Server";
+
+        private static string RegPath { get { return RegKeyName.PolSrv.GetStrRepresentation(); } }
         
         public static List<PolicyServer> ReadAllElements()
         {
-            return null;
+            return RegistryList.GetElements(RegPath, IDPrefix, RegistryValueKind.String).Select(e => new PolicyServer(e.ID, e.Value)).ToList();
         }
         
         /// <summary>
         /// Takes only the address. The caller does not supply an ID.
+        /// The new server gets the ID after the highest one stored.
         /// </summary>
         public static void AddElement(string addr)
         {
+            List<PolicyServer> servers = ReadAllElements();
+            int id = servers.Count == 0 ? 0 : servers.Max(s => s.ID) + 1;
+            RegistryList.AddElement(RegPath, new RegistryListElement(id, addr, IDPrefix), RegistryValueKind.String);
         }
         
         /// <summary>
@@ -36,6 +52,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         /// </summary>
         public static void RemoveElement(int id)
         {
+            RegistryList.RemoveElement(RegPath, new RegistryListElement(id, null, IDPrefix));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Obsavio.NetworkAccessClient.Common.Config.Generic;
 
 namespace Obsavio.NetworkAccessClient.Common.Config
 {
@@ -9,11 +10,28 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         /// </summary>
         public static bool WebView2DeleteAllCookiesEnabled { get; set; } = true;
 
-        public static void SetVPNProfileSorting(VPNProfileSortType e, VPNProfileSortOrder o){}
+        /// <summary>
+        /// The profile list's sort column and direction, stored with the VPN settings.
+        /// </summary>
+        private class ProfileSorting
+        {
+            [RegMap(RegKeyName.VPNSettings, "ProfileSortType", RegValueType.DWORD, VPNProfileSortType.Description)]
+            public VPNProfileSortType SortType { get; set; }
+
+            [RegMap(RegKeyName.VPNSettings, "ProfileSortOrder", RegValueType.DWORD, VPNProfileSortOrder.Ascending)]
+            public VPNProfileSortOrder SortOrder { get; set; }
+        }
+
+        public static void SetVPNProfileSorting(VPNProfileSortType e, VPNProfileSortOrder o)
+        {
+            RegistryMapping.Write(new ProfileSorting { SortType = e, SortOrder = o });
+        }
 
         public static Tuple<VPNProfileSortType, VPNProfileSortOrder> GetVPNProfileSorting()
         {
-            return null;
+            var sorting = new ProfileSorting();
+            RegistryMapping.Load(sorting);
+            return Tuple.Create(sorting.SortType, sorting.SortOrder);
         }
     }
 }

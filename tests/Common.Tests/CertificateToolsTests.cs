@@ -18,7 +18,7 @@ namespace Common.Tests
         public CertificateFiles()
         {
             Directory.CreateDirectory(Dir);
-            OpenSsl("req -x509 -newkey rsa:2048 -nodes -keyout key.pem -out cert.pem -days 2 -subj /CN=Test\\ CA/O=Test");
+            OpenSsl("req -x509 -newkey rsa:2048 -nodes -keyout key.pem -out cert.pem -days 2 -subj \"/CN=Test CA/O=Test\"");
             OpenSsl("x509 -in cert.pem -outform DER -out cert.der");
             OpenSsl("pkcs12 -export -in cert.pem -inkey key.pem -out cert.pfx -passout pass:secret -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1");
             OpenSsl("req -x509 -newkey ec -pkeyopt ec_paramgen_curve:P-256 -nodes -keyout ec.key -out p256.der -outform DER -days 2 -subj /CN=EC");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Microsoft.Win32;
 using Obsavio.NetworkAccessClient.Common.Config.Utils;
 using Xunit;
@@ -6,21 +7,36 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// Tests that write HKLM\Software\Obsavio run one at a time and remove that key afterwards,
-    /// unless it was there before them.
+    /// Tests that write HKLM run one at a time and afterwards remove each key they made.
     /// </summary>
     [CollectionDefinition("Registry", DisableParallelization = true)]
     public class RegistryCollection { }
 
     public abstract class RegistryTest : IDisposable
     {
-        protected const string ProductKey = @"Software\Obsavio";
-        private readonly bool existed;
+        private readonly List<string> made = new List<string>();
 
         protected RegistryTest()
         {
-            using (RegistryKey key = RegUtils.GetNativeLocalMachineBaseKey().OpenSubKey(ProductKey))
-                existed = key != null;
+            Track(@"Software\Obsavio");
+        }
+
+        /// <summary>
+        /// Notes the outermost key of the path that does not exist yet.
+        /// </summary>
+        protected void Track(string path)
+        {
+            string[] parts = path.Split('\\');
+            for (int i = 1; i <= parts.Length; i++)
+            {
+                string prefix = string.Join("\\", parts, 0, i);
+                using (RegistryKey key = RegUtils.GetNativeLocalMachineBaseKey().OpenSubKey(prefix))
+                    if (key == null)
+                    {
+                        made.Add(prefix);
+                        return;
+                    }
+            }
         }
 
         protected static void SetValue(string subKey, string name, object value)
@@ -29,10 +45,16 @@ namespace Common.Tests
                 key.SetValue(name, value);
         }
 
+        protected static object GetValue(string subKey, string name)
+        {
+            using (RegistryKey key = RegUtils.GetNativeLocalMachineBaseKey().OpenSubKey(subKey))
+                return key?.GetValue(name);
+        }
+
         public void Dispose()
         {
-            if (!existed)
-                RegUtils.GetNativeLocalMachineBaseKey().DeleteSubKeyTree(ProductKey, false);
+            foreach (string path in made)
+                RegUtils.GetNativeLocalMachineBaseKey().DeleteSubKeyTree(path, false);
         }
     }
 }

@@ -74,9 +74,9 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Generic
                 if (fwKey == null)
                     fwKey = RegUtils.GetNativeLocalMachineBaseKey().CreateSubKey(_regPath);
 
-                // Value names that are not plain integers become ID 0, which then looks up
-                // IDPrefix + "0".
-                IEnumerable<int> IDs = fwKey.GetValueNames().Select(s => { int n; int.TryParse(s, out n); return n; });
+                // The ID follows the prefix in each value name. Names that do not end in a plain
+                // integer become ID 0, which then looks up IDPrefix + "0".
+                IEnumerable<int> IDs = fwKey.GetValueNames().Select(s => { int n; int.TryParse(_IDPrefix != null && s.StartsWith(_IDPrefix) ? s.Substring(_IDPrefix.Length) : s, out n); return n; });
 
                 if (!IDs.Any())
                     return l_elements;
