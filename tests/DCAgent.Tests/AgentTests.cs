@@ -16,7 +16,7 @@ namespace DCAgent.Tests
   {
     const int Port = 15001;
 
-    static Settings NewSettings(int port = Port)
+    internal static Settings NewSettings(int port = Port)
     {
       var settings = new Settings { APListeningPort = port, LogLevel = LogLevel.Debug };
       settings.APProfiles.Add(new APProfile { IPAddress = "127.0.0.3", Description = "appliance" });
@@ -32,7 +32,7 @@ namespace DCAgent.Tests
       }
     }
 
-    static bool Listens(int port)
+    internal static bool Listens(int port)
     {
       try
       {
@@ -204,8 +204,10 @@ namespace DCAgent.Tests
     [Fact]
     public void CommandChannelReturnsProfilesAndReloadsSettings()
     {
-      var settings = NewSettings();
-      var service = TestService.Run(settings);
+      // Through Controller alone: the Service's settings file watcher would reload by itself.
+      NewSettings().Save();
+      var controller = new Controller();
+      controller.Start();
       try
       {
         var binding = new NetTcpBinding();
@@ -223,7 +225,7 @@ namespace DCAgent.Tests
       }
       finally
       {
-        service.End();
+        controller.Stop();
       }
     }
   }

@@ -22,6 +22,7 @@ namespace Obsavio.DCAgent
     static List<WMIListener> _wmiListeners;
     static NPSListener _npsListener;
     static APListener _apListener;
+    static readonly object _reloadLock = new object();
     #endregion
 
     #region Public Methods
@@ -247,13 +248,17 @@ namespace Obsavio.DCAgent
     /// </summary>
     public void SettingsChanged()
     {
-      _log.Info("Settings changed; reloading");
+      // The UI's call and the settings file watcher may both ask at once.
+      lock (_reloadLock)
+      {
+        _log.Info("Settings changed; reloading");
 
-      // Stop our previous configuration
-      Stop();
+        // Stop our previous configuration
+        Stop();
 
-      // Start a new one
-      Initialize();
+        // Start a new one
+        Initialize();
+      }
     }
     #endregion
 

@@ -157,6 +157,22 @@ namespace Obsavio.DCAgent
             }
         }
 
+        private void fileSystemWatcher_Changed(object sender, FileSystemEventArgs e)
+        {
+            try
+            {
+                Controller agent = logonMonitor;
+                if (agent != null)
+                {
+                    agent.SettingsChanged();
+                }
+            }
+            catch (Exception ex)
+            {
+                logger.Error("Reloading settings failed: " + ex.ToString());
+            }
+        }
+
         protected override void Dispose (bool disposing)
         {
             if (disposing && (components != null))
@@ -170,6 +186,13 @@ namespace Obsavio.DCAgent
         {
             this.fileSystemWatcher = new FileSystemWatcher();
             ((ISupportInitialize)(this.fileSystemWatcher)).BeginInit();
+            // Watches the settings file, so that a running agent loads what the config tools save.
+            Directory.CreateDirectory(Path.GetDirectoryName(Global.SettingsPath));
+            this.fileSystemWatcher.Path = Path.GetDirectoryName(Global.SettingsPath);
+            this.fileSystemWatcher.Filter = Path.GetFileName(Global.SettingsPath);
+            this.fileSystemWatcher.Changed += new FileSystemEventHandler(this.fileSystemWatcher_Changed);
+            this.fileSystemWatcher.Created += new FileSystemEventHandler(this.fileSystemWatcher_Changed);
+            this.fileSystemWatcher.Renamed += new RenamedEventHandler(this.fileSystemWatcher_Changed);
             this.fileSystemWatcher.EnableRaisingEvents = true;
             this.ServiceName = "Agent";
             ((ISupportInitialize)(this.fileSystemWatcher)).EndInit();
