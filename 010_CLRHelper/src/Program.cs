@@ -101,10 +101,10 @@ namespace CLRHelper
                     int id;
                     if (int.TryParse(args[1], out id))
                     {
-                        VPNProfile profile = new VPNProfiles().GetProfileById(VPNProfileContext.PreLogon, id);
+                        VPNProfile profile = new VPNProfiles().GetProfileById(VPNProfileContext.Machine, id);
                         // Only certificate-store profiles without a certificate file are looked
                         // up. Any other profile prints nothing.
-                        if (profile != null && profile.AuthType == VPNAuthType.CertificateStore &&
+                        if (profile != null && profile.AuthType == VPNAuthType.X509 &&
                             string.IsNullOrEmpty(profile.CertificateFilePath))
                         {
                             int count;

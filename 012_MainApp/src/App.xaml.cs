@@ -119,7 +119,7 @@ namespace MainApp
                         {
 
                             bool perUserEnabled = ((IVPNProfileProvider)new VPNProfileProvider()).IsUserContextProfilesEnabled();
-                            var ProfileContext = perUserEnabled ? VPNProfileContext.User : VPNProfileContext.System;
+                            var ProfileContext = perUserEnabled ? VPNProfileContext.User : VPNProfileContext.Machine;
 
                             logger.Info($"Importing '{args[1]}' as profile (per user setting: {perUserEnabled}, context: {ProfileContext.ToString()})");
                             if (ProfileContext == VPNProfileContext.User || IsProcessElevated)

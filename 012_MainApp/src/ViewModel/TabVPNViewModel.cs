@@ -256,7 +256,7 @@ namespace MainApp.ViewModel
 
             //If they are admin there is a chance user might not have access
             //so check if user has access to the selected profile
-            if (selectedProfile != null && selectedProfile.VPNProfileConfig.Context == VPNProfileContext.Admin)
+            if (selectedProfile != null && selectedProfile.VPNProfileConfig.Context == VPNProfileContext.Machine)
             {
                 if (ClientConfigurationHelper2.Config.User.UserLevel != UserLevel.NetworkAdmin)
                 {

@@ -108,9 +108,9 @@ namespace VPNConnector.ViewModel
                 VPNProfile profile;
                 // The local list is checked first. SingleOrDefault throws if two profiles share
                 // the id.
-                profile = profileContext.LocalProfiles.SingleOrDefault(p => p.ProfileID == profileContext.GetActiveProfileId());
+                profile = profileContext.LocalProfiles.SingleOrDefault(p => p.ID == profileContext.GetActiveProfileId());
                 if (profile == null)
-                    profile = profileContext.NonLocalProfileList.SingleOrDefault(p => p.ProfileID == profileContext.GetActiveProfileId());
+                    profile = profileContext.NonLocalProfileList.SingleOrDefault(p => p.ID == profileContext.GetActiveProfileId());
 
                 if (profile != null)
                 {

@@ -1,0 +1,63 @@
+using System;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Security.Cryptography.X509Certificates;
+using Obsavio.NetworkAccessClient.Common.Config;
+using Obsavio.NetworkAccessClient.Common.Config.Utils;
+
+namespace Obsavio.NetworkAccessClient.Common.Helpers
+{
+    public class VPNConnectionHelper
+    {
+        /// <summary>
+        /// The newest (latest NotBefore) certificate of the profile's store that is valid now and
+        /// matches its lookup, or null; count is how many did.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static X509Certificate2 GetNewestStoreCertificateForProfile(VPNProfile profile, out int count)
+        {
+            string[] values = (profile.CertLookupValue ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(v => v.Trim()).Where(v => v.Length > 0).ToArray();
+            DateTime now = DateTime.Now;
+
+            X509Store store = new X509Store(profile.CertStoreName, profile.CertStoreLocation);
+            try
+            {
+                store.Open(OpenFlags.ReadOnly);
+                var matches = store.Certificates.Cast<X509Certificate2>()
+                    .Where(cert => cert.NotBefore <= now && now <= cert.NotAfter)
+                    .Where(cert => profile.CertMatchPolicy == VPNCertMatchPolicy.One
+                        ? values.Any(v => IsMatch(cert, profile.CertLookupType, v))
+                        : values.All(v => IsMatch(cert, profile.CertLookupType, v)))
+                    .OrderByDescending(cert => cert.NotBefore).ToList();
+                count = matches.Count;
+                return matches.FirstOrDefault();
+            }
+            finally
+            {
+                store.Close();
+            }
+        }
+
+        /// <summary>
+        /// Serial number and thumbprint must be equal (case and spaces aside); subject, issuer
+        /// and template OID must contain the value, case aside.
+        /// </summary>
+        private static bool IsMatch(X509Certificate2 cert, VPNCertLookupType type, string value)
+        {
+            switch (type)
+            {
+                case VPNCertLookupType.BySerialNumber:
+                case VPNCertLookupType.ByThumbprint:
+                    string field = type == VPNCertLookupType.BySerialNumber ? cert.SerialNumber : cert.Thumbprint;
+                    return string.Equals(field, value.Replace(" ", ""), StringComparison.OrdinalIgnoreCase);
+                case VPNCertLookupType.ByIssuer:
+                    return cert.Issuer.IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0;
+                case VPNCertLookupType.ByTemplateOID:
+                    return CertificateTools.GetCertificateTemplateOID(cert).IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0;
+                default:
+                    return cert.Subject.IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0;
+            }
+        }
+    }
+}
