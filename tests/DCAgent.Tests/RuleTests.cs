@@ -45,5 +45,18 @@ namespace DCAgent.Tests
       var since = table.GetLogonsSince(start);
       Assert.Equal("carol", Assert.Single(since).UserName);
     }
+
+    [Fact]
+    public void AddressRulesTellIPv4AndEmbeddedIPv4()
+    {
+      Assert.True(Global.IsIPV4Address("10.0.0.5"));
+      Assert.False(Global.IsIPV4Address("10.5"));
+      Assert.False(Global.IsIPV4Address("fe80::1"));
+      Assert.False(Global.IsIPV4Address("-"));
+      Assert.Equal("10.0.0.7", Global.ParseEmbeddedIPv4Address("::ffff:10.0.0.7"));
+      Assert.Equal("192.168.1.2", Global.ParseEmbeddedIPv4Address("2002::192.168.1.2"));
+      Assert.Null(Global.ParseEmbeddedIPv4Address("fe80::1"));
+      Assert.Null(Global.ParseEmbeddedIPv4Address("10.0.0.7"));
+    }
   }
 }
