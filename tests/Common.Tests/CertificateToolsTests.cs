@@ -27,7 +27,7 @@ namespace Common.Tests
 
         public string this[string name] => Path.Combine(Dir, name);
 
-        private void OpenSsl(string args)
+        protected void OpenSsl(string args)
         {
             var start = new ProcessStartInfo("openssl", args) { WorkingDirectory = Dir, UseShellExecute = false, RedirectStandardError = true };
             using (Process p = Process.Start(start))

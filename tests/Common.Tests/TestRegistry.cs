@@ -14,26 +14,32 @@ namespace Common.Tests
 
     public abstract class RegistryTest : IDisposable
     {
-        private readonly List<string> made = new List<string>();
+        private readonly List<Tuple<RegistryKey, string>> made = new List<Tuple<RegistryKey, string>>();
 
         protected RegistryTest()
         {
             Track(@"Software\Obsavio");
+            Track(Registry.CurrentUser, @"Software\Obsavio");
+        }
+
+        protected void Track(string path)
+        {
+            Track(RegUtils.GetNativeLocalMachineBaseKey(), path);
         }
 
         /// <summary>
         /// Notes the outermost key of the path that does not exist yet.
         /// </summary>
-        protected void Track(string path)
+        protected void Track(RegistryKey hive, string path)
         {
             string[] parts = path.Split('\\');
             for (int i = 1; i <= parts.Length; i++)
             {
                 string prefix = string.Join("\\", parts, 0, i);
-                using (RegistryKey key = RegUtils.GetNativeLocalMachineBaseKey().OpenSubKey(prefix))
+                using (RegistryKey key = hive.OpenSubKey(prefix))
                     if (key == null)
                     {
-                        made.Add(prefix);
+                        made.Add(Tuple.Create(hive, prefix));
                         return;
                     }
             }
@@ -51,10 +57,10 @@ namespace Common.Tests
                 return key?.GetValue(name);
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
-            foreach (string path in made)
-                RegUtils.GetNativeLocalMachineBaseKey().DeleteSubKeyTree(path, false);
+            foreach (var path in made)
+                path.Item1.DeleteSubKeyTree(path.Item2, false);
         }
     }
 }
