@@ -50,9 +50,9 @@ namespace DCAgent.Tests
     }
 
     /// <summary>
-    /// Users of a legacy answer: address and name, after the 4-byte stamp where asked for.
+    /// Users of a legacy answer (name@address:group;group), after the 4-byte stamp where asked for.
     /// </summary>
-    static List<string> ReadLegacyUsers(Appliance appliance, byte request, bool timestamps)
+    internal static List<string> ReadLegacyUsers(Appliance appliance, byte request, bool timestamps)
     {
       appliance.Send(request);
       byte[] header = appliance.ReadPacket();
@@ -69,11 +69,17 @@ namespace DCAgent.Tests
           string ip = string.Join(".", data[at], data[at + 1], data[at + 2], data[at + 3]);
           at += 4;
           int end = Array.IndexOf(data, (byte)0, at);
-          users.Add(Encoding.UTF8.GetString(data, at, end - at) + "@" + ip);
+          string user = Encoding.UTF8.GetString(data, at, end - at) + "@" + ip;
           at = end + 1;
           int groups = BitConverter.ToUInt16(data, at);
           at += 2;
-          for (int g = 0; g < groups; g++) at = Array.IndexOf(data, (byte)0, at) + 1;
+          for (int g = 0; g < groups; g++)
+          {
+            end = Array.IndexOf(data, (byte)0, at);
+            user += (g == 0 ? ":" : ";") + Encoding.UTF8.GetString(data, at, end - at);
+            at = end + 1;
+          }
+          users.Add(user);
         }
       }
       appliance.Ok();

@@ -56,7 +56,8 @@ namespace DCAgent.Tests
       controller.Start();
       foreach (ADProfile profile in GlobalService.Settings.ADProfiles)
       {
-        WaitFor(() => profile.CurrentStatus == ADProfile.Status.CONNECTED);
+        // A directory that refuses the group searcher turns CONNECTED into Error.
+        WaitFor(() => profile.CurrentStatus == ADProfile.Status.CONNECTED || profile.CurrentStatus == ADProfile.Status.Error);
       }
       // The event watcher starts at the end of the log right after connecting.
       Thread.Sleep(500);

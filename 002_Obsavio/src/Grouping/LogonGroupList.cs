@@ -14,9 +14,14 @@ namespace Grouping
         /// </summary>
         public DateTime Timestamp;
 
+        /// <summary>
+        /// How long a user's groups are used before the directory is asked again.
+        /// </summary>
+        public static readonly TimeSpan Lifetime = TimeSpan.FromMinutes(10);
+
         public bool IsFresh
         {
-            get { return true; }
+            get { return DateTime.Now - Timestamp < Lifetime; }
 
         }
 

@@ -11,7 +11,7 @@ namespace Obsavio.DCAgent
         /// <summary>
         /// Group lists cached per address string.
         /// </summary>
-        private Dictionary<string, LogonGroupList> cachedGroups;
+        private Dictionary<string, LogonGroupList> cachedGroups = new Dictionary<string, LogonGroupList>();
         /// <summary>
         /// The newest logon on each IP address: one logon per IP.
         /// </summary>
@@ -20,22 +20,57 @@ namespace Obsavio.DCAgent
 
         public List<Group> GetUserGroups(Logon logon, List<DirectoryServices> dsList)
         {
-            return null;
+            string address = logon.UserName + "@" + logon.Domain;
+            LogonGroupList cached = GetGroupCache(address);
+            if (cached != null)
+            {
+                return new List<Group>(cached);
+            }
+            // The first directory that knows the user gives the groups.
+            foreach (DirectoryServices ds in dsList)
+            {
+                try
+                {
+                    List<Group> groups = ds.GetUserGroups(logon.UserName);
+                    if (groups != null)
+                    {
+                        AddGroupCache(address, groups);
+                        return groups;
+                    }
+                }
+                catch (Exception e)
+                {
+                    logger.Error("Unable to get groups of {0} from {1}: {2}", logon.UserName, ds.Host, e.Message);
+                }
+            }
+            return new List<Group>();
         }
 
         public List<Group> GetUserGroups(Logon logon, DirectoryServices ds)
         {
-            return null;
+            return GetUserGroups(logon, new List<DirectoryServices> { ds });
         }
 
         #region GroupCache Methods
         private LogonGroupList GetGroupCache(string address)
         {
-            return null;
+            lock (cachedGroups)
+            {
+                LogonGroupList groups;
+                if (cachedGroups.TryGetValue(address.ToLowerInvariant(), out groups) && groups.IsFresh)
+                {
+                    return groups;
+                }
+                return null;
+            }
         }
 
         private void AddGroupCache(string address, List<Group> groups)
         {
+            lock (cachedGroups)
+            {
+                cachedGroups[address.ToLowerInvariant()] = new LogonGroupList(groups) { Timestamp = DateTime.Now };
+            }
         }
 
         #endregion
