@@ -34,6 +34,7 @@ namespace Obsavio.DCAgent
         private const String NPS_DEFAULT_LOG_DIRECTORY = @"C:\Windows\System32\LogFiles";
         private const String LOG_FILTER = "*.log";
         private StreamReader _currentNPSLog = null;
+        private long _pollStartPosition; // Where this poll's CsvReader started in the log
         private const int NPS_LOG_POLLING_INTERVAL = 5 * 1000; // 5 seconds
 
         // Information about the log format can be found at
@@ -64,9 +65,9 @@ namespace Obsavio.DCAgent
             public String _username;    // Username from NPS log entry
             public DateTime _created;   // Time we read this logon from the NPS log
 
-            public NPSLogon(Logon logon)
+            public NPSLogon(String username)
             {
-                _username = logon.UserName;
+                _username = username;
                 _created = DateTime.Now;
             }
         }
@@ -353,7 +354,7 @@ namespace Obsavio.DCAgent
                     }
 
                     // Remember this logon until we age out
-                    _logons[ipAddress] = new NPSLogon(logon);
+                    _logons[ipAddress] = new NPSLogon(username);
 
                     _log.Info("NPS logon event - User: {0}, IP: {1}, Computer: {2}, Domain: {3}, Groups: {4}",
                         logon.UserName,
@@ -441,7 +442,9 @@ namespace Obsavio.DCAgent
             var config = new CsvConfiguration(System.Globalization.CultureInfo.InvariantCulture)
             {
                 HasHeaderRecord = false,
+                CountBytes = true,
             };
+            _pollStartPosition = _currentNPSLog.BaseStream.Position;
             return new CsvReader(_currentNPSLog, config);
         }
 
@@ -452,7 +455,7 @@ namespace Obsavio.DCAgent
         /// </summary>
         private bool ReadNPSLogRow(CsvReader csv)
         {
-            var originalPosition = _currentNPSLog.BaseStream.Position;
+            var originalPosition = _pollStartPosition + csv.Parser.ByteCount;
             try
             {
                 // Ensure we don't tail a partially-written row
@@ -478,6 +481,7 @@ namespace Obsavio.DCAgent
                 // If the seek fails, the log is dropped and nothing more is read until a new log
                 // file is created.
                 _currentNPSLog.BaseStream.Seek(originalPosition, SeekOrigin.Begin);
+                _currentNPSLog.DiscardBufferedData();
             }
             catch (Exception e)
             {
