@@ -139,19 +139,24 @@ namespace DCAgent.Tests
     }
 
     [Fact]
-    public void LogonFiltersApply()
+    public void LogonAndGroupFiltersApply()
     {
       GlobalService.Settings.IPFilters.Add(new IPFilter { UserEnteredAddress = "10.9.0.0/16" });
       GlobalService.Settings.UserFilters.Add(new UserFilter { User = "svc" });
       GlobalService.Settings.APProfiles.Add(new APProfile { IPAddress = "10.0.0.3" });
+      // Group filters ask the directory stand-in (stubs/ldap): alice is in Admins, bob is not.
+      GlobalService.Settings.GroupFilters.Add(new GroupFilter { Group = "Admins" });
+      GlobalService.Settings.ADProfiles.Add(new ADProfile { Host = "127.0.0.1:" + (Environment.GetEnvironmentVariable("LDAP_PORT") ?? "3890"),
+        Domain = "example.com", AuthName = "cn=agent,ou=Users,dc=example,dc=com", AuthPassword = "secret" });
       Start("IN2401.log");
       Append("IN2401.log",
-        Row(4, @"EXAMPLE\alice", "10.9.1.1"),
+        Row(4, @"EXAMPLE\bob", "10.9.1.1"),
         Row(4, @"EXAMPLE\svc", "10.0.0.8"),
-        Row(4, @"EXAMPLE\alice", "10.0.0.3"),
-        Row(4, @"EXAMPLE\alice", "10.0.0.5"));
+        Row(4, @"EXAMPLE\bob", "10.0.0.3"),
+        Row(4, @"EXAMPLE\alice", "10.0.0.5"),
+        Row(4, @"EXAMPLE\bob", "10.0.0.6"));
 
-      Assert.Equal(new[] { "alice@10.0.0.5" }, Take(1));
+      Assert.Equal(new[] { "bob@10.0.0.6" }, Take(1));
     }
   }
 }
