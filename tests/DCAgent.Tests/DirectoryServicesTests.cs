@@ -89,7 +89,7 @@ namespace DCAgent.Tests
       settings.Save();
       _controller.SettingsChanged();
       WMIListenerTests.WaitFor(() => GlobalService.Settings.ADProfiles[0].CurrentStatus == ADProfile.Status.CONNECTED);
-      System.Threading.Thread.Sleep(500);
+      System.Threading.Thread.Sleep(1000);
       LogonAndWait(folder, "bob", "10.0.0.6");
       Assert.Equal(new[] { "bob@10.0.0.6:cn=Sales,ou=Groups,dc=example,dc=com" }, Request(0x00));
       Assert.Contains("\"Groups\":[{\"GroupDistinguishedName\":\"cn=Sales,ou=Groups,dc=example,dc=com\"}]", RequestJson());

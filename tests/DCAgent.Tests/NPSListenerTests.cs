@@ -21,13 +21,14 @@ namespace DCAgent.Tests
   {
     const string Folder = @"C:\Windows\System32\LogFiles";
     readonly BlockingCollection<Logon> _logons = new BlockingCollection<Logon>();
-    readonly MemoryTarget _log = new MemoryTarget { Layout = "${message}" };
+    readonly ConcurrentQueue<string> _log = new ConcurrentQueue<string>();
     readonly NPSListener _listener = new NPSListener();
 
     public NPSListenerTests()
     {
       Directory.CreateDirectory(Folder);
-      LogManager.Setup().LoadConfiguration(c => c.ForLogger(NLog.LogLevel.Debug).WriteTo(_log));
+      var target = new MethodCallTarget("nps", (e, parameters) => _log.Enqueue(e.FormattedMessage));
+      LogManager.Setup().LoadConfiguration(c => c.ForLogger(NLog.LogLevel.Debug).WriteTo(target));
       GlobalService.Settings = new Settings();
       _listener.NPSListenerLogonEvent += _logons.Add;
     }
@@ -74,7 +75,7 @@ namespace DCAgent.Tests
     void WaitUntilWatching(string log)
     {
       Func<string, bool> opened = l => l.StartsWith("Watching current NPS log: ") && l.EndsWith(Path.Combine(Folder, log));
-      for (int i = 0; i < 100 && !_log.Logs.ToArray().Any(opened); i++) Thread.Sleep(100);
+      for (int i = 0; i < 100 && !_log.Any(opened); i++) Thread.Sleep(100);
       Thread.Sleep(200);
     }
 

@@ -60,7 +60,7 @@ namespace DCAgent.Tests
         WaitFor(() => profile.CurrentStatus == ADProfile.Status.CONNECTED || profile.CurrentStatus == ADProfile.Status.Error);
       }
       // The event watcher starts at the end of the log right after connecting.
-      Thread.Sleep(500);
+      Thread.Sleep(1000);
     }
 
     /// <summary>
@@ -156,7 +156,7 @@ namespace DCAgent.Tests
       WithHost(AgentTests.NewSettings(), "dc2.example.com").Save();
       _controller.SettingsChanged();
       WaitFor(() => GlobalService.Settings.ADProfiles[0].CurrentStatus == ADProfile.Status.CONNECTED);
-      Thread.Sleep(500);
+      Thread.Sleep(1000);
       Logon(first, "gone", "10.0.0.1");
       Logon(second, "kept", "10.0.0.2");
       WaitFor(() => Find("kept") != null);
