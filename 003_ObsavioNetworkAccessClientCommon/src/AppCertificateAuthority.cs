@@ -84,8 +84,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         /// </summary>
         public static bool AddElement(string data, System.Security.SecureString securePassword = null)
         {
-            List<AppCertificateAuthority> authorities = ReadAllElements();
-            int id = authorities.Count == 0 ? 0 : authorities.Max(ca => ca.ID) + 1;
+            int id = RegistryList.GetNextID(RegPath, IDPrefix, RegistryValueKind.String);
             var authority = new AppCertificateAuthority();
             if (File.Exists(data))
                 authority.ParseFromFile(id, data, securePassword);

@@ -42,8 +42,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         /// </summary>
         public static void AddElement(string addr)
         {
-            List<PolicyServer> servers = ReadAllElements();
-            int id = servers.Count == 0 ? 0 : servers.Max(s => s.ID) + 1;
+            int id = RegistryList.GetNextID(RegPath, IDPrefix, RegistryValueKind.String);
             RegistryList.AddElement(RegPath, new RegistryListElement(id, addr, IDPrefix), RegistryValueKind.String);
         }
         

@@ -106,6 +106,15 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Generic
         }
 
         /// <summary>
+        /// The ID after the highest one stored, 0 for an empty list.
+        /// </summary>
+        public static int GetNextID(string _regPath, string _IDPrefix, RegistryValueKind _regType)
+        {
+            List<RegistryListElement> elements = GetElements(_regPath, _IDPrefix, _regType);
+            return elements.Count == 0 ? 0 : elements.Max(e => e.ID) + 1;
+        }
+
+        /// <summary>
         /// Overwrites any existing value of the same name. A Value that does not fit _regType
         /// throws inside SetValue and is swallowed, so the caller cannot tell whether anything was
         /// stored.
