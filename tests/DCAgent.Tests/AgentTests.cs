@@ -173,7 +173,12 @@ namespace DCAgent.Tests
           appliance.ReadText();
           appliance.Send(0x04);
           string json = "";
-          while (!json.Contains("\"logons\"")) json += appliance.ReadText();
+          while (!json.Contains("\"logons\""))
+          {
+            string part = appliance.ReadText();
+            Assert.NotEqual("", part);
+            json += part;
+          }
           Assert.Contains("alice", json);
           appliance.Ok();
         }

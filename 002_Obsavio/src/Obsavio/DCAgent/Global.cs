@@ -42,8 +42,16 @@ namespace Obsavio.DCAgent
 
     public static string GetLocalIPAddress()
     {
-      IPAddress address = Dns.GetHostAddresses(Dns.GetHostName()).FirstOrDefault(a => a.AddressFamily == AddressFamily.InterNetwork);
-      return address == null ? "Unknown" : address.ToString();
+      try
+      {
+        IPAddress address = Dns.GetHostAddresses(Dns.GetHostName()).FirstOrDefault(a => a.AddressFamily == AddressFamily.InterNetwork);
+        return address == null ? "Unknown" : address.ToString();
+      }
+      catch (SocketException)
+      {
+        // A host name that no resolver knows.
+        return "Unknown";
+      }
     }
 
     public static string GetRemoteIPAddress(TcpClient tcpClient)
