@@ -33,6 +33,22 @@ namespace DCAgent.Tests
     }
   }
 
+  public static class LogFile
+  {
+    /// <summary>
+    /// Appends as a log's writer does, sharing the file: Mono keeps the share mode of the first
+    /// open handle until all are closed, so a writer that shares only reading would lock out the
+    /// next write while the listener's reader is open.
+    /// </summary>
+    public static void Append(string path, string text)
+    {
+      using (var writer = new StreamWriter(new FileStream(path, FileMode.Append, FileAccess.Write, FileShare.ReadWrite | FileShare.Delete)))
+      {
+        writer.Write(text);
+      }
+    }
+  }
+
   /// <summary>
   /// An appliance speaking the agent's protocol.
   /// </summary>

@@ -55,7 +55,7 @@ namespace DCAgent.Tests
 
     static void Append(string log, params string[] rows)
     {
-      File.AppendAllText(Path.Combine(Folder, log), string.Concat(rows));
+      LogFile.Append(Path.Combine(Folder, log), string.Concat(rows));
     }
 
     /// <summary>

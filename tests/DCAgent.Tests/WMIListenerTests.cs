@@ -75,7 +75,7 @@ namespace DCAgent.Tests
       strings[8] = type;
       strings[11] = "PC01";
       strings[18] = ip;
-      File.AppendAllText(Path.Combine(hostFolder, "Security.log"), code + "\t" + string.Join("\t", strings) + "\n");
+      LogFile.Append(Path.Combine(hostFolder, "Security.log"), code + "\t" + string.Join("\t", strings) + "\n");
     }
 
     static Logon Find(string user)

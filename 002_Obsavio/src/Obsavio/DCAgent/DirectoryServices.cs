@@ -35,23 +35,24 @@ namespace Obsavio.DCAgent
     public List<Group> GetUserGroups(string userName)
     {
       string filter = "(&(objectClass=user)(sAMAccountName=" + EscapeFilterValue(userName) + "))";
-      using (var searcher = new DirectorySearcher(_entry, filter, new[] { "memberOf" }))
+      // Not disposed: under Mono, Dispose closes the search's connection while its reader thread
+      // may be between two reads, and that thread then dies of an ObjectDisposedException. A
+      // collected connection closes while its reader waits, which that thread handles.
+      var searcher = new DirectorySearcher(_entry, filter, new[] { "memberOf" });
+      SearchResult user = searcher.FindOne();
+      if (user == null)
       {
-        SearchResult user = searcher.FindOne();
-        if (user == null)
-        {
-          return null;
-        }
-        var groups = new List<Group>();
-        if (user.Properties.Contains("memberOf"))
-        {
-          foreach (object dn in user.Properties["memberOf"])
-          {
-            groups.Add(new Group { GroupName = CommonName(dn.ToString()), GroupDistinguishedName = dn.ToString() });
-          }
-        }
-        return groups;
+        return null;
       }
+      var groups = new List<Group>();
+      if (user.Properties.Contains("memberOf"))
+      {
+        foreach (object dn in user.Properties["memberOf"])
+        {
+          groups.Add(new Group { GroupName = CommonName(dn.ToString()), GroupDistinguishedName = dn.ToString() });
+        }
+      }
+      return groups;
     }
 
     public string Host
