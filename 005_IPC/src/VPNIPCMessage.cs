@@ -23,71 +23,74 @@ public static partial class VPNIPCMessageReflection {
   static VPNIPCMessageReflection() {
     byte[] descriptorData = global::System.Convert.FromBase64String(
         string.Concat(
-          "ChNWUE5JUENNZXNzYWdlLnByb3RvInEKDVZQTklQQ01lc3NhZ2USHQoFaWRl",
-          "bnQYASABKA4yDi5WUE5JZGVudGl0aWVzEh0KB2NvbW1hbmQYAiABKA4yDC5W",
-          "UE5Db21tYW5kcxIPCgdjaGFubmVsGAMgASgFEhEKCWludDMyX3ZhbBgEIAEo",
-          "BSqeEQoLVlBOQ29tbWFuZHMSDwoLQ01EX1VOS05PV04QABIOCgpDTURfU1RB",
-          "VFVTEAESEAoMQ01EX1NIVVRET1dOEAUSIAocQ01EX0ZXX1VTRVJfUFdEX0ZP",
-          "Ul9TSFVURE9XThAGEhQKEENNRF9GV19CTE9DS19BTEwQBxINCglDTURfRldf",
-          "T04QCBIOCgpDTURfRldfT0ZGEAoSGgoWQ01EX0ZXX0VNRVJHRU5DWV9CTE9D",
-          "SxANEhYKEkNNRF9GV19HRVRfUlVMRVNFVBAPEh0KGUNNRF9GV19HRVRfUlVM",
-          "RVNFVF9QT0xTUlYQEBIhCh1DTURfRldfR0VUX1JVTEVTRVRfUE9MU1JWX1ZQ",
-          "ThAREigKJENNRF9GV19HRVRfUlVMRVNFVF9QT0xTUlZfUVVBUkFOVElORRAS",
-          "EhcKE0NNRF9GV19TQVZFX1JVTEVTRVQQExIeChpDTURfRldfUkVTRVRfTE9D",
-          "QUxfUlVMRVNFVBAWEiAKHENNRF9GV19QQUNLRVRfRklMVEVSX0NIQU5HRUQQ",
-          "FxITCg9DTURfRldfR0VUX1VVSUQQHBIVChFDTURfRldfR0VUX1JBTElTVBAd",
-          "EhYKEkNNRF9GV19MT0dfQ0hBTkdFRBAfEhsKF0NNRF9GV19QUk9DTU9OX1NF",
-          "VFRJTkdTECASGgoWQ01EX0ZXX0JMT0NLX0FMTF9GUkFHUxAhEhoKFkNNRF9G",
-          "V19BTExPV19BTExfRlJBR1MQIhIZChVDTURfRldfQkxPQ0tfQUxMX0lQVjYQ",
-          "IxIYChRDTURfRldfUEFTU19BTExfSVBWNhAkEhoKFkNNRF9GV19NU0ZXX0RF",
-          "QUNUSVZBVEUQJRIdChlDTURfRldfTVNGV19OT19ERUFDVElWQVRFECYSGgoW",
-          "Q01EX1ZQTl9TVEFUQ09OTkVDVElPThAnEhYKEkNNRF9WUE5fQ0hBTkdFX1BX",
-          "RBAoEhMKD0NNRF9WUE5fQ09OTkVDVBA0EhYKEkNNRF9WUE5fRElTQ09OTkVD",
-          "VBA1EhkKFUNNRF9OT1JMQUxJT19TSE9XSUNPThA2EhkKFUNNRF9OT1JMQUxJ",
-          "T19ISURFSUNPThA3EhgKFENNRF9WUE5fU0FWRV9ORVdfTElDEDgSGAoUQ01E",
-          "X1BPTFNSVl9HRVRJUExJU1QQOhIaChZDTURfUE9MU1JWX0NMRUFSSVBMSVNU",
-          "EEESFwoTQ01EX05BUF9IRUFMVEhZX01TRxBXEhoKFkNNRF9OQVBfUVVBUkFO",
-          "VElORV9NU0cQWBITCg9DTURfQVRGUl9TVEFUVVMQXxIWChJDTURfQURBUFRF",
-          "Ul9SRVNDQU4QYRIWChJDTURfV1NDX1VTRVJOT1RJRlkQZRIUChBDTURfRVhF",
-          "Q1VURV9ISURFEGoSFAoQQ01EX0FTS19QQVNTV09SRBBrEhkKFUNNRF9BU0tf",
-          "VVNFUl9QQVNTV09SRBBsEg0KCUNNRF9SRVNFVBBvEhEKDUNNRF9MT0FEX1g1",
-          "MDkQcBIPCgtDTURfREVDUllQVBByEhMKD0NNRF9WRVJJRllfQ0VSVBB0EgwK",
-          "CENNRF9NT1REEHUSDQoJQ01EX01PVEQyEHYSDgoKQ01EX05FV0xJQxB3EhMK",
-          "D0NNRF9XU0NfRVZBTF9FWBB8EgwKCENNRF9LSUxMEH8SFAoPQ01EX0tJTExf",
-          "VlBORExHEIABEhgKE0NNRF9ISURFX0FMTF9QT1BVUFMQgQESFwoSQ01EX1JT",
-          "QV9ORVhUX1RPS0VOEIIBEiIKHUNNRF9HRVRfSEVBTFRIU1RBVEVfRlJPTV9G",
-          "SUxFEIQBEisKJkNNRF9HRVRfSEVBTFRIU1RBVEVfRlJPTV9ET1dOTE9BRF9G",
-          "SUxFEIUBEioKJUNNRF9HRVRfSEVBTFRIU1RBVEVfUEFSU0VfQ0xJRU5UX0lO",
-          "Rk8QhgESJgohQ01EX0dFVF9IRUFMVEhTVEFURV9GUk9NX0RBVEFCQVNFEIcB",
-          "EigKI0NNRF9HRVRfSEVBTFRIU1RBVEVfQ09OTkVDVElPTkVSUk9SEIgBEhQK",
-          "D0NNRF9TSUdOQVRVUkVWMhCMARIhChxDTURfVkFMSURBVEVfQ0xJRU5UX1BB",
-          "U1NXT1JEEI0BEiYKIUNNRF9JU19NQVNURVJfUEFTU1dPUkRfQ09ORklHVVJF",
-          "RBCOARIeChlDTURfR0VUX1ZQTl9TVEFUVVNfU1RSSU5HEI8BEhwKF0NNRF9T",
-          "RVRfTUFTVEVSX1BBU1NXT1JEEJABEhsKFkNNRF9TRVRfTVNfQ1JFREVOVElB",
-          "TFMQkQESGAoTQ01EX0dFVF9NU19VU0VSTkFNRRCSARIcChdDTURfQ09OTkVD",
-          "VF9JTlRFUkFDVElWRRCTARIYChNDTURfTk9USUZZX1ZQTl9JTkZPEJQBEhkK",
-          "FENNRF9OT1RJRllfVlBOX0VSUk9SEJUBEhsKFkNNRF9OT1RJRllfVlBOX1dB",
-          "Uk5JTkcQlgESGgoVQ01EX0NIRUNLX1BSSVZBVEVfS0VZEJcBEh8KGkNNRF9T",
-          "VE9QX1BISU9OQ1RSTF9NT05JVE9SEJgBEhkKFENNRF9HRVRfVVNFUl9FTlZf",
-          "VkFSEJkBEhcKEkNNRF9GV19HRVRfRE5TTElTVBCaARIWChFDTURfQVNLX1NB",
-          "TUxfQVVUSBCbARIeChlDTURfR0VUX1ZBVUxUX0NSRURFTlRJQUxTEJwBEiUK",
-          "IENNRF9HRVRfTVNfVVNFUk5BTUVfQU5EX1BBU1NXT1JEEJ0BEhsKFkNNRF9S",
-          "RVBBSVJfVlBOX0FEQVBURVIQngESFwoSQ01EX0lQQ0hBTkdFX0VWRU5UEJ8B",
-          "EhQKD0NNRF9PUEVOX0ZXQVVUSBCgARIaChVDTURfSU1QT1JUX0NHV1BST0ZJ",
-          "TEUQoQESFwoSQ01EX0dFVF9DR1dTRVNTSU9OEKIBEhIKDUNNRF9LRUVQQUxJ",
-          "VkUQ5wcqkgEKDVZQTklkZW50aXRpZXMSDgoKSURfVU5LTk9XThAAEg4KCklE",
-          "X1VTRVJDVFgQARIPCgtJRF9GSVJFV0FMTBACEhIKDklEX05BQ19DT05TT0xF",
-          "EAMSFAoQSURfVlBOX0NPTk5FQ1RPUhAEEg8KC0lEX01BSU5fQVBQEAUSFQoR",
-          "SURfU1lTVEVNX1NFUlZJQ0UQZGIGcHJvdG8z"));
+          "ChNWUE5JUENNZXNzYWdlLnByb3RvIrMBCg1WUE5JUENNZXNzYWdlEh0KBWlk",
+          "ZW50GAEgASgOMg4uVlBOSWRlbnRpdGllcxIdCgdjb21tYW5kGAIgASgOMgwu",
+          "VlBOQ29tbWFuZHMSDwoHY2hhbm5lbBgDIAEoBRIRCglpbnQzMl92YWwYBCAB",
+          "KAUSFwoPcHJvZmlsZV9jb250ZXh0GAUgASgFEhIKCnN0cmluZ192YWwYBiAB",
+          "KAkSEwoLc3RyaW5nX3ZhbDIYByABKAkqnhEKC1ZQTkNvbW1hbmRzEg8KC0NN",
+          "RF9VTktOT1dOEAASDgoKQ01EX1NUQVRVUxABEhAKDENNRF9TSFVURE9XThAF",
+          "EiAKHENNRF9GV19VU0VSX1BXRF9GT1JfU0hVVERPV04QBhIUChBDTURfRldf",
+          "QkxPQ0tfQUxMEAcSDQoJQ01EX0ZXX09OEAgSDgoKQ01EX0ZXX09GRhAKEhoK",
+          "FkNNRF9GV19FTUVSR0VOQ1lfQkxPQ0sQDRIWChJDTURfRldfR0VUX1JVTEVT",
+          "RVQQDxIdChlDTURfRldfR0VUX1JVTEVTRVRfUE9MU1JWEBASIQodQ01EX0ZX",
+          "X0dFVF9SVUxFU0VUX1BPTFNSVl9WUE4QERIoCiRDTURfRldfR0VUX1JVTEVT",
+          "RVRfUE9MU1JWX1FVQVJBTlRJTkUQEhIXChNDTURfRldfU0FWRV9SVUxFU0VU",
+          "EBMSHgoaQ01EX0ZXX1JFU0VUX0xPQ0FMX1JVTEVTRVQQFhIgChxDTURfRldf",
+          "UEFDS0VUX0ZJTFRFUl9DSEFOR0VEEBcSEwoPQ01EX0ZXX0dFVF9VVUlEEBwS",
+          "FQoRQ01EX0ZXX0dFVF9SQUxJU1QQHRIWChJDTURfRldfTE9HX0NIQU5HRUQQ",
+          "HxIbChdDTURfRldfUFJPQ01PTl9TRVRUSU5HUxAgEhoKFkNNRF9GV19CTE9D",
+          "S19BTExfRlJBR1MQIRIaChZDTURfRldfQUxMT1dfQUxMX0ZSQUdTECISGQoV",
+          "Q01EX0ZXX0JMT0NLX0FMTF9JUFY2ECMSGAoUQ01EX0ZXX1BBU1NfQUxMX0lQ",
+          "VjYQJBIaChZDTURfRldfTVNGV19ERUFDVElWQVRFECUSHQoZQ01EX0ZXX01T",
+          "RldfTk9fREVBQ1RJVkFURRAmEhoKFkNNRF9WUE5fU1RBVENPTk5FQ1RJT04Q",
+          "JxIWChJDTURfVlBOX0NIQU5HRV9QV0QQKBITCg9DTURfVlBOX0NPTk5FQ1QQ",
+          "NBIWChJDTURfVlBOX0RJU0NPTk5FQ1QQNRIZChVDTURfTk9STEFMSU9fU0hP",
+          "V0lDT04QNhIZChVDTURfTk9STEFMSU9fSElERUlDT04QNxIYChRDTURfVlBO",
+          "X1NBVkVfTkVXX0xJQxA4EhgKFENNRF9QT0xTUlZfR0VUSVBMSVNUEDoSGgoW",
+          "Q01EX1BPTFNSVl9DTEVBUklQTElTVBBBEhcKE0NNRF9OQVBfSEVBTFRIWV9N",
+          "U0cQVxIaChZDTURfTkFQX1FVQVJBTlRJTkVfTVNHEFgSEwoPQ01EX0FURlJf",
+          "U1RBVFVTEF8SFgoSQ01EX0FEQVBURVJfUkVTQ0FOEGESFgoSQ01EX1dTQ19V",
+          "U0VSTk9USUZZEGUSFAoQQ01EX0VYRUNVVEVfSElERRBqEhQKEENNRF9BU0tf",
+          "UEFTU1dPUkQQaxIZChVDTURfQVNLX1VTRVJfUEFTU1dPUkQQbBINCglDTURf",
+          "UkVTRVQQbxIRCg1DTURfTE9BRF9YNTA5EHASDwoLQ01EX0RFQ1JZUFQQchIT",
+          "Cg9DTURfVkVSSUZZX0NFUlQQdBIMCghDTURfTU9URBB1Eg0KCUNNRF9NT1RE",
+          "MhB2Eg4KCkNNRF9ORVdMSUMQdxITCg9DTURfV1NDX0VWQUxfRVgQfBIMCghD",
+          "TURfS0lMTBB/EhQKD0NNRF9LSUxMX1ZQTkRMRxCAARIYChNDTURfSElERV9B",
+          "TExfUE9QVVBTEIEBEhcKEkNNRF9SU0FfTkVYVF9UT0tFThCCARIiCh1DTURf",
+          "R0VUX0hFQUxUSFNUQVRFX0ZST01fRklMRRCEARIrCiZDTURfR0VUX0hFQUxU",
+          "SFNUQVRFX0ZST01fRE9XTkxPQURfRklMRRCFARIqCiVDTURfR0VUX0hFQUxU",
+          "SFNUQVRFX1BBUlNFX0NMSUVOVF9JTkZPEIYBEiYKIUNNRF9HRVRfSEVBTFRI",
+          "U1RBVEVfRlJPTV9EQVRBQkFTRRCHARIoCiNDTURfR0VUX0hFQUxUSFNUQVRF",
+          "X0NPTk5FQ1RJT05FUlJPUhCIARIUCg9DTURfU0lHTkFUVVJFVjIQjAESIQoc",
+          "Q01EX1ZBTElEQVRFX0NMSUVOVF9QQVNTV09SRBCNARImCiFDTURfSVNfTUFT",
+          "VEVSX1BBU1NXT1JEX0NPTkZJR1VSRUQQjgESHgoZQ01EX0dFVF9WUE5fU1RB",
+          "VFVTX1NUUklORxCPARIcChdDTURfU0VUX01BU1RFUl9QQVNTV09SRBCQARIb",
+          "ChZDTURfU0VUX01TX0NSRURFTlRJQUxTEJEBEhgKE0NNRF9HRVRfTVNfVVNF",
+          "Uk5BTUUQkgESHAoXQ01EX0NPTk5FQ1RfSU5URVJBQ1RJVkUQkwESGAoTQ01E",
+          "X05PVElGWV9WUE5fSU5GTxCUARIZChRDTURfTk9USUZZX1ZQTl9FUlJPUhCV",
+          "ARIbChZDTURfTk9USUZZX1ZQTl9XQVJOSU5HEJYBEhoKFUNNRF9DSEVDS19Q",
+          "UklWQVRFX0tFWRCXARIfChpDTURfU1RPUF9QSElPTkNUUkxfTU9OSVRPUhCY",
+          "ARIZChRDTURfR0VUX1VTRVJfRU5WX1ZBUhCZARIXChJDTURfRldfR0VUX0RO",
+          "U0xJU1QQmgESFgoRQ01EX0FTS19TQU1MX0FVVEgQmwESHgoZQ01EX0dFVF9W",
+          "QVVMVF9DUkVERU5USUFMUxCcARIlCiBDTURfR0VUX01TX1VTRVJOQU1FX0FO",
+          "RF9QQVNTV09SRBCdARIbChZDTURfUkVQQUlSX1ZQTl9BREFQVEVSEJ4BEhcK",
+          "EkNNRF9JUENIQU5HRV9FVkVOVBCfARIUCg9DTURfT1BFTl9GV0FVVEgQoAES",
+          "GgoVQ01EX0lNUE9SVF9DR1dQUk9GSUxFEKEBEhcKEkNNRF9HRVRfQ0dXU0VT",
+          "U0lPThCiARISCg1DTURfS0VFUEFMSVZFEOcHKpIBCg1WUE5JZGVudGl0aWVz",
+          "Eg4KCklEX1VOS05PV04QABIOCgpJRF9VU0VSQ1RYEAESDwoLSURfRklSRVdB",
+          "TEwQAhISCg5JRF9OQUNfQ09OU09MRRADEhQKEElEX1ZQTl9DT05ORUNUT1IQ",
+          "BBIPCgtJRF9NQUlOX0FQUBAFEhUKEUlEX1NZU1RFTV9TRVJWSUNFEGRiBnBy",
+          "b3RvMw=="));
     descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
         new pbr::FileDescriptor[] { },
         new pbr::GeneratedClrTypeInfo(new[] {typeof(global::VPNCommands), typeof(global::VPNIdentities), }, null, new pbr::GeneratedClrTypeInfo[] {
-          new pbr::GeneratedClrTypeInfo(typeof(global::VPNIPCMessage), global::VPNIPCMessage.Parser, new[]{ "Ident", "Command", "Channel", "Int32Val" }, null, null, null, null)
+          new pbr::GeneratedClrTypeInfo(typeof(global::VPNIPCMessage), global::VPNIPCMessage.Parser, new[]{ "Ident", "Command", "Channel", "Int32Val", "ProfileContext", "StringVal", "StringVal2" }, null, null, null, null)
         }));
   }
   #endregion
 
 }
+
 #region Messages
 public sealed partial class VPNIPCMessage : pb::IMessage<VPNIPCMessage>
 #if !GOOGLE_PROTOBUF_REFSTRUCT_COMPATIBILITY_MODE
@@ -127,6 +130,9 @@ public sealed partial class VPNIPCMessage : pb::IMessage<VPNIPCMessage>
     command_ = other.command_;
     channel_ = other.channel_;
     int32Val_ = other.int32Val_;
+    profileContext_ = other.profileContext_;
+    stringVal_ = other.stringVal_;
+    stringVal2_ = other.stringVal2_;
     _unknownFields = pb::UnknownFieldSet.Clone(other._unknownFields);
   }
 
@@ -184,6 +190,42 @@ public sealed partial class VPNIPCMessage : pb::IMessage<VPNIPCMessage>
     }
   }
 
+  /// <summary>Field number for the "profile_context" field.</summary>
+  public const int ProfileContextFieldNumber = 5;
+  private int profileContext_;
+  [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+  [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+  public int ProfileContext {
+    get { return profileContext_; }
+    set {
+      profileContext_ = value;
+    }
+  }
+
+  /// <summary>Field number for the "string_val" field.</summary>
+  public const int StringValFieldNumber = 6;
+  private string stringVal_ = "";
+  [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+  [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+  public string StringVal {
+    get { return stringVal_; }
+    set {
+      stringVal_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
+    }
+  }
+
+  /// <summary>Field number for the "string_val2" field.</summary>
+  public const int StringVal2FieldNumber = 7;
+  private string stringVal2_ = "";
+  [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+  [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+  public string StringVal2 {
+    get { return stringVal2_; }
+    set {
+      stringVal2_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
+    }
+  }
+
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
   [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
   public override bool Equals(object other) {
@@ -203,6 +245,9 @@ public sealed partial class VPNIPCMessage : pb::IMessage<VPNIPCMessage>
     if (Command != other.Command) return false;
     if (Channel != other.Channel) return false;
     if (Int32Val != other.Int32Val) return false;
+    if (ProfileContext != other.ProfileContext) return false;
+    if (StringVal != other.StringVal) return false;
+    if (StringVal2 != other.StringVal2) return false;
     return Equals(_unknownFields, other._unknownFields);
   }
 
@@ -214,6 +259,9 @@ public sealed partial class VPNIPCMessage : pb::IMessage<VPNIPCMessage>
     if (Command != global::VPNCommands.CmdUnknown) hash ^= Command.GetHashCode();
     if (Channel != 0) hash ^= Channel.GetHashCode();
     if (Int32Val != 0) hash ^= Int32Val.GetHashCode();
+    if (ProfileContext != 0) hash ^= ProfileContext.GetHashCode();
+    if (StringVal.Length != 0) hash ^= StringVal.GetHashCode();
+    if (StringVal2.Length != 0) hash ^= StringVal2.GetHashCode();
     if (_unknownFields != null) {
       hash ^= _unknownFields.GetHashCode();
     }
@@ -248,6 +296,18 @@ public sealed partial class VPNIPCMessage : pb::IMessage<VPNIPCMessage>
       output.WriteRawTag(32);
       output.WriteInt32(Int32Val);
     }
+    if (ProfileContext != 0) {
+      output.WriteRawTag(40);
+      output.WriteInt32(ProfileContext);
+    }
+    if (StringVal.Length != 0) {
+      output.WriteRawTag(50);
+      output.WriteString(StringVal);
+    }
+    if (StringVal2.Length != 0) {
+      output.WriteRawTag(58);
+      output.WriteString(StringVal2);
+    }
     if (_unknownFields != null) {
       _unknownFields.WriteTo(output);
     }
@@ -274,6 +334,18 @@ public sealed partial class VPNIPCMessage : pb::IMessage<VPNIPCMessage>
       output.WriteRawTag(32);
       output.WriteInt32(Int32Val);
     }
+    if (ProfileContext != 0) {
+      output.WriteRawTag(40);
+      output.WriteInt32(ProfileContext);
+    }
+    if (StringVal.Length != 0) {
+      output.WriteRawTag(50);
+      output.WriteString(StringVal);
+    }
+    if (StringVal2.Length != 0) {
+      output.WriteRawTag(58);
+      output.WriteString(StringVal2);
+    }
     if (_unknownFields != null) {
       _unknownFields.WriteTo(ref output);
     }
@@ -295,6 +367,15 @@ public sealed partial class VPNIPCMessage : pb::IMessage<VPNIPCMessage>
     }
     if (Int32Val != 0) {
       size += 1 + pb::CodedOutputStream.ComputeInt32Size(Int32Val);
+    }
+    if (ProfileContext != 0) {
+      size += 1 + pb::CodedOutputStream.ComputeInt32Size(ProfileContext);
+    }
+    if (StringVal.Length != 0) {
+      size += 1 + pb::CodedOutputStream.ComputeStringSize(StringVal);
+    }
+    if (StringVal2.Length != 0) {
+      size += 1 + pb::CodedOutputStream.ComputeStringSize(StringVal2);
     }
     if (_unknownFields != null) {
       size += _unknownFields.CalculateSize();
@@ -319,6 +400,15 @@ public sealed partial class VPNIPCMessage : pb::IMessage<VPNIPCMessage>
     }
     if (other.Int32Val != 0) {
       Int32Val = other.Int32Val;
+    }
+    if (other.ProfileContext != 0) {
+      ProfileContext = other.ProfileContext;
+    }
+    if (other.StringVal.Length != 0) {
+      StringVal = other.StringVal;
+    }
+    if (other.StringVal2.Length != 0) {
+      StringVal2 = other.StringVal2;
     }
     _unknownFields = pb::UnknownFieldSet.MergeFrom(_unknownFields, other._unknownFields);
   }
@@ -351,6 +441,18 @@ public sealed partial class VPNIPCMessage : pb::IMessage<VPNIPCMessage>
           Int32Val = input.ReadInt32();
           break;
         }
+        case 40: {
+          ProfileContext = input.ReadInt32();
+          break;
+        }
+        case 50: {
+          StringVal = input.ReadString();
+          break;
+        }
+        case 58: {
+          StringVal2 = input.ReadString();
+          break;
+        }
       }
     }
   #endif
@@ -380,6 +482,18 @@ public sealed partial class VPNIPCMessage : pb::IMessage<VPNIPCMessage>
         }
         case 32: {
           Int32Val = input.ReadInt32();
+          break;
+        }
+        case 40: {
+          ProfileContext = input.ReadInt32();
+          break;
+        }
+        case 50: {
+          StringVal = input.ReadString();
+          break;
+        }
+        case 58: {
+          StringVal2 = input.ReadString();
           break;
         }
       }
