@@ -34,6 +34,12 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         [RegMap(RegKeyName.VPNSettings, "Name", RegValueType.String, "")]
         public string Name { get; set; }
 
+        /// <summary>
+        /// The VPN server that the system service connects the profile to.
+        /// </summary>
+        [RegMap(RegKeyName.VPNSettings, "ServerAddress", RegValueType.String, "")]
+        public string ServerAddress { get; set; }
+
         [RegMap(RegKeyName.VPNSettings, "IsVisible", RegValueType.DWORD, true)]
         public bool IsVisible { get; set; }
 

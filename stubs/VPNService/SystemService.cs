@@ -4,12 +4,17 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.MemoryMappedFiles;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Google.Protobuf;
+using Obsavio.NetworkAccessClient.Common.Config;
+using Obsavio.NetworkAccessClient.Common.IPC;
 
 namespace VPNService
 {
@@ -25,6 +30,11 @@ namespace VPNService
         private readonly List<Client> m_clients = new List<Client>();
         private TcpListener m_listener;
 
+        private const int ConnectingMs = 1500;
+        private readonly object m_stateLock = new object();
+        private MemoryMappedFile m_map;
+        private int m_stateSerial;
+
         public EVPNConnectState ConnectState { get; set; }
 
         public void Start()
@@ -32,12 +42,19 @@ namespace VPNService
             m_listener = new TcpListener(IPAddress.Loopback, 8132);
             m_listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             m_listener.Start();
+            m_map = MemoryMappedFile.CreateNew(SHMVPNData.SharedMemoryName, Marshal.SizeOf(typeof(SHMVPNData)));
+            SetState(ConnectState, new SHMVPNData());
             new Thread(Accept) { IsBackground = true }.Start(m_listener);
         }
 
         public void Stop()
         {
             m_listener.Stop();
+            lock (m_stateLock)
+            {
+                m_map.Dispose();
+                m_map = null;
+            }
             lock (m_clients)
             {
                 m_clients.ForEach(c => c.Tcp.Close());
@@ -137,10 +154,69 @@ namespace VPNService
                 case VPNCommands.CmdStatus:
                     reply.Int32Val = (int)ConnectState;
                     break;
+                case VPNCommands.CmdVpnConnect:
+                    Connect((VPNProfileContext)request.ProfileContext, request.Int32Val);
+                    return;
+                case VPNCommands.CmdVpnDisconnect:
+                    SetState(EVPNConnectState.ConnectstateDisconnected, new SHMVPNData());
+                    return;
                 default:
                     return;
             }
             Write(client, Frame(reply));
+        }
+
+        /// <summary>
+        /// A profile of the store goes Connecting, then Connected; one that the store does not
+        /// hold is refused with the error state.
+        /// </summary>
+        private void Connect(VPNProfileContext context, int id)
+        {
+            VPNProfile profile = new VPNProfiles().GetProfileById(context, id);
+            if (profile == null)
+            {
+                SetState(EVPNConnectState.ConnectstateDisconnected, new SHMVPNData { IsError = 1, StatusMessage = $"No {context} profile {id}" });
+                return;
+            }
+
+            SHMVPNData data = new SHMVPNData { ProfileContext = (int)context, ProfileId = id, ProfileName = profile.Name, VPNServerAddress = profile.ServerAddress };
+            int serial = SetState(EVPNConnectState.ConnectstateConnecting, data);
+            Task.Delay(ConnectingMs).ContinueWith(t =>
+            {
+                lock (m_stateLock)
+                    if (serial == m_stateSerial)
+                        SetState(EVPNConnectState.ConnectstateConnected, data);
+            });
+        }
+
+        /// <summary>
+        /// Publishes the state in the shared memory and announces it to the clients; returns the
+        /// change's number.
+        /// </summary>
+        private int SetState(EVPNConnectState state, SHMVPNData data)
+        {
+            lock (m_stateLock)
+            {
+                if (m_map == null)
+                    return m_stateSerial;
+                ConnectState = state;
+                data.ConnectState = (int)state;
+                byte[] block = new byte[Marshal.SizeOf(typeof(SHMVPNData))];
+                GCHandle handle = GCHandle.Alloc(block, GCHandleType.Pinned);
+                try
+                {
+                    Marshal.StructureToPtr(data, handle.AddrOfPinnedObject(), false);
+                }
+                finally
+                {
+                    handle.Free();
+                }
+                using (MemoryMappedViewAccessor view = m_map.CreateViewAccessor())
+                    view.WriteArray(0, block, 0, block.Length);
+                Broadcast(Frame(new VPNIPCMessage { Ident = VPNIdentities.IdSystemService, Command = VPNCommands.CmdStatus, Int32Val = (int)state }));
+                Console.WriteLine($"Connect state is {state}");
+                return ++m_stateSerial;
+            }
         }
     }
 }

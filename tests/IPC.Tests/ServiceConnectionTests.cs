@@ -3,6 +3,9 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
+using Microsoft.Win32;
+using Obsavio.NetworkAccessClient.Common.Config;
+using Obsavio.NetworkAccessClient.Common.Helpers;
 using Obsavio.NetworkAccessClient.Common.IPC;
 using VPNService;
 using Xunit;
@@ -102,6 +105,64 @@ namespace IPC.Tests
 
             Assert.True(WaitFor(() => f.Service.HasClient(VPNIdentities.IdMainApp), 30));
             Assert.NotNull(f.Connection.SendMessage(new VPNIPCMessage { Command = VPNCommands.CmdStatus }, 5000));
+        }
+
+        /// <summary>A User profile in the store for the length of the test.</summary>
+        private sealed class StoredProfile : IDisposable
+        {
+            public readonly VPNProfile Profile = new VPNProfile { ID = 9015, Context = VPNProfileContext.User, Name = "Office", ServerAddress = "vpn.example.com", AuthType = VPNAuthType.X509 };
+
+            public StoredProfile()
+            {
+                new VPNProfiles().SaveProfile(Profile);
+            }
+
+            public void Dispose()
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(@"Software\Obsavio\ObsavioVPN\Profiles\9015", false);
+            }
+        }
+
+        private bool Announced(EVPNConnectState state, int after)
+        {
+            return WaitFor(() => f.Received.Skip(after).Any(m => m.Ident == VPNIdentities.IdSystemService && m.Command == VPNCommands.CmdStatus && m.Int32Val == (int)state), 10);
+        }
+
+        [Fact]
+        public void ConnectProfile_GoesConnectingThenConnected()
+        {
+            VPNConnectionHelper helper = new VPNConnectionHelper(f.Connection);
+            using (StoredProfile stored = new StoredProfile())
+            {
+                int before = f.Received.Count;
+                helper.Connect(stored.Profile);
+                Assert.True(Announced(EVPNConnectState.ConnectstateConnecting, before));
+                Assert.True(Announced(EVPNConnectState.ConnectstateConnected, before));
+                Assert.True(helper.IsVPNConnected);
+                Assert.Equal(VPNProfileContext.User, helper.LastConnectedVpnProfileContext);
+                Assert.Equal("X509", helper.LastConnectedVpnProfileType);
+            }
+        }
+
+        [Fact]
+        public void Disconnect_GoesDisconnected()
+        {
+            VPNConnectionHelper helper = new VPNConnectionHelper(f.Connection);
+            f.Service.ConnectState = EVPNConnectState.ConnectstateConnected;
+            int before = f.Received.Count;
+            helper.DisconnectFormVPN();
+            Assert.True(Announced(EVPNConnectState.ConnectstateDisconnected, before));
+            Assert.False(helper.IsVPNConnected);
+        }
+
+        [Fact]
+        public void ConnectUnknownProfile_IsRefused()
+        {
+            VPNConnectionHelper helper = new VPNConnectionHelper(f.Connection);
+            int before = f.Received.Count;
+            helper.Connect(new VPNProfile { ID = 9016, Context = VPNProfileContext.User });
+            Assert.True(Announced(EVPNConnectState.ConnectstateDisconnected, before));
+            Assert.False(helper.IsVPNConnected);
         }
     }
 }

@@ -4,11 +4,66 @@ using System.Runtime.CompilerServices;
 using System.Security.Cryptography.X509Certificates;
 using Obsavio.NetworkAccessClient.Common.Config;
 using Obsavio.NetworkAccessClient.Common.Config.Utils;
+using Obsavio.NetworkAccessClient.Common.IPC;
 
 namespace Obsavio.NetworkAccessClient.Common.Helpers
 {
+    /// <summary>
+    /// Connects and disconnects VPN profiles through the system service, over the app's
+    /// ServiceConnection.
+    /// </summary>
     public class VPNConnectionHelper
     {
+        private const int StatusTimeoutMs = 3000;
+
+        private readonly ServiceConnection m_connection;
+
+        public VPNConnectionHelper(ServiceConnection connection)
+        {
+            m_connection = connection;
+        }
+
+        /// <summary>
+        /// The context of the profile that Connect was last asked for.
+        /// </summary>
+        public VPNProfileContext LastConnectedVpnProfileContext { get; private set; }
+
+        /// <summary>
+        /// The authentication type of the profile that Connect was last asked for.
+        /// </summary>
+        public string LastConnectedVpnProfileType { get; private set; }
+
+        /// <summary>
+        /// Whether the service says it is connected; false when it does not answer.
+        /// </summary>
+        public bool IsVPNConnected
+        {
+            get
+            {
+                VPNIPCMessage reply = m_connection.SendMessage(new VPNIPCMessage { Command = VPNCommands.CmdStatus }, StatusTimeoutMs);
+                return reply != null && reply.Int32Val == (int)EVPNConnectState.ConnectstateConnected;
+            }
+        }
+
+        /// <summary>
+        /// Asks the service to connect the profile, named by its context and ID; the status tells
+        /// how it goes.
+        /// </summary>
+        public void Connect(VPNProfile profile)
+        {
+            LastConnectedVpnProfileContext = profile.Context;
+            LastConnectedVpnProfileType = profile.AuthType.ToString();
+            m_connection.SendMessage(new VPNIPCMessage { Command = VPNCommands.CmdVpnConnect, ProfileContext = (int)profile.Context, Int32Val = profile.ID }, 0);
+        }
+
+        /// <summary>
+        /// Asks the service to end the VPN connection.
+        /// </summary>
+        public void DisconnectFormVPN()
+        {
+            m_connection.SendMessage(new VPNIPCMessage { Command = VPNCommands.CmdVpnDisconnect }, 0);
+        }
+
         /// <summary>
         /// The newest (latest NotBefore) certificate of the profile's store that is valid now and
         /// matches its lookup, or null; count is how many did.
