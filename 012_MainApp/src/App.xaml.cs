@@ -104,7 +104,7 @@ namespace MainApp
             {
                 using (var instance = new SingleGlobalInstanceMutex())
                 {
-                    SvcConnection = new ServiceConnection(VPNIdentities.GUISvcIds, IPCCommandHandler.OnDataReceived);
+                    SvcConnection = new ServiceConnection(VPNIdentities.IdMainApp, IPCCommandHandler.OnDataReceived);
 
                     SvcConnection.Connect();
 
