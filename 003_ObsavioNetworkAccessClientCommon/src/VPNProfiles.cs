@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Win32;
 using Obsavio.NetworkAccessClient.Common.Config.Generic;
 using Obsavio.NetworkAccessClient.Common.Config.Utils;
@@ -10,7 +12,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config
     /// </summary>
     public class VPNProfiles
     {
-        private static string RegPath { get { return RegKeyName.VPNSettings.GetStrRepresentation() + @"\Profiles"; } }
+        public static string RegPath { get { return RegKeyName.VPNSettings.GetStrRepresentation() + @"\Profiles"; } }
 
         private static RegistryKey GetBaseKey(VPNProfileContext context)
         {
@@ -29,6 +31,49 @@ namespace Obsavio.NetworkAccessClient.Common.Config
                 var profile = new VPNProfile { ID = id, Context = context };
                 RegistryMapping.Load(profile, key);
                 return profile;
+            }
+        }
+
+        /// <summary>
+        /// The profiles of the context, by rising ID.
+        /// </summary>
+        public List<VPNProfile> GetAllProfiles(VPNProfileContext context)
+        {
+            return GetIds(context).Select(id => GetProfileById(context, id)).Where(p => p != null).ToList();
+        }
+
+        /// <summary>
+        /// One more than the highest ID stored in the context.
+        /// </summary>
+        public int GetNextID(VPNProfileContext context)
+        {
+            return GetIds(context).DefaultIfEmpty(0).Max() + 1;
+        }
+
+        /// <summary>
+        /// False when the context holds no profile of that ID.
+        /// </summary>
+        public bool RemoveProfile(VPNProfileContext context, int id)
+        {
+            using (RegistryKey key = GetBaseKey(context).OpenSubKey(RegPath, true))
+            {
+                if (key == null || !key.GetSubKeyNames().Contains(id.ToString()))
+                    return false;
+                key.DeleteSubKeyTree(id.ToString());
+                return true;
+            }
+        }
+
+        private static IEnumerable<int> GetIds(VPNProfileContext context)
+        {
+            using (RegistryKey key = GetBaseKey(context).OpenSubKey(RegPath))
+            {
+                var ids = new List<int>();
+                foreach (string name in key?.GetSubKeyNames() ?? new string[0])
+                    if (int.TryParse(name, out int id))
+                        ids.Add(id);
+                ids.Sort();
+                return ids;
             }
         }
 

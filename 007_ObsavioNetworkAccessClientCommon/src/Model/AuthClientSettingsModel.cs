@@ -26,9 +26,9 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model {
         /// false, so an unset flag shows as off.
         /// </summary>
         public static AuthClientSettingsModel ToModel(this AuthClientSettings e) => new AuthClientSettingsModel() {
-            AuthClientEnabled = { Value = e.AuthClient.AuthClientEnabled == true },
-            AuthClientUrl = { Value = e.AuthClient.AuthClientUrl },
-            AuthClientAutoLogin = { Value = e.AuthClient.AuthClientAutoLogin == true }
+            AuthClientEnabled = { Value = e.AuthClientEnabled == true },
+            AuthClientUrl = { Value = e.AuthClientUrl },
+            AuthClientAutoLogin = { Value = e.AuthClientAutoLogin == true }
         };
 
         /// <summary>
@@ -36,9 +36,9 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model {
         /// written as concrete true or false, and the URL is copied as is, null included.
         /// </summary>
         public static void ToConfig(this AuthClientSettingsModel e, ref AuthClientSettings o) {
-            o.AuthClient.AuthClientEnabled = e.AuthClientEnabled.Value;
-            o.AuthClient.AuthClientUrl = e.AuthClientUrl.Value;
-            o.AuthClient.AuthClientAutoLogin = e.AuthClientAutoLogin.Value;
+            o.AuthClientEnabled = e.AuthClientEnabled.Value;
+            o.AuthClientUrl = e.AuthClientUrl.Value;
+            o.AuthClientAutoLogin = e.AuthClientAutoLogin.Value;
         }
     }
 }

@@ -44,3 +44,88 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
         UsernameAndPassword
     }
 }
+
+namespace Obsavio.NetworkAccessClient.Common.UI.Model
+{
+    /// <summary>
+    /// Which profiles a provider lists: those of both contexts, or of one.
+    /// </summary>
+    public enum VPNProfileSearchFilter
+    {
+        All,
+        Machine,
+        User
+    }
+
+    /// <summary>
+    /// KeepCredentials removes only the profile; DeleteCredentials also removes what was
+    /// remembered for it.
+    /// </summary>
+    public enum VPNProfileDeleteMode
+    {
+        KeepCredentials,
+        DeleteCredentials
+    }
+
+    /// <summary>
+    /// A stored profile as the UI shows it: VPNProfileConfig is the profile of the store, IsDefault
+    /// the default mark that the UI may change before it is saved.
+    /// </summary>
+    public class VPNProfileModel : GalaSoft.MvvmLight.ObservableObject, System.ICloneable
+    {
+        /// <summary>
+        /// A field, so that a view model can hand it to Set by reference.
+        /// </summary>
+        public bool isDefaultProfile;
+
+        private bool isDefault;
+
+        public VPNProfileModel(VPNProfileContext context) : this(new VPNProfile { Context = context })
+        {
+        }
+
+        public VPNProfileModel(VPNProfile profile)
+        {
+            VPNProfileConfig = profile;
+            isDefault = profile.IsDefault;
+            isDefaultProfile = profile.IsDefault || profile.Configuration?.DefaultSettings == true;
+        }
+
+        public VPNProfile VPNProfileConfig { get; }
+
+        public int Id => VPNProfileConfig.ID;
+
+        public VPNProfileContext Context => VPNProfileConfig.Context;
+
+        public string Description
+        {
+            get => VPNProfileConfig.Name;
+            set
+            {
+                VPNProfileConfig.Name = value;
+                RaisePropertyChanged(nameof(Description));
+            }
+        }
+
+        public bool IsDefault
+        {
+            get => isDefault;
+            set => Set(ref isDefault, value);
+        }
+
+        public bool SAMLSelected => VPNProfileConfig.AuthType == VPNAuthType.SAML;
+
+        /// <summary>
+        /// A copy that can be edited without touching this model or its profile.
+        /// </summary>
+        public object Clone()
+        {
+            var profile = new VPNProfile { ID = VPNProfileConfig.ID, Context = VPNProfileConfig.Context };
+            foreach (var property in typeof(VPNProfile).GetProperties())
+                if (property.CanWrite && property.Name != nameof(VPNProfile.Configuration))
+                    property.SetValue(profile, property.GetValue(VPNProfileConfig));
+            profile.Configuration.DefaultSettings = VPNProfileConfig.Configuration?.DefaultSettings;
+            return new VPNProfileModel(profile) { IsDefault = IsDefault, isDefaultProfile = isDefaultProfile };
+        }
+    }
+}

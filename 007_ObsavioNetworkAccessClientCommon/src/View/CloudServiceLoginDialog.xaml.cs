@@ -31,6 +31,10 @@ namespace Obsavio.NetworkAccessClient.Common.UI.View
 
         private bool _keyCaptureActive;
 
+        private bool _sso;
+
+        private const string CloudServiceName = "CloudGen WAN";
+
         public class HttpCookie
         {
             public string Name { get; set; }
@@ -72,13 +76,14 @@ namespace Obsavio.NetworkAccessClient.Common.UI.View
 
             // The view model is set as the data context before any browser control exists, so
             // bindings resolve against it from the start.
-            DataContext = new CloudServiceLoginDialogViewModel(sso, keyCaptureActive);
+            DataContext = new CloudServiceLoginDialogViewModel(CloudServiceName);
 
             // Sign-in state starts cleared for each new dialog; no cookies counted and no
             // successful sign-in yet.
             _isLoginSuccessful = false;
             _numberOfCookiesFound = 0;
             _keyCaptureActive = keyCaptureActive;
+            _sso = sso;
         }
 
         /// <summary>

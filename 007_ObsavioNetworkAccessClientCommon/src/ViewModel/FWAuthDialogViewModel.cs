@@ -56,7 +56,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.ViewModel
         {
             get
             {
-                return _fwAuthDialogModel.IsAutoLogin;
+                return _fwAuthDialogModel.AutoLogin;
             }
         }
 
@@ -87,7 +87,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.ViewModel
         /// </summary>
         public string SubmitLoginCredentials()
         {
-            return _fwAuthDialogModel.SubmitLoginCredentials();
+            return _fwAuthDialogModel.SubmitLoginCredentialsJS();
         }
         #endregion
 
@@ -102,7 +102,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.ViewModel
 
         public void SubmitLoginCredentials(IHTMLElementCollection htmlFormButtonObjectCollection)
         {
-            _fwAuthDialogModel.SubmitLoginCredentials(htmlFormButtonObjectCollection);
+            _fwAuthDialogModel.SubmitLoginCredentialsHTML(htmlFormButtonObjectCollection);
         }
 
         public void EndBrowserSession()
