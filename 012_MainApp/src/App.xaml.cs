@@ -41,11 +41,11 @@ namespace MainApp
         }
         private App() : base()
         {
-            
+            InitializeComponent();
         }
         private static void OnUnhandledException(object obj, UnhandledExceptionEventArgs e)
         {
-
+            logger.Fatal(e.ExceptionObject as Exception, "Unhandled exception");
         }
         [STAThread]
         private static void Main(string[] args)
@@ -215,6 +215,11 @@ namespace MainApp
                         UITools.BringWindowToFront(Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.ProgramTitleAdministrator);
                 }
             }
+            catch (ServiceConnectionException ex)
+            {
+                logger.Error(ex, "The system service cannot be reached");
+                Dialogs.ShowErrorMessage(null, Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.ProgramTitle, ex.Message);
+            }
             catch (Exception ex)
             {
                 // Catch any exceptions thrown by GlobalMutex
@@ -223,6 +228,7 @@ namespace MainApp
         }
         protected override void OnStartup(StartupEventArgs e)
         {
+            base.OnStartup(e);
         }
 
         private static string QuoteArgument(string arg)
@@ -290,9 +296,23 @@ namespace MainApp
             Environment.Exit(0);
         }
 
+        /// <summary>
+        /// A master password that the service keeps must be given before the window opens.
+        /// </summary>
         public static bool CheckMasterPassword()
         {
-            return true;
+            if (!sHelper.IsMasterPasswordConfigured())
+                return true;
+
+            string password = Dialogs.AskMasterPassword(null);
+            if (password == null)
+                return false;
+            if (sHelper.ValidateClientPassword(password))
+                return true;
+
+            logger.Warn("Wrong master password given");
+            Dialogs.ShowErrorMessage(null, Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.ProgramTitle, Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.InvalidPasswordMessage);
+            return false;
         }
     }
 };

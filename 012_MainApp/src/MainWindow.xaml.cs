@@ -1,6 +1,7 @@
 using Obsavio.NetworkAccessClient.Common.Styling;
 using Obsavio.NetworkAccessClient.Common.Styling.Languages;
 using Obsavio.NetworkAccessClient.Common.UI;
+using System.ComponentModel;
 using System.Windows;
 
 namespace MainApp
@@ -20,8 +21,9 @@ namespace MainApp
             base.OnApplyTemplate();
         }
 
-        void ObsavioNAC_Closing(object sender, RoutedEventArgs e)
+        void ObsavioNAC_Closing(object sender, CancelEventArgs e)
         {
+            ((MainApp.ViewModel.MainViewModel)DataContext).ClosingWindowCommand.Execute(e);
         }
     }
 }

@@ -127,5 +127,30 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
             profile.Configuration.DefaultSettings = VPNProfileConfig.Configuration?.DefaultSettings;
             return new VPNProfileModel(profile) { IsDefault = IsDefault, isDefaultProfile = isDefaultProfile };
         }
+
+        /// <summary>
+        /// True while the profile is open in an edit page.
+        /// </summary>
+        public bool IsEditing { get; private set; }
+
+        public void SetEditing(bool editing)
+        {
+            IsEditing = editing;
+        }
+
+        /// <summary>
+        /// Marks the stored profile as the default one, or not, for when it is saved.
+        /// </summary>
+        public void SetModelAsDefault(bool isDefault)
+        {
+            VPNProfileConfig.IsDefault = isDefault;
+        }
+
+        /// <summary>
+        /// The profiles before and after this one in the list that the edit page steps through.
+        /// </summary>
+        public void ConfigureNextAndPrevious()
+        {
+        }
     }
 }

@@ -1,6 +1,6 @@
 using System;
 using System.Diagnostics;
-using MainApp.Helpers.IPC;
+using System.Threading.Tasks;
 using MainApp.ViewModel.TabSettings;
 using NLog;
 
@@ -126,11 +126,11 @@ namespace MainApp.Models
         private VPNIPCMessage lastHACheckReply; // for firewall-related status
         private VPNIPCMessage lastWscCheckReply; // for windows security ceter status
         private VPNIPCMessage healthcheckSvcPresenceReply;
-        private HAHealthState healthcheckSvcPresenceLastIterationState;
-        private HAHealthState pfwSvcPresenceLastIterationState;
-        private HAHealthState pfwSvcPresenceLastKnownState;
-        private HAHealthState wscSvcPresenceLastIterationState;
-        private VPNStatus vpnConnected;
+        private EHAHealthState healthcheckSvcPresenceLastIterationState;
+        private EHAHealthState pfwSvcPresenceLastIterationState;
+        private EHAHealthState pfwSvcPresenceLastKnownState;
+        private EHAHealthState wscSvcPresenceLastIterationState;
+        private EVPNConnectState vpnConnected;
         private string vpnLastFailReason;
         private string vpnLastGoodReason;
 
@@ -147,18 +147,26 @@ namespace MainApp.Models
             return model;
         }
 
+        public Task<HealthModel> UpdatePostureInformationFromDSProxy()
+        {
+            return Task.Run(() => GetHealthData());
+        }
+
+        public Task<HealthModel> GetPostureInformationFromDSProxyAsync()
+        {
+            return Task.Run(() => GetHealthData());
+        }
+
         /// <summary>
-        /// This calls the IPC connector on the caller's thread and waits for the reply, so calling
+        /// This asks the service on the caller's thread and waits for the reply, so calling
         /// it from the UI thread can freeze the UI while the service answers.
         /// </summary>
         public bool GetConnectionStatus()
         {
             logger.Trace("HealthDataProvider::GetConnectionStatus()");
-            var vpnstatus = VPNIPCConnector.Instance.Run().checkstatus();
-            // This compares the names of two different types' values as strings, so both must keep
-            // the member name CONNECTED spelled the same. Any other status, including a
-            // transitional one, counts as not connected.
-            if (vpnstatus.StatusCode.ToString() != VPNStatuss_Currently.CONNECTED.ToString())
+            var vpnstatus = App.SvcConnection.SendMessage(new VPNIPCMessage { Command = VPNCommands.CmdStatus }, 5000);
+            // Any other status, including a transitional one, counts as not connected.
+            if (vpnstatus == null || vpnstatus.Int32Val != (int)EVPNConnectState.ConnectstateConnected)
             {
                 logger.Info("HealthDataProvider::GetConnectionStatus() - returning FALSE");
                 return false;

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using GalaSoft.MvvmLight;
+using MainApp.Constants.Health;
 
 namespace MainApp.Models
 {
@@ -144,5 +146,26 @@ namespace MainApp.Models
         public string Username { get; set; }
 
         #endregion public data client health indicators
+
+        public PostureResult OverallResult { get; set; }
+
+        public AccControlResult AccControlResult { get; set; }
+
+        /// <summary>
+        /// The result of each health source.
+        /// </summary>
+        public List<HealthSourceResult> SourceResults { get; set; } = new List<HealthSourceResult>();
+    }
+
+    public class HealthSourceResult
+    {
+        public HealthSource Source { get; set; }
+    }
+
+    public class HealthSource
+    {
+        public Result Result { get; set; }
+
+        public ResultMode RequiredMode { get; set; }
     }
 }

@@ -1,12 +1,9 @@
-using Obsavio.NetworkAccessClient.Common.Analytics;
 using Obsavio.NetworkAccessClient.Common.Config;
 using Obsavio.NetworkAccessClient.Common.Helpers;
-using Obsavio.NetworkAccessClient.Common.Models.Pipe;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using MainApp.Constants.Health;
-using MainApp.Constants.Settings;
 using MainApp.Events;
 using MainApp.Helpers;
 using MainApp.Helpers.MessageBuilder;
@@ -20,8 +17,12 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Obsavio.NetworkAccessClient.Common.Helpers.Http;
 using System.ComponentModel;
+using System.IO;
+using Obsavio.NetworkAccessClient.Common.Config.Utils;
+using Obsavio.NetworkAccessClient.Common.Styling.Languages;
+using TabSettingsViewModel = MainApp.ViewModel.TabSettings.SettingsMainViewModel;
+using TabStatusViewModel = MainApp.ViewModel.TabVPNViewModel;
 
 
 namespace MainApp.ViewModel
@@ -31,7 +32,13 @@ namespace MainApp.ViewModel
     /// </summary>
     public partial class MainViewModel : ViewModelBase
     {
-        private static Logger logger;
+        private static Logger logger = LogManager.GetLogger("MainViewModel");
+
+        /// <summary>
+        /// The name of the global mutex that the running app holds (SingleGlobalInstanceMutex
+        /// names it after the program).
+        /// </summary>
+        public static readonly string MUTEX_NAME = @"Global\" + Path.GetFileNameWithoutExtension(NACUtils.FILENAME_MAIN_APPLICATION);
 
         private string mainAppTitle;
 
@@ -92,6 +99,29 @@ namespace MainApp.ViewModel
             // button and the close button each switch between the two states.
             this.CloseSettingsTabCommand = new RelayCommand(this.CloseSettingsTab, () => true);           
             this.SettingsClick = new RelayCommand(this.CloseSettingsTab, () => true);            
+
+            // The window's title tells an elevated instance apart; a second start looks for both.
+            MainAppTitle = App.IsProcessElevated ? Resources.ProgramTitleAdministrator : Resources.ProgramTitle;
+            EnableAdminInfoText = App.IsProcessElevated;
+            tabViewModels = new ObservableCollection<ViewModelBase>
+            {
+                new TabStatusViewModel(false),
+                new TabHealthViewModel(),
+                new TabSettingsViewModel(App.IsProcessElevated)
+            };
+            SelectedTabViewModel = tabViewModels[0];
+            Messenger.Default.Register<Message>(this, Messenger_Default_Register);
+        }
+
+        /// <summary>
+        /// The app closes: the view models stop listening to messages.
+        /// </summary>
+        private void OnCloseApp()
+        {
+            logger.Info("Closing the main window");
+            foreach (ViewModelBase tab in tabViewModels)
+                tab.Cleanup();
+            Cleanup();
         }
 
         void OnSessionSwitch(object sender, EventArgs e)

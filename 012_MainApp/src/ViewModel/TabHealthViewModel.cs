@@ -1,8 +1,6 @@
 using Obsavio.NetworkAccessClient.Common.Helpers;
 using Obsavio.NetworkAccessClient.Common.IPC;
-using Obsavio.NetworkAccessClient.Common.Models.Pipe;
 using Obsavio.NetworkAccessClient.Common.UI.Commands;
-using Obsavio.NetworkAccessClient.Common.EndpointPolicy;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;

@@ -9,25 +9,22 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Data;
-using Obsavio.NetworkAccess.Common;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using Obsavio.NetworkAccessClient.Common.Helpers;
 using Obsavio.NetworkAccessClient.Common.UI.Model;
 using Obsavio.NetworkAccessClient.Common.Config;
 using Obsavio.NetworkAccessClient.Common.UI;
-using Obsavio.NetworkAccessClient.Common.UI.Helpers;
-using Obsavio.NetworkAccessClient.NAC.Helpers;
 
 using NLog;
 using MainApp.Helpers;
+using MainApp.Common.Helpers;
 using MainApp.Messages;
 using Message = MainApp.Helpers.MessageBuilder.Message;
 using MainApp.Views;
 using Obsavio.NetworkAccessClient.Common.IPC;
 using System.ComponentModel;
 using GalaSoft.MvvmLight.Threading;
-using Obsavio.NetworkAccessClient.NAC;
 
 namespace MainApp.ViewModel
 {
@@ -112,7 +109,7 @@ namespace MainApp.ViewModel
                 // subscriptions below are also added on every message, so a second message doubles
                 // the status and collection-changed handlers.
                 this.VpnProfilesList.Clear();
-                ClientMessaging.VpnProfileProvider.GetVpnProfiles().ForEach(delegate (VPNProfileModel model)
+                ClientMessaging.VpnProfileProvider.GetAllProfiles().ToList().ForEach(delegate (VPNProfileModel model)
                 {
                     this.VpnProfilesList.Add(model);
                 });
@@ -312,7 +309,7 @@ namespace MainApp.ViewModel
             SelectedProfilesAbstractModel profileDetails = new SelectedProfilesAbstractModel(selectedProfileModels);
             string message = string.Format(TranslationMappings.DeleteConfirmation_Message,
                                     profileDetails.GetMessage());
-            var result = MessageBox.Show(message, MainApp.Resources.Application.Default.ProductName.ToString(), MessageBoxButton.OKCancel, MessageBoxImage.Question);
+            var result = MessageBox.Show(message, Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.ProgramTitle, MessageBoxButton.OKCancel, MessageBoxImage.Question);
             // The delete itself is not done here. The dialog result is broadcast, and
             // RemoveProfile runs when a RemoveProfile message arrives.
             Common.Helpers.ClientMessaging.SendMessage(new ConfirmationDialogUpdate(result));
@@ -331,7 +328,7 @@ namespace MainApp.ViewModel
             currentviewmodel.ConfigureNextAndPrevious();
 
             // The local list changes only if the provider reports that the removal succeeded.
-            if (selectedprofile != null && this.profileProvider.RemoveVpnProfile(selectedprofile))
+            if (selectedprofile != null && this.profileProvider.RemoveProfile(selectedprofile, VPNProfileDeleteMode.KeepCredentials))
             {
                 ((VPNProfileModel[])this.SelectedProfileCollection.SourceCollection).FirstOrDefault(model => model.VPNProfileConfig.ID == selectedprofile.VPNProfileConfig.ID).VPNProfileConfig.ID = 0;
                 this.VpnProfilesList.Remove(selectedprofile);
@@ -654,10 +651,10 @@ namespace MainApp.ViewModel
         public void VPNStatusChanged(IVPNServiceStatus vpnServiceStatus)
         {
             //Should only be connecting (0)  after a full connection, otherwise it could be a restoring state, if so don't update UI
-            if ((vpnServiceStatus.Status == 0 && this.connectedVPNProfileId > 0) || vpnServiceStatus.Status == 1 || vpnServiceStatus.Status == 6 || vpnServiceStatus.Status == 2)
+            if (((int)vpnServiceStatus.ConnectState == 0 && this.connectedVPNProfileId > 0) || (int)vpnServiceStatus.ConnectState == 1 || (int)vpnServiceStatus.ConnectState == 6 || (int)vpnServiceStatus.ConnectState == 2)
             {
                 {
-                    bool connectionSuccessful = vpnServiceStatus.Status == 1 || vpnServiceStatus.Status == 6;
+                    bool connectionSuccessful = (int)vpnServiceStatus.ConnectState == 1 || (int)vpnServiceStatus.ConnectState == 6;
                     if (connectionSuccessful)
                     {
                         {
@@ -696,7 +693,7 @@ namespace MainApp.ViewModel
                 {
                     // The status is copied into a local so the queued delegate uses the value seen
                     // when the event was raised.
-                    var _currentVPNStatus = vpnServiceStatus.Status;
+                    var _currentVPNStatus = (int)vpnServiceStatus.ConnectState;
                     DispatcherHelper.UIDispatcher.BeginInvoke(
                         System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate ()
                         {
@@ -726,7 +723,7 @@ namespace MainApp.ViewModel
                 }
                 else
                 {
-                    if (vpnServiceStatus.Status == 1 || vpnServiceStatus.Status == 6)
+                    if ((int)vpnServiceStatus.ConnectState == 1 || (int)vpnServiceStatus.ConnectState == 6)
                     {
                         this.DisconnectMenuItemEnabled = true;
                         this.ConnectMenuItemEnabled = false;
@@ -779,7 +776,7 @@ namespace MainApp.ViewModel
                 // Any other ID shows a warning that a connection already exists.
                 if (id_p.Equals(DNSHelper.SHARED_CONFIG_VPN_PROFILE_ID) == false)
                 {
-                    MessageBoxResult result = System.Windows.MessageBox.Show((string)System.Windows.Application.Current.FindResource("VPN_ProfileMissingEventTriggered_Message"), MainApp.Resources.Application.Default.ProductName.ToString(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                    MessageBoxResult result = System.Windows.MessageBox.Show((string)System.Windows.Application.Current.FindResource("VPN_ProfileMissingEventTriggered_Message"), Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.ProgramTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
         }
@@ -872,7 +869,7 @@ namespace MainApp.ViewModel
             {
                 if (this.VpnProfileCollection != null)
                 {
-                    MainApp.Common.Log.Debug("TabVPN   LET US CONNECT VPN FROM UI MAIN WINDOW");
+                    log.Debug("TabVPN   LET US CONNECT VPN FROM UI MAIN WINDOW");
                     //VPN is not yet connected. Connect!
                     VPNProfileModel profileModel = this.VpnProfileCollection.CurrentItem as VPNProfileModel;
                     if (profileModel != null)
@@ -888,12 +885,12 @@ namespace MainApp.ViewModel
                             {       //user cannot connect without Authentication!
                                 if (Common.Helpers.ClientConfigurationHelper2.NeedsAuthentication)
                                 {
-                                    MainApp.Common.Log.Debug("TabVPN   WE  NEED AUTHENTICATION, connecting because I already have a license!");
-                                    ClientMessaging.ConnectionHelper.Connect(profileModel);
+                                    log.Debug("TabVPN   WE  NEED AUTHENTICATION, connecting because I already have a license!");
+                                    ClientMessaging.ConnectionHelper.Connect(profileModel.VPNProfileConfig);
                                 }
                                 else
                                 {
-                                    MainApp.Common.Log.Debug("TabVPN   WE  DON'T NEED AUTHENTICATION");
+                                    log.Debug("TabVPN   WE  DON'T NEED AUTHENTICATION");
                                  
                                     if (ClientConfigurationHelper2._DVContainsInstalledProfiles())
                                     {
@@ -912,7 +909,7 @@ namespace MainApp.ViewModel
                 }
                 else
                 {
-                    MainApp.Common.Log.Debug("TabVPN   LET US QUIT")
+                    log.Debug("TabVPN   LET US QUIT")
 ;
                     System.Windows.MessageBox.Show(this.profilePropertiesDialog, (string)System.Windows.Application.Current.FindResource("VPN_ProfileMissingTryAgain_Message"), (string)System.Windows.Application.Current.FindResource("VPN_ProfileErrorShort"), MessageBoxButton.OK, MessageBoxImage.Error);
                 }

@@ -23,8 +23,8 @@ namespace MainApp.ViewModel
         {
             get
             {
-                // No Main view model is provided here; bindings through this property get null.
-                return null;
+                // App.Main creates it and hands it to the main window.
+                return System.Windows.Application.Current?.MainWindow?.DataContext as MainViewModel;
             }
         }
 

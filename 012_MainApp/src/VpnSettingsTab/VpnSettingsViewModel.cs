@@ -1,4 +1,5 @@
 using Obsavio.NetworkAccessClient.Common.Config;
+using Obsavio.NetworkAccessClient.Common.Config.Utils;
 using Obsavio.NetworkAccessClient.Common.Helpers;
 using Obsavio.NetworkAccessClient.Common.UI.Model;
 using GalaSoft.MvvmLight.CommandWpf;
@@ -7,6 +8,7 @@ using MainApp.Helpers.MessageBuilder;
 using MainApp.ViewModel.TabSettings;
 using NLog;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 
 namespace VpnSettingsTab
@@ -25,11 +27,7 @@ namespace VpnSettingsTab
         /// </summary>
         private static readonly Logger logger = LogManager.GetLogger("TabHealthSettingsViewModel");
 
-        /// <summary>
-        /// TabName always returns null; anything that shows or matches tabs by name gets no name
-        /// from this view model.
-        /// </summary>
-        public string TabName => null;
+        public string TabName => MainApp.Globalization.Instance.GetString("IDS_SETTINGS_SECTION_VPN");
 
         /// <summary>
         /// Both commands have private setters and are not assigned in the shown code, so they stay
@@ -305,10 +303,6 @@ namespace VpnSettingsTab
 
         private SystemServiceLogLevelModel systemServiceLogLevelSelectedValue;
 
-        /// <summary>
-        /// This stays null until a level is chosen or assigned; code that reads it must handle
-        /// null.
-        /// </summary>
         public SystemServiceLogLevelModel SystemServiceLogLevelSelectedValue // UI ComboBox.SelectedValue. 
         {
             get { return systemServiceLogLevelSelectedValue; }
@@ -322,22 +316,73 @@ namespace VpnSettingsTab
         #region Constructor
 
         /// <summary>
-        /// The constructor does no setup, so every bound value starts at its default (false, 0 or
-        /// null) until a caller assigns it.
+        /// Reads the settings; from then on each change of an option is saved at once.
         /// </summary>
         public VpnSettingsViewModel()
-        { }
+        {
+            vpnSettingsProvider = new VPNSettingsProvider();
+            ReloadSettings();
+            PropertyChanged += (sender, e) => SaveSettings();
+        }
 
         #endregion
 
         #region Methods
 
-        /// <summary>
-        /// This overrides the base reload with an empty body, so a reload request changes none of
-        /// this tab's values.
-        /// </summary>
+        private bool loading;
+
         public override void ReloadSettings()
         {
+            loading = true;
+            VPNSettingsModel = vpnSettingsProvider.GetSettings();
+            DirectAccessProfileList = new VPNProfileProvider().GetAllProfileDescriptions(VPNProfileContext.Machine).ToDictionary(p => p.Item2, p => p.Item3);
+            AllowUserContextProfilesChecked = VPNSettingsModel.AllowUserContextProfiles;
+            DirectAccessModeChecked = VPNSettingsModel.DirectAccessMode;
+            EnableDirectAccessProfileId = VPNSettingsModel.DirectAccessMode;
+            DirectAccessProfileIdSelectedValue = VPNSettingsModel.DirectAccessProfile;
+            AdapterPrioritizationSelectedValue = VPNSettingsModel.AdapterPrioritization;
+            AdapterHandlingSelectedValue = VPNSettingsModel.AdapterHandling;
+            AdapterAddrAssignSelectedValue = VPNSettingsModel.AdapterAddressAssignment;
+            AutoRepairVPNAdapterChecked = VPNSettingsModel.AutoRepairVPNAdapter;
+            RestrictDNSQueriesChecked = VPNSettingsModel.RestrictDNSQueries;
+            ShowConnNotifChecked = VPNSettingsModel.ShowConnectNotification;
+            ShowTrayIconChecked = VPNSettingsModel.ShowTrayIcon;
+            ShowWelcomeMsgChecked = VPNSettingsModel.ShowWelcomeMessage;
+            CloseConnectorWhenConnectedChecked = VPNSettingsModel.CloseConnectorWhenConnected;
+            EnableCredentialProviderInstalledStatus = CredentialProviderUtils.IsCredentialProviderInstalledAndRegistered();
+            CredProviderSingleSignOnChecked = VPNSettingsModel.CredentialProviderSingleSignOn;
+            SingleSignConnDefaultChecked = VPNSettingsModel.CredentialProviderConnectDefaultCheckState;
+            EnableSystServLogChecked = VPNSettingsModel.EnableSystemServiceLogging;
+            SystemServiceLogLevelSelectedValue = VPNSettingsModel.SystemServiceLogLevel;
+            EnableSettingsControls = true;
+            loading = false;
+        }
+
+        private void SaveSettings()
+        {
+            if (loading)
+                return;
+            loading = true;
+            VPNSettingsModel.AllowUserContextProfiles = AllowUserContextProfilesChecked;
+            VPNSettingsModel.DirectAccessMode = DirectAccessModeChecked;
+            EnableDirectAccessProfileId = DirectAccessModeChecked;
+            VPNSettingsModel.DirectAccessProfile = DirectAccessProfileIdSelectedValue;
+            VPNSettingsModel.AdapterPrioritization = AdapterPrioritizationSelectedValue;
+            VPNSettingsModel.AdapterHandling = AdapterHandlingSelectedValue;
+            VPNSettingsModel.AdapterAddressAssignment = AdapterAddrAssignSelectedValue;
+            VPNSettingsModel.AutoRepairVPNAdapter = AutoRepairVPNAdapterChecked;
+            VPNSettingsModel.RestrictDNSQueries = RestrictDNSQueriesChecked;
+            VPNSettingsModel.ShowConnectNotification = ShowConnNotifChecked;
+            VPNSettingsModel.ShowTrayIcon = ShowTrayIconChecked;
+            VPNSettingsModel.ShowWelcomeMessage = ShowWelcomeMsgChecked;
+            VPNSettingsModel.CloseConnectorWhenConnected = CloseConnectorWhenConnectedChecked;
+            VPNSettingsModel.CredentialProviderSingleSignOn = CredProviderSingleSignOnChecked;
+            VPNSettingsModel.CredentialProviderConnectDefaultCheckState = SingleSignConnDefaultChecked;
+            VPNSettingsModel.EnableSystemServiceLogging = EnableSystServLogChecked;
+            VPNSettingsModel.SystemServiceLogLevel = SystemServiceLogLevelSelectedValue;
+            if (!vpnSettingsProvider.SaveSettings(VPNSettingsModel))
+                logger.Error("The VPN settings were not saved");
+            loading = false;
         }
 
         #endregion

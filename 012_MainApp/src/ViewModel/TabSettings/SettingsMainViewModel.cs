@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using NLog;
+using VpnSettingsTab;
 
 namespace MainApp.ViewModel.TabSettings
 {
@@ -28,7 +29,13 @@ namespace MainApp.ViewModel.TabSettings
 
         public SettingsMainViewModel(bool isAdmin) : base()
         {
-
+            settingsViewModels = new ObservableCollection<TabSettingsGenericViewModel>
+            {
+                new VpnSettingsViewModel(),
+                new TabSettingsAuthClientViewModel(),
+                new TabSettingsHealthViewModel()
+            };
+            selectedSettingViewModel = settingsViewModels[0];
         }
 
         /// <summary>
@@ -42,8 +49,13 @@ namespace MainApp.ViewModel.TabSettings
         public TabSettingsGenericViewModel SelectedSettingViewModel
         {
             get { return selectedSettingViewModel; }
-            // The setter discards the value, so the selection always stays at its field value.
-            set { }
+            set
+            {
+                selectedSettingViewModel = value;
+                RaisePropertyChanged(nameof(SelectedSettingViewModel));
+                if (value != null)
+                    ReloadSettings();
+            }
         }
     }
 }

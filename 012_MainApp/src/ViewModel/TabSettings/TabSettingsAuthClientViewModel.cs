@@ -1,5 +1,6 @@
 using System;
 using GalaSoft.MvvmLight.CommandWpf;
+using GalaSoft.MvvmLight.Messaging;
 using MainApp.Helpers.MessageBuilder;
 using NLog;
 
@@ -46,11 +47,26 @@ namespace MainApp.ViewModel.TabSettings
 
         public TabSettingsAuthClientViewModel()
         {
+            authClientSettingsProvider = new Obsavio.NetworkAccessClient.Common.UI.Model.AuthClientSettingsProvider();
+            SaveAuthClientUrlCommand = new RelayCommand(() => { OnSaveAuthClientSettings(); OnSaveAuthClientUrl(); });
+            Messenger.Default.Register<Message>(this, OnMessageReceived);
+            ReloadSettings();
         }
 
         public override void ReloadSettings()
         {
+            authClientSettingsModel = authClientSettingsProvider.GetSettings();
+            authClientChecked = authClientSettingsModel.AuthClientEnabled.Value;
+            authClientUrl = authClientSettingsModel.AuthClientUrl.Value;
+            authClientAutoLoginChecked = authClientSettingsModel.AuthClientAutoLogin.Value;
+            RaisePropertyChanged(string.Empty);
+        }
 
+        private void SaveSettings()
+        {
+            if (!authClientSettingsProvider.SaveSettings(authClientSettingsModel))
+                log.Error("The authentication client settings were not saved");
+            RaisePropertyChanged(string.Empty);
         }
 
         public bool EnableSettingsControls
@@ -69,14 +85,14 @@ namespace MainApp.ViewModel.TabSettings
         {
             // The getter reads the model rather than authClientChecked, so the checkbox reflects
             // the model even when the field lags behind.
-            get { return AuthClientSettingsModel.IsEnabled; }
+            get { return AuthClientSettingsModel.AuthClientEnabled.Value; }
             set
             {
                 // Skipping equal values means re-binding the same state neither rewrites the model
                 // nor clears the URL.
-                if (value != AuthClientSettingsModel.IsEnabled)
+                if (value != AuthClientSettingsModel.AuthClientEnabled.Value)
                 {
-                        AuthClientSettingsModel.IsEnabled = value;
+                        AuthClientSettingsModel.AuthClientEnabled.Value = value;
                         authClientChecked = value;
 
                         // Turning the client off also blanks the URL and clears auto-login through
@@ -86,18 +102,19 @@ namespace MainApp.ViewModel.TabSettings
                             AuthClientUrl = "";
                             AuthClientAutoLoginChecked = false;
                         }
+                        OnSaveAuthClientSettings();
                 }
             }
         }
 
         public string AuthClientUrl
         {
-            get { return AuthClientSettingsModel.AuthClientUrl; }
+            get { return AuthClientSettingsModel.AuthClientUrl.Value; }
             set
             {
                 // Only the pending field changes here; the model value the getter returns stays as
                 // it was until OnSaveAuthClientSettings copies it across.
-                if (value != AuthClientSettingsModel.AuthClientUrl)
+                if (value != AuthClientSettingsModel.AuthClientUrl.Value)
                 {
                     // User is currently typing into the textbox, so don't save anything to the settings model
 
@@ -113,17 +130,16 @@ namespace MainApp.ViewModel.TabSettings
 
         public bool AuthClientAutoLoginChecked
         {
-            get { return AuthClientSettingsModel.AutoLogin; }
+            get { return AuthClientSettingsModel.AuthClientAutoLogin.Value; }
             set
             {
                 // Writes the model at once, unlike the URL, since a checkbox value needs no format
                 // check.
-                if (value != AuthClientSettingsModel.AutoLogin)
+                if (value != AuthClientSettingsModel.AuthClientAutoLogin.Value)
                 {
-                    AuthClientSettingsModel.AutoLogin = value;
+                    AuthClientSettingsModel.AuthClientAutoLogin.Value = value;
                     authClientAutoLoginChecked = value;
-
-                    // Nothing to do here as the checkbox onCheck/onClick event should already trigger ReloadSettings of the state machine
+                    SaveSettings();
                 }
             }
         }
@@ -135,7 +151,7 @@ namespace MainApp.ViewModel.TabSettings
             // model's IsEnabled and notifies the view.
             set
             {
-                authClientChecked = AuthClientSettingsModel.IsEnabled;
+                authClientChecked = AuthClientSettingsModel.AuthClientEnabled.Value;
                 RaisePropertyChanged(nameof(EnableAuthClientControls));
             }
         }
@@ -152,12 +168,13 @@ namespace MainApp.ViewModel.TabSettings
 
         /// <summary>
         /// Commits the pending text, including an empty string, into the model; whatever
-        /// AuthClientUrl held before is replaced.
+        /// AuthClientUrl held before is replaced. The settings are then saved.
         /// </summary>
         private void OnSaveAuthClientSettings()
         {
             // This sets the authClientUrl value permanently in settings model
-            AuthClientSettingsModel.AuthClientUrl = authClientUrl;
+            AuthClientSettingsModel.AuthClientUrl.Value = authClientUrl;
+            SaveSettings();
         }
 
         public bool EnableAuthClientAutoLogin
@@ -174,7 +191,7 @@ namespace MainApp.ViewModel.TabSettings
         {
             // Throws if the model URL is null; an empty URL leaves the client marked as unchecked
             // for the controls.
-            if (AuthClientSettingsModel.AuthClientUrl.Length <= 0)
+            if (AuthClientSettingsModel.AuthClientUrl.Value.Length <= 0)
             {
                 authClientChecked = false;
             }

@@ -16,5 +16,10 @@ namespace MainApp.ViewModel.TabSettings
         /// Called by the main settings view for the selected tab.
         /// </summary>
         public abstract void ReloadSettings();
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            RaisePropertyChanged(propertyName);
+        }
     }
 }

@@ -1,9 +1,12 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Collections.ObjectModel;
 using GalaSoft.MvvmLight.CommandWpf;
+using GalaSoft.MvvmLight.Messaging;
 using MainApp.Helpers.MessageBuilder;
 using MainApp.Models;
+using MainApp.RestAPI.ServiceIPList;
 using MainApp.Views.Subviews.Settings;
 using NLog;
 
@@ -87,12 +90,64 @@ namespace MainApp.ViewModel.TabSettings
 
         public TabSettingsHealthViewModel()
         {
-            // Just initialize properties
+            healthAgentSettingsProvider = new Obsavio.NetworkAccessClient.Common.UI.Model.HealthAgentSettingsProvider();
+            ServiceAddrRegListDialogCommand = new RelayCommand(OpenServiceAddrRegListDialog);
+            SaveServiceAddrCommand = new RelayCommand(SaveServiceAddresses);
+            DeleteServiceAddrCommand = new RelayCommand(DeleteServiceAddress, () => SelectedServiceAddress != null);
+            ServiceAddrDHCPClearCommand = new RelayCommand(ClearServiceAddrDHCP);
+            Messenger.Default.Register<Message>(this, OnMessageReceived);
+            ReloadSettings();
         }
 
+        /// <summary>
+        /// Reads the settings, the stored access-control service addresses and those that DHCP gave
+        /// the service; each change of the settings model is saved at once.
+        /// </summary>
         public override void ReloadSettings()
         {
-            
+            healthAgentSettingsModel = healthAgentSettingsProvider.GetSettings();
+            healthAgentSettingsModel.PropertyChanged += (sender, e) =>
+            {
+                if (!healthAgentSettingsProvider.SaveSettings(healthAgentSettingsModel))
+                    log.Error("The health agent settings were not saved");
+            };
+            healthAgentServiceChecked = healthAgentControlsEnabled = healthAgentSettingsModel.IsEnabled;
+            useNTLMAutheChecked = healthAgentSettingsModel.UseNtlmAuth;
+            useBasicAuthChecked = healthAgentSettingsModel.UseBasicAuth;
+            validateX509CertChecked = healthAgentSettingsModel.ValidateX509Cert;
+            quarantServStartChecked = healthAgentSettingsModel.QuarantineOnNacServeStart;
+            quarantResumePowerSavingModeChecked = healthAgentSettingsModel.QuarantineOnResume;
+            detectOSHotfixesChecked = healthAgentSettingsModel.DetectOsHotfixes;
+            notifyOnHealthyChecked = healthAgentSettingsModel.ReportOnHealthy;
+            notifyOnQuarantineChecked = healthAgentSettingsModel.ReportOnQuarantine;
+            accessControlServiceIPsFromRegistryList = new ObservableCollection<HealthServiceAddress>(ServiceIPListRequest.GetCustomIPListLocal().Select(a => new HealthServiceAddress { Name = a.Address }));
+            accessControlServicesFromDHCP = ServiceIPListRequest.GetDHCPIPList(App.SvcConnection);
+            RaisePropertyChanged(string.Empty);
+        }
+
+        private void OpenServiceAddrRegListDialog()
+        {
+            accessServiceIPList = new AccessServiceIPList { Owner = Application.Current.MainWindow };
+            accessServiceIPList.ShowDialog();
+            ReloadSettings();
+        }
+
+        private void SaveServiceAddresses()
+        {
+            ServiceIPListRequest.SaveCustomIPListLocal(AccessControlServiceIPsFromRegistryList.Select(a => a.Name));
+            ReloadSettings();
+        }
+
+        private void DeleteServiceAddress()
+        {
+            AccessControlServiceIPsFromRegistryList.Remove(SelectedServiceAddress);
+            SaveServiceAddresses();
+        }
+
+        private void ClearServiceAddrDHCP()
+        {
+            if (ServiceIPListRequest.ClearDHCPIPList(App.SvcConnection))
+                AccessControlServiceIPsFromDHCPText = "";
         }
 
         public bool EnableSettingsControls
@@ -128,6 +183,7 @@ namespace MainApp.ViewModel.TabSettings
                         AccessControlServiceIPsFromDHCPText = "";
                         AccessControlServiceIPsFromRegistryList.Clear();
                     }
+                    EnableHealthAgentControls = value;
                 }
             }
         }

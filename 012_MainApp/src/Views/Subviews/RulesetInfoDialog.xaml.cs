@@ -4,7 +4,6 @@ using Microsoft.Win32;
 using Obsavio.NetworkAccessClient.Common.Config;
 using Obsavio.NetworkAccessClient.Common.UI.ViewModel;
 using Obsavio.NetworkAccessClient.Common.UI.Commands;
-using Obsavio.NetworkAccessClient.Common.Models.Pipe;
 using GalaSoft.MvvmLight;
 using MainApp.Models;
 using MainApp.Models.Events;
@@ -15,9 +14,7 @@ using MainApp.Constants.Health;
 using MainApp.Helpers;
 using GalaSoft.MvvmLight.CommandWpf;
 using MainApp.Helpers.MessageBuilder;
-using Obsavio.NetworkAccessClient.Common.EndpointPolicy;
 using System.Windows.Controls;
-using Obsavio.NetworkAccessClient.Common.Analytics;
 
 namespace MainApp.Views.Subviews
 {

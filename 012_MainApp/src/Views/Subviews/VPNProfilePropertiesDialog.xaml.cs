@@ -1,9 +1,7 @@
 using Obsavio.NetworkAccessClient.Common.Config;
-using Obsavio.NetworkAccessClient.Common.Config.Models;
 using Obsavio.NetworkAccessClient.Common.Entities;
 using Obsavio.NetworkAccessClient.Common.UI.View;
 using MainApp.Helpers.MessageBuilder;
-using MainApp.Validation.ValidationRule;
 using System;
 using System.Windows;
 using System.Windows.Controls;

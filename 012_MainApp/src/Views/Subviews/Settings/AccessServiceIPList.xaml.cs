@@ -1,9 +1,12 @@
 using Obsavio.NetworkAccessClient.Common.Entities.ServiceIPList;
 using MainApp.RestAPI.ServiceIPList;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 
 namespace MainApp.Views.Subviews.Settings
@@ -97,9 +100,15 @@ namespace MainApp.Views.Subviews.Settings
             return cell;
         }
 
+        /// <summary>
+        /// Keeps the list in the registry once an edited or added row is committed (its values
+        /// reach its item after this event).
+        /// </summary>
         private void ServiceAddrDataGrid_RowEditEnding(object sender, DataGridRowEditEndingEventArgs e)
         {
-
+            if (e.EditAction != DataGridEditAction.Commit)
+                return;
+            Dispatcher.BeginInvoke(new Action(() => ServiceIPListRequest.SaveCustomIPListLocal(((IEnumerable<CustomServiceIP>)ServiceAddrDataGrid.ItemsSource).Select(i => i.Address))));
         }
     }
 }

@@ -1,4 +1,3 @@
-using Obsavio.NetworkAccessClient.UI.View.Helpers;
 using System.Windows.Controls;
 
 namespace MainApp.Views.Subviews.Settings

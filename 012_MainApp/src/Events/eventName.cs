@@ -1,0 +1,13 @@
+namespace MainApp.Events
+{
+    /// <summary>
+    /// What a Message that the app's parts send each other tells of.
+    /// </summary>
+    public enum eventName
+    {
+        None,
+        DoAuthentication,
+        PostureInformationResult,
+        CaInfoResult
+    }
+}
