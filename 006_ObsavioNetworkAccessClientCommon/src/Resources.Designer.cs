@@ -1942,7 +1942,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string ClientAdminPasswordRequired {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("ClientAdminPasswordRequired", resourceCulture);
             }
         }
         
@@ -2446,7 +2446,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string InvalidPasswordMessage {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("InvalidPasswordMessage", resourceCulture);
             }
         }
         
@@ -3685,14 +3685,14 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string VPNProfileImportFailureMessage {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("VPNProfileImportFailureMessage", resourceCulture);
             }
         }
         
         public static string VPNProfileImportMultiFailureMessage {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("VPNProfileImportMultiFailureMessage", resourceCulture);
             }
         }
         
@@ -3713,14 +3713,14 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string VPNProfileImportSuccessMessage {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("VPNProfileImportSuccessMessage", resourceCulture);
             }
         }
         
         public static string VPNProfileImportTitle {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("VPNProfileImportTitle", resourceCulture);
             }
         }
         

@@ -12,10 +12,23 @@ namespace VPNService
             service.Start();
             Console.WriteLine("VPNService stand-in listening on 127.0.0.1:8132.");
             Console.WriteLine("Type a connect state (name or number of EVPNConnectState) to announce it to the clients.");
+            Console.WriteLine("'password <text>' sets the master password ('password' alone clears it); 'dhcp <addresses>' sets the access-control service addresses from DHCP.");
 
             string line;
             while ((line = Console.ReadLine()) != null)
             {
+                string[] words = line.Trim().Split(new[] { ' ' }, 2);
+                if (words[0] == "password")
+                {
+                    service.MasterPassword = words.Length > 1 ? words[1] : null;
+                    Console.WriteLine(words.Length > 1 ? "Master password set" : "Master password cleared");
+                    continue;
+                }
+                if (words[0] == "dhcp")
+                {
+                    service.PolicyServersFromDHCP = words.Length > 1 ? words[1] : "";
+                    continue;
+                }
                 EVPNConnectState state;
                 if (!Enum.TryParse(line.Trim(), true, out state))
                     continue;

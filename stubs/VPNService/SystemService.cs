@@ -37,6 +37,16 @@ namespace VPNService
 
         public EVPNConnectState ConnectState { get; set; }
 
+        /// <summary>
+        /// The master password that the apps ask for before they open; none when null or empty.
+        /// </summary>
+        public string MasterPassword { get; set; }
+
+        /// <summary>
+        /// The access-control service addresses that DHCP gave, as they are handed out.
+        /// </summary>
+        public string PolicyServersFromDHCP { get; set; } = "";
+
         public void Start()
         {
             m_listener = new TcpListener(IPAddress.Loopback, 8132);
@@ -160,6 +170,18 @@ namespace VPNService
                 case VPNCommands.CmdVpnDisconnect:
                     SetState(EVPNConnectState.ConnectstateDisconnected, new SHMVPNData());
                     return;
+                case VPNCommands.CmdIsMasterPasswordConfigured:
+                    reply.Int32Val = string.IsNullOrEmpty(MasterPassword) ? 0 : 1;
+                    break;
+                case VPNCommands.CmdValidateClientPassword:
+                    reply.Int32Val = !string.IsNullOrEmpty(MasterPassword) && request.StringVal == MasterPassword ? 1 : 0;
+                    break;
+                case VPNCommands.CmdPolsrvGetiplist:
+                    reply.StringVal = PolicyServersFromDHCP;
+                    break;
+                case VPNCommands.CmdPolsrvCleariplist:
+                    PolicyServersFromDHCP = "";
+                    break;
                 default:
                     return;
             }

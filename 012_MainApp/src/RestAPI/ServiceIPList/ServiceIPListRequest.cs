@@ -14,9 +14,12 @@ namespace MainApp.RestAPI.ServiceIPList
     {
         private const int ReplyTimeoutMs = 5000;
 
+        /// <summary>
+        /// The kept addresses in the order of their IDs, which is the order they were saved in.
+        /// </summary>
         public static List<CustomServiceIP> GetCustomIPListLocal()
         {
-            return PolicyServer.ReadAllElements().Select(p => new CustomServiceIP { Address = p.Address }).ToList();
+            return PolicyServer.ReadAllElements().OrderBy(p => p.ID).Select(p => new CustomServiceIP { Address = p.Address }).ToList();
         }
 
         /// <summary>
