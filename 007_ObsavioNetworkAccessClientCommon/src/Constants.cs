@@ -149,5 +149,10 @@ namespace Obsavio.NetworkAccessClient.Common.UI
         /// detect changes.
         /// </summary>
         IVPNServiceStatus Status { get; }
+
+        /// <summary>
+        /// Raised with the new Status each time it changes.
+        /// </summary>
+        event System.Action<IVPNServiceStatus> StatusChanged;
     }
 }

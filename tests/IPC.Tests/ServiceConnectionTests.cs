@@ -7,6 +7,8 @@ using Microsoft.Win32;
 using Obsavio.NetworkAccessClient.Common.Config;
 using Obsavio.NetworkAccessClient.Common.Helpers;
 using Obsavio.NetworkAccessClient.Common.IPC;
+using Obsavio.NetworkAccessClient.Common.UI;
+using Obsavio.NetworkAccessClient.Common.UI.Model;
 using VPNService;
 using Xunit;
 
@@ -123,24 +125,70 @@ namespace IPC.Tests
             }
         }
 
-        private bool Announced(EVPNConnectState state, int after)
+        /// <summary>Starts a provider as the apps do, once the service is disconnected; it records each status that it raises.</summary>
+        private VPNServiceStatusProvider StartProvider(ConcurrentQueue<IVPNServiceStatus> raised)
         {
-            return WaitFor(() => f.Received.Skip(after).Any(m => m.Ident == VPNIdentities.IdSystemService && m.Command == VPNCommands.CmdStatus && m.Int32Val == (int)state), 10);
+            new VPNConnectionHelper(f.Connection).DisconnectFormVPN();
+            Assert.True(WaitFor(() => f.Service.ConnectState == EVPNConnectState.ConnectstateDisconnected, 5));
+            VPNServiceStatusProvider provider = new VPNServiceStatusProvider();
+            provider.StatusChanged += raised.Enqueue;
+            provider.Start();
+            return provider;
+        }
+
+        [Fact]
+        public void Status_TellsTheServiceState_AndWhetherItRuns()
+        {
+            VPNConnectionHelper helper = new VPNConnectionHelper(f.Connection);
+            VPNServiceStatusProvider provider = StartProvider(new ConcurrentQueue<IVPNServiceStatus>());
+            using (StoredProfile stored = new StoredProfile())
+            try
+            {
+                helper.Connect(stored.Profile);
+                Assert.True(WaitFor(() => provider.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
+                IVPNServiceStatus status = provider.Status;
+                Assert.True(status.IsServiceAvailable);
+                Assert.Equal(VPNServiceStatusProfileContext.User, status.ProfileContext);
+                Assert.Equal(9015, status.ProfileId);
+                Assert.Equal("Office", status.ProfileName);
+                Assert.Equal("vpn.example.com", status.VPNServerAddress);
+                Assert.Equal(VPNServiceStatusProfileAuthType.X509, status.ProfileAuthType);
+
+                f.Service.Stop();
+                Assert.True(WaitFor(() => !provider.Status.IsServiceAvailable, 5));
+                f.Service = new SystemService();
+                f.Service.Start();
+                Assert.True(WaitFor(() => provider.Status.IsServiceAvailable, 5));
+                Assert.Equal(VPNServiceStatusConnectState.Disconnected, provider.Status.ConnectState);
+                Assert.True(WaitFor(() => f.Service.HasClient(VPNIdentities.IdMainApp), 30));
+            }
+            finally
+            {
+                provider.Stop();
+            }
         }
 
         [Fact]
         public void ConnectProfile_GoesConnectingThenConnected()
         {
             VPNConnectionHelper helper = new VPNConnectionHelper(f.Connection);
+            ConcurrentQueue<IVPNServiceStatus> raised = new ConcurrentQueue<IVPNServiceStatus>();
+            VPNServiceStatusProvider provider = StartProvider(raised);
             using (StoredProfile stored = new StoredProfile())
+            try
             {
-                int before = f.Received.Count;
                 helper.Connect(stored.Profile);
-                Assert.True(Announced(EVPNConnectState.ConnectstateConnecting, before));
-                Assert.True(Announced(EVPNConnectState.ConnectstateConnected, before));
+                Assert.True(WaitFor(() => raised.Any(s => s.ConnectState == VPNServiceStatusConnectState.Connected), 10));
+                Assert.Equal(new[] { VPNServiceStatusConnectState.Connecting, VPNServiceStatusConnectState.Connected },
+                    raised.Select(s => s.ConnectState).SkipWhile(s => s != VPNServiceStatusConnectState.Connecting).ToArray());
+                Assert.Equal("Office", provider.Status.ProfileName);
                 Assert.True(helper.IsVPNConnected);
                 Assert.Equal(VPNProfileContext.User, helper.LastConnectedVpnProfileContext);
                 Assert.Equal("X509", helper.LastConnectedVpnProfileType);
+            }
+            finally
+            {
+                provider.Stop();
             }
         }
 
@@ -148,21 +196,39 @@ namespace IPC.Tests
         public void Disconnect_GoesDisconnected()
         {
             VPNConnectionHelper helper = new VPNConnectionHelper(f.Connection);
-            f.Service.ConnectState = EVPNConnectState.ConnectstateConnected;
-            int before = f.Received.Count;
-            helper.DisconnectFormVPN();
-            Assert.True(Announced(EVPNConnectState.ConnectstateDisconnected, before));
-            Assert.False(helper.IsVPNConnected);
+            VPNServiceStatusProvider provider = StartProvider(new ConcurrentQueue<IVPNServiceStatus>());
+            using (StoredProfile stored = new StoredProfile())
+            try
+            {
+                helper.Connect(stored.Profile);
+                Assert.True(WaitFor(() => provider.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
+                helper.DisconnectFormVPN();
+                Assert.True(WaitFor(() => provider.Status.ConnectState == VPNServiceStatusConnectState.Disconnected, 5));
+                Assert.Null(provider.Status.ProfileName);
+                Assert.False(helper.IsVPNConnected);
+            }
+            finally
+            {
+                provider.Stop();
+            }
         }
 
         [Fact]
-        public void ConnectUnknownProfile_IsRefused()
+        public void ConnectUnknownProfile_IsRefusedWithTheErrorState()
         {
             VPNConnectionHelper helper = new VPNConnectionHelper(f.Connection);
-            int before = f.Received.Count;
-            helper.Connect(new VPNProfile { ID = 9016, Context = VPNProfileContext.User });
-            Assert.True(Announced(EVPNConnectState.ConnectstateDisconnected, before));
-            Assert.False(helper.IsVPNConnected);
+            VPNServiceStatusProvider provider = StartProvider(new ConcurrentQueue<IVPNServiceStatus>());
+            try
+            {
+                helper.Connect(new VPNProfile { ID = 9016, Context = VPNProfileContext.User });
+                Assert.True(WaitFor(() => provider.Status.IsError != 0, 5));
+                Assert.Equal(VPNServiceStatusConnectState.Disconnected, provider.Status.ConnectState);
+                Assert.False(helper.IsVPNConnected);
+            }
+            finally
+            {
+                provider.Stop();
+            }
         }
     }
 }

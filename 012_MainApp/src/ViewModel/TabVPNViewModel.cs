@@ -654,10 +654,10 @@ namespace MainApp.ViewModel
         public void VPNStatusChanged(IVPNServiceStatus vpnServiceStatus)
         {
             //Should only be connecting (0)  after a full connection, otherwise it could be a restoring state, if so don't update UI
-            if ((vpnServiceStatus.Status == 0 && this.connectedVPNProfileId > 0) || vpnServiceStatus.Status == 1 || vpnServiceStatus.Status == 6 || vpnServiceStatus.Status == 2)
+            if ((vpnServiceStatus.ConnectState == VPNServiceStatusConnectState.Connecting && this.connectedVPNProfileId > 0) || vpnServiceStatus.ConnectState == VPNServiceStatusConnectState.Connected || vpnServiceStatus.IsError != 0)
             {
                 {
-                    bool connectionSuccessful = vpnServiceStatus.Status == 1 || vpnServiceStatus.Status == 6;
+                    bool connectionSuccessful = vpnServiceStatus.ConnectState == VPNServiceStatusConnectState.Connected;
                     if (connectionSuccessful)
                     {
                         {
@@ -696,11 +696,11 @@ namespace MainApp.ViewModel
                 {
                     // The status is copied into a local so the queued delegate uses the value seen
                     // when the event was raised.
-                    var _currentVPNStatus = vpnServiceStatus.Status;
+                    var _currentVPNStatus = vpnServiceStatus.ConnectState;
                     DispatcherHelper.UIDispatcher.BeginInvoke(
                         System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate ()
                         {
-                            if (_currentVPNStatus == 1 || _currentVPNStatus == 6)
+                            if (_currentVPNStatus == VPNServiceStatusConnectState.Connected)
                             {
                                 // By the time this delegate runs the helper may no longer report a
                                 // connection. In that case the menus are left untouched rather
@@ -726,7 +726,7 @@ namespace MainApp.ViewModel
                 }
                 else
                 {
-                    if (vpnServiceStatus.Status == 1 || vpnServiceStatus.Status == 6)
+                    if (vpnServiceStatus.ConnectState == VPNServiceStatusConnectState.Connected)
                     {
                         this.DisconnectMenuItemEnabled = true;
                         this.ConnectMenuItemEnabled = false;
@@ -889,7 +889,7 @@ namespace MainApp.ViewModel
                                 if (Common.Helpers.ClientConfigurationHelper2.NeedsAuthentication)
                                 {
                                     MainApp.Common.Log.Debug("TabVPN   WE  NEED AUTHENTICATION, connecting because I already have a license!");
-                                    ClientMessaging.ConnectionHelper.Connect(profileModel);
+                                    ClientMessaging.ConnectionHelper.Connect(profileModel.VPNProfileConfig);
                                 }
                                 else
                                 {
