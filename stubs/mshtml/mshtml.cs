@@ -7,20 +7,23 @@ namespace mshtml
 {
     public interface IHTMLElement
     {
-        string tagName { get; }
-        object getAttribute(string strAttributeName, int lFlags = 0);
+        string outerHTML { get; set; }
         void click();
     }
 
     public interface IHTMLInputElement
     {
         string type { get; set; }
-        string name { get; set; }
         string value { get; set; }
     }
 
     public interface IHTMLElementCollection : IEnumerable
     {
-        int length { get; set; }
+    }
+
+    public interface IHTMLDocument3
+    {
+        IHTMLElement documentElement { get; }
+        IHTMLElementCollection getElementsByTagName(string v);
     }
 }

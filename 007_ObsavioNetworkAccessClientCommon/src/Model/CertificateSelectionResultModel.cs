@@ -15,31 +15,36 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model {
         private bool showSelectionDialog;
 
         public CertStoreNameModel SelectedStoreName {
-            get => default(CertStoreNameModel);
+            get => storeName;
             set {
+                storeName = value;
             }
         }
 
 
         public CertStoreLocationModel SelectedStoreLocation {
-            get => default(CertStoreLocationModel);
+            get => storeLocation;
             set {
+                storeLocation = value;
             }
         }
 
         public Dictionary<VPNProfileCertLookupTypeModel, string> MatchCriteria {
-            get => default(Dictionary<VPNProfileCertLookupTypeModel, string>);
+            get => matchCriteria;
             set {
+                matchCriteria = value;
             }
         }
 
         public bool ShowSelectionDialog {
-            get => true;
+            get => showSelectionDialog;
             set {
+                showSelectionDialog = value;
             }
         }
 
         public CertificateSelectionResultModel() {
+            matchCriteria = new Dictionary<VPNProfileCertLookupTypeModel, string>();
         }
     }
 }

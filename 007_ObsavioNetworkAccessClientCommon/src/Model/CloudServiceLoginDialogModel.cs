@@ -34,6 +34,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
 
         private string _AccessToken = null;
         private string _RefreshToken = null;
+        private string _AccountName = null;
         private Uri _AuthURL = null;
         private CloudServiceSession _CloudServiceSession = null;
         
@@ -58,6 +59,29 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
         #region helper method imp
         public CloudServiceLoginDialogModel()
         {
+            AuthURL = new Uri(CloudServiceURI.Login);
+        }
+
+        /// <summary>
+        /// The cookies that the browser's cookie store (WinINet) holds for the address, as
+        /// "name=value" strings; empty where there is none or no such store.
+        /// </summary>
+        public List<string> GetBrowserCookies(Uri url)
+        {
+            var cookies = new List<string>();
+            try
+            {
+                uint size = (uint)cookieSize;
+                var data = new StringBuilder(cookieSize);
+                // 0x2000: INTERNET_COOKIE_HTTPONLY, so the session cookies are read as well.
+                if (InternetGetCookieEx(url.AbsoluteUri, null, data, ref size, 0x2000, IntPtr.Zero))
+                    cookies.AddRange(data.ToString().Split(';').Select(c => c.Trim()).Where(c => c.Length > 0));
+            }
+            catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
+            {
+                _Logger.Warn("No browser cookie store: {0}", ex.Message);
+            }
+            return cookies;
         }
 
         public Uri AuthURL
@@ -93,6 +117,13 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
             {
                 if(string.IsNullOrEmpty(urlParam))
                 {
+                    continue;
+                }
+
+                // The account comes as its own cookie, "vpnauth_name=<account>".
+                if(urlParam.StartsWith(VPNAUTH_NAME + "="))
+                {
+                    _AccountName = urlParam.Substring(VPNAUTH_NAME.Length + 1).TrimEnd(';');
                     continue;
                 }
 
@@ -141,12 +172,28 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
                 {
                     _RefreshToken = query[REFRESH_TOKEN];
                 }
+                if (!string.IsNullOrEmpty(query[VPNAUTH_NAME]))
+                {
+                    _AccountName = query[VPNAUTH_NAME];
+                }
             }
         }
         
+        /// <summary>
+        /// True once the cookies gave both the account and its token: the session is then built on
+        /// the cloud WAN provider, which serves it from then on.
+        /// </summary>
         public bool IsCookiesValid()
         {
-            return true;
+            if (string.IsNullOrEmpty(_AccountName) || string.IsNullOrEmpty(_RefreshToken))
+            {
+                return false;
+            }
+
+            _CloudServiceLogin = new CloudGenWanProvider(AuthURL.Host);
+            Session = new CloudServiceSession(_CloudServiceLogin, new CloudServiceAuthToken(_AccountName, _RefreshToken));
+            _CloudServiceLogin.SetSession(Session);
+            return Session.Validate();
         }
 
         /// <summary>
@@ -156,11 +203,24 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
         {
             _AccessToken = null;
             _RefreshToken = null;
+            _AccountName = null;
         }
 
+        /// <summary>
+        /// Also ends the browser's (WinINet) session, so its session cookies are dropped.
+        /// </summary>
         public void EndBrowserSession()
         {
             _CloudServiceSession = null;
+            try
+            {
+                // 42: INTERNET_OPTION_END_BROWSER_SESSION
+                InternetSetOption(IntPtr.Zero, 42, IntPtr.Zero, 0);
+            }
+            catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
+            {
+                _Logger.Warn("No browser session to end: {0}", ex.Message);
+            }
         }
     }
     #endregion
