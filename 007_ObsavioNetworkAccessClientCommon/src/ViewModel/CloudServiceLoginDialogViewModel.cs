@@ -21,6 +21,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.ViewModel
             // A null containerName still yields " Sign-In", since string concatenation treats null
             // as empty.
             WindowTitle = _windowTitle = containerName + " Sign-In";
+            _authURL = _loginDialogModel.AuthURL;
         }
 
         public string WindowTitle
@@ -57,6 +58,14 @@ namespace Obsavio.NetworkAccessClient.Common.UI.ViewModel
         public void ProcessCookies(List<string> urlParamList)
         {
             _loginDialogModel.ProcessCookies(urlParamList);
+        }
+
+        /// <summary>
+        /// The cookies that the WebBrowser control's cookie store holds for the address.
+        /// </summary>
+        public List<string> GetBrowserCookies(Uri url)
+        {
+            return _loginDialogModel.GetBrowserCookies(url);
         }
 
         /// <summary>

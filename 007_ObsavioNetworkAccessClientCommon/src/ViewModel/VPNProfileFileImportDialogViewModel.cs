@@ -45,7 +45,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.ViewModel
             }
             set
             {
-                _filePath = value;
+                Set(ref _filePath, value);
             }
         }
 
