@@ -406,7 +406,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.ViewModel
                     SelectedTabIndex++;
                 return;
             }
-            if ((IsMachineProfile || IsUserProfile) && SaveVPNProfileButtonCommand(window))
+            if (GetCountOfTabsUserCanProceedTo() == 3 && (IsMachineProfile || IsUserProfile) && SaveVPNProfileButtonCommand(window))
             {
                 HasCanceled = false;
                 window.Close();
