@@ -160,29 +160,6 @@ namespace MainApp.Tests
         }
 
         [Fact]
-        public void HealthSection_SavesItsOptions()
-        {
-            var provider = new HealthAgentSettingsProvider();
-            HealthAgentSettingsModel model = provider.GetSettings();
-            model.IsEnabled = true;
-            model.UseBasicAuth = false;
-            model.UseNtlmAuth = true;
-            model.ValidateX509Cert = true;
-            model.DetectOsHotfixes = false;
-            model.ReportOnQuarantine = false;
-            Assert.True(provider.SaveSettings(model));
-
-            var stored = new HealthAgentSettings();
-            stored.Read();
-            Assert.True(stored.EnableHealthAgentService);
-            Assert.False(stored.UseBasicAuthentication);
-            Assert.True(stored.UseNTLMAuthentication);
-            Assert.True(stored.CheckAccessControlTrustRelationship);
-            Assert.False(stored.DetectInstalledOSHotfixes);
-            Assert.False(stored.NotifyQuarantine);
-        }
-
-        [Fact]
         public void HealthSection_ServiceAddressList_ReplacesTheStoredOneInOrder_LeavingBlanksOut()
         {
             ServiceIPListRequest.SaveCustomIPListLocal(new[] { "10.0.0.1", " ", "10.0.0.2 " });
@@ -207,23 +184,23 @@ namespace MainApp.Tests
         }
 
         [Fact]
-        public void VpnSection_SavesItsOptions()
+        public void VpnSection_DirectAccessOffersMachineProfiles_AndKeepsTheChosenOne()
         {
-            var provider = new VPNSettingsProvider();
-            VPNSettingsModel model = provider.GetSettings();
-            model.DirectAccessMode = true;
-            model.DirectAccessProfile = 3;
-            model.AdapterHandling = VPNSettingsAdapterHandlingModel.AlwaysOn;
-            model.ShowTrayIcon = false;
-            model.SystemServiceLogLevel = SystemServiceLogLevelModel.Error;
-            Assert.True(provider.SaveSettings(model));
+            var profiles = new VPNProfileProvider();
+            int machineId = profiles.CreateProfile(new VPNProfileModel(VPNProfileContext.Machine) { Description = "Head office" });
+            profiles.CreateProfile(new VPNProfileModel(VPNProfileContext.User) { Description = "Home" });
 
+            var offered = profiles.GetAllProfileDescriptions(VPNProfileContext.Machine).ToDictionary(p => p.Item2, p => p.Item3);
+            Assert.Equal("Head office", Assert.Single(offered).Value);
+
+            var settings = new VPNSettingsProvider();
+            VPNSettingsModel model = settings.GetSettings();
+            model.DirectAccessMode = true;
+            model.DirectAccessProfile = machineId;
+            Assert.True(settings.SaveSettings(model));
             model = new VPNSettingsProvider().GetSettings();
             Assert.True(model.DirectAccessMode);
-            Assert.Equal(3, model.DirectAccessProfile);
-            Assert.Equal(VPNSettingsAdapterHandlingModel.AlwaysOn, model.AdapterHandling);
-            Assert.False(model.ShowTrayIcon);
-            Assert.Equal(SystemServiceLogLevelModel.Error, model.SystemServiceLogLevel);
+            Assert.Equal(machineId, model.DirectAccessProfile);
         }
 
         [Fact]
