@@ -110,18 +110,13 @@ namespace IPC.Tests
         }
 
         /// <summary>A User profile in the store for the length of the test.</summary>
-        private sealed class StoredProfile : IDisposable
+        private sealed class StoredProfile : Common.Tests.RegistryTest
         {
             public readonly VPNProfile Profile = new VPNProfile { ID = 9015, Context = VPNProfileContext.User, Name = "Office", ServerAddress = "vpn.example.com", AuthType = VPNAuthType.X509 };
 
             public StoredProfile()
             {
                 new VPNProfiles().SaveProfile(Profile);
-            }
-
-            public void Dispose()
-            {
-                Registry.CurrentUser.DeleteSubKeyTree(@"Software\Obsavio\ObsavioVPN\Profiles\9015", false);
             }
         }
 
