@@ -94,6 +94,25 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         [RegMap(RegKeyName.VPNSettings, "CertificateThumbprint", RegValueType.String, "")]
         public string CertificateThumbprint { get; set; }
 
+        /// <summary>
+        /// The connection's timeouts in seconds and its retries, which the profile's properties
+        /// dialog edits; 0 leaves the service's own value.
+        /// </summary>
+        [RegMap(RegKeyName.VPNSettings, "KeepAliveTimeout", RegValueType.DWORD, 0)]
+        public int KeepAliveTimeout { get; set; }
+
+        [RegMap(RegKeyName.VPNSettings, "ConnectTimeout", RegValueType.DWORD, 0)]
+        public int ConnectTimeout { get; set; }
+
+        [RegMap(RegKeyName.VPNSettings, "RetryTimeout", RegValueType.DWORD, 0)]
+        public int RetryTimeout { get; set; }
+
+        [RegMap(RegKeyName.VPNSettings, "AccessControlTimeout", RegValueType.DWORD, 0)]
+        public int AccessControlTimeout { get; set; }
+
+        [RegMap(RegKeyName.VPNSettings, "MaxRetryAttempts", RegValueType.DWORD, 0)]
+        public int MaxRetryAttempts { get; set; }
+
         public void SetCertificate(X509Certificate2 cert)
         {
             CertificateThumbprint = cert?.Thumbprint ?? "";

@@ -15,6 +15,8 @@ using Obsavio.NetworkAccessClient.Common.Styling.Languages;
 using Obsavio.NetworkAccessClient.Common.IPC;
 using Obsavio.NetworkAccessClient.Common.Config;
 using MainApp.ViewModel;
+using MainApp.Common.Helpers;
+using MainApp.Messages;
 using GalaSoft.MvvmLight;
 
 namespace MainApp
@@ -188,6 +190,11 @@ namespace MainApp
                             var selectTabViewModel = mainViewModel.TabViewModels[0];
                             mainViewModel.SelectedTabViewModel = selectTabViewModel;
                         }
+                        else if (args.Count() >= 2 && args[0].Equals(ShortCutHelpers.ConnectArgument))
+                        {
+                            // A shortcut's profile, connected once the window runs.
+                            ClientMessaging.SendMessage(new ConnectToProfileById { Id = LocalConfiguration.GetSignedProfileId(args[1]) });
+                        }
                         app.Run(window);
                     }
                 }
@@ -210,6 +217,15 @@ namespace MainApp
                     // created in a concurrently running process.
                     // Ref: https://learn.microsoft.com/en-us/dotnet/api/system.windows.window
 
+                    if (args.Count() >= 2 && args[0].Equals(ShortCutHelpers.ConnectArgument))
+                    {
+                        // The running window connects the shortcut's profile.
+                        ClientMessaging.VpnProfileProvider = new VPNProfileProvider();
+                        IntPtr window = UITools.GetWindowHandle(Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.ProgramTitle);
+                        if (window == IntPtr.Zero)
+                            window = UITools.GetWindowHandle(Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.ProgramTitleAdministrator);
+                        UITools.SendMessage(window, MainApp.MainWindow.ConnectProfileMessage, LocalConfiguration.GetSignedProfileId(args[1]), IntPtr.Zero);
+                    }
                     // Do not raise admin window as it can interfere with keyboard event handling in user window.
                     if (!UITools.BringWindowToFront(Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.ProgramTitle))
                         UITools.BringWindowToFront(Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.ProgramTitleAdministrator);

@@ -23,6 +23,12 @@ namespace MainApp
                 return (VPNProfile)new XmlSerializer(typeof(VPNProfile)).Deserialize(stream);
         }
 
+        public static void WriteProfileFile(VPNProfile profile, string path)
+        {
+            using (FileStream stream = File.Create(path))
+                new XmlSerializer(typeof(VPNProfile)).Serialize(stream, profile);
+        }
+
         /// <summary>
         /// Stores the file's profile as a new profile of the context; null when the file cannot be
         /// read or holds no profile.

@@ -3,6 +3,11 @@ using Obsavio.NetworkAccessClient.Common.Helpers;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Threading;
+using MainApp.Common.Helpers;
+using MainApp.Messages;
+using Obsavio.NetworkAccessClient.Common.UI;
+using Obsavio.NetworkAccessClient.Common.UI.Model;
 using MainApp.Constants.Health;
 using MainApp.Events;
 using MainApp.Helpers;
@@ -103,6 +108,13 @@ namespace MainApp.ViewModel
             // The window's title tells an elevated instance apart; a second start looks for both.
             MainAppTitle = App.IsProcessElevated ? Resources.ProgramTitleAdministrator : Resources.ProgramTitle;
             EnableAdminInfoText = App.IsProcessElevated;
+
+            // The VPN tab's providers and connection helper, which ClientMessaging hands on; the
+            // profiles are loaded again whenever their store changes.
+            DispatcherHelper.Initialize();
+            ClientMessaging.VpnProfileProvider = new VPNProfileProvider(VPNProfileSearchFilter.All, () => DispatcherHelper.CheckBeginInvokeOnUI(() => ClientMessaging.SendMessage(new ProfilesLoaded())));
+            ClientMessaging.VpnStatusProvider = new VPNServiceStatusProvider();
+            ClientMessaging.ConnectionHelper = new VPNConnectionHelper(App.SvcConnection);
             tabViewModels = new ObservableCollection<ViewModelBase>
             {
                 new TabStatusViewModel(false),
@@ -111,6 +123,9 @@ namespace MainApp.ViewModel
             };
             SelectedTabViewModel = tabViewModels[0];
             Messenger.Default.Register<Message>(this, Messenger_Default_Register);
+            ClientMessaging.SendMessage(new ProfilesLoaded());
+            ClientMessaging.VpnProfileProvider.StartExternalMonitoring();
+            ClientMessaging.VpnStatusProvider.Start();
         }
 
         /// <summary>
@@ -119,6 +134,8 @@ namespace MainApp.ViewModel
         private void OnCloseApp()
         {
             logger.Info("Closing the main window");
+            ClientMessaging.VpnProfileProvider.StopExternalMonitoring();
+            ClientMessaging.VpnStatusProvider.Stop();
             foreach (ViewModelBase tab in tabViewModels)
                 tab.Cleanup();
             Cleanup();

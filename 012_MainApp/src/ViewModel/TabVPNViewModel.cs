@@ -15,6 +15,8 @@ using Obsavio.NetworkAccessClient.Common.Helpers;
 using Obsavio.NetworkAccessClient.Common.UI.Model;
 using Obsavio.NetworkAccessClient.Common.Config;
 using Obsavio.NetworkAccessClient.Common.UI;
+using Obsavio.NetworkAccessClient.Common.UI.View;
+using Obsavio.NetworkAccessClient.Common.UI.ViewModel;
 
 using NLog;
 using MainApp.Helpers;
@@ -70,6 +72,7 @@ namespace MainApp.ViewModel
 
         private bool isConDisconVPNMenuItemChecked;         
         private bool isConnDisconnVPNMenuItemEnabled;
+        private bool isDisconnectMenuItemEnabled;
         private object selectedVpnProfile_;
         private VPNProfileModel selectedProfileModel;
         private IVPNProfileProvider profileProvider;
@@ -104,10 +107,13 @@ namespace MainApp.ViewModel
 
                 this.profileProvider = ClientMessaging.VpnProfileProvider;
                 this.vpnStatusProvider = ClientMessaging.VpnStatusProvider;
+                this.connectionHelper = ClientMessaging.ConnectionHelper;
 
                 // The list is cleared and refilled on every ProfilesLoaded message. The event
-                // subscriptions below are also added on every message, so a second message doubles
-                // the status and collection-changed handlers.
+                // subscriptions below are taken off first, so a second message does not double them.
+                ClientMessaging.ConnectionAttempted -= this.VPNStatusChanged;
+                this.vpnStatusProvider.StatusChanged -= VPNStatusChanged;
+                ((INotifyCollectionChanged)VpnProfilesList).CollectionChanged -= TabVPNViewModel_CollectionChanged;
                 this.VpnProfilesList.Clear();
                 ClientMessaging.VpnProfileProvider.GetAllProfiles().ToList().ForEach(delegate (VPNProfileModel model)
                 {
@@ -146,6 +152,7 @@ namespace MainApp.ViewModel
             ClientMessaging.AttachListener<ConnectToProfileById>(this, ConnectToProfileById);
             ClientMessaging.AttachListener<UnreachableDestination>(this, UnreachableDestinationAddress);
             ClientMessaging.AttachListener<ConnectionError>(this, HandleConnectionError);
+            ClientMessaging.AttachListener<ConfirmationDialogUpdate>(this, ConfirmationDialogUpdated);
             #region Commands Binding
 
             NewVPNProfileCommand = new RelayCommand<object>(CreateNewVpnProfile, CanExecuteCreateNewVpnProfile);
@@ -155,7 +162,7 @@ namespace MainApp.ViewModel
             ExportVPNProfileCommand = new RelayCommand(ExportVPNProfile, CanExecuteExportVPNProfile);
             DesktopShortcutCommand = new RelayCommand<object>(CreateDesktopShortcut, CanExecuteCreateDesktopShortcut);
             StartMenuShortcutCommand = new RelayCommand<object>(CreateStartMenuShortcut, CanExecuteCreateStartMenuShortcut);
-            CloneToVPNProfileCommand = new RelayCommand<object>(CloneToVpnProfile, CanExecuteCreateNewVpnProfile);
+            CloneToVPNProfileCommand = new RelayCommand<object>(CloneToVpnProfile, CanExecuteCloneToVpnProfile);
             ConnDisconnVPNCommand = new RelayCommand(ConnDisconnVPN, CanConnDisconnVPN);
             #endregion Commands Binding
 
@@ -309,7 +316,10 @@ namespace MainApp.ViewModel
             SelectedProfilesAbstractModel profileDetails = new SelectedProfilesAbstractModel(selectedProfileModels);
             string message = string.Format(TranslationMappings.DeleteConfirmation_Message,
                                     profileDetails.GetMessage());
-            var result = MessageBox.Show(message, Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.ProgramTitle, MessageBoxButton.OKCancel, MessageBoxImage.Question);
+            var confirmation = new VPNProfileDeletionConfirmationDialogViewModel(true, true, true, profileDetails.GetMessage());
+            new VPNProfileDeletionConfirmationDialog(confirmation) { Owner = Application.Current.MainWindow }.ShowDialog();
+            this.deleteMode = confirmation.DeleteCredentialsChecked ? VPNProfileDeleteMode.DeleteCredentials : VPNProfileDeleteMode.KeepCredentials;
+            var result = confirmation.Result;
             // The delete itself is not done here. The dialog result is broadcast, and
             // RemoveProfile runs when a RemoveProfile message arrives.
             Common.Helpers.ClientMessaging.SendMessage(new ConfirmationDialogUpdate(result));
@@ -328,7 +338,7 @@ namespace MainApp.ViewModel
             currentviewmodel.ConfigureNextAndPrevious();
 
             // The local list changes only if the provider reports that the removal succeeded.
-            if (selectedprofile != null && this.profileProvider.RemoveProfile(selectedprofile, VPNProfileDeleteMode.KeepCredentials))
+            if (selectedprofile != null && this.profileProvider.RemoveProfile(selectedprofile, this.deleteMode))
             {
                 ((VPNProfileModel[])this.SelectedProfileCollection.SourceCollection).FirstOrDefault(model => model.VPNProfileConfig.ID == selectedprofile.VPNProfileConfig.ID).VPNProfileConfig.ID = 0;
                 this.VpnProfilesList.Remove(selectedprofile);
@@ -540,6 +550,8 @@ namespace MainApp.ViewModel
             // selected profile.
             VPNProfileModel connectionModel = SelectedVPNProfile.Clone() as VPNProfileModel;
             connectionModel.Description = (string)System.Windows.Application.Current.FindResource("VPN_Copied");
+            // The copy is saved as a new profile, not over the one it was copied from.
+            connectionModel.VPNProfileConfig.ID = 0;
             connectionModel.SetEditing(false);
             AddVpnProfilePage addProfilePage = (AddVpnProfilePage)_addProfilePage;
             // The admin clone option decides whether the copy is prepared as an admin clone or as
@@ -591,7 +603,7 @@ namespace MainApp.ViewModel
         /// <summary>
         /// Backing for the Connect menu item enabled state
         /// </summary>
-        public bool ConnectMenuItemEnabled { get { return this.isConnDisconnVPNMenuItemEnabled; } set { this.Set("ConnectMenuItemEnabled", ref isConnDisconnVPNMenuItemEnabled, value); this.RaisePropertyChanged("DisconnectMenuItemEnabled"); } }
+        public bool ConnectMenuItemEnabled { get { return this.isConnDisconnVPNMenuItemEnabled; } set { this.Set("ConnectMenuItemEnabled", ref isConnDisconnVPNMenuItemEnabled, value); } }
 
 
         /// <summary>
@@ -599,10 +611,8 @@ namespace MainApp.ViewModel
         /// </summary>
         public bool DisconnectMenuItemEnabled
         {
-            // This bool logic is used for disabling the default select
-            // If you select a different profile and its enabled nothing will change in the default profile menu item.
-            get { return !this.IsConDisconToggleChecked; }
-            set { this.Set("DisconnectMenuItemEnabled", ref isConnDisconnVPNMenuItemEnabled, value); this.RaisePropertyChanged("ConnectMenuItemEnabled"); }
+            get { return this.isDisconnectMenuItemEnabled; }
+            set { this.Set("DisconnectMenuItemEnabled", ref isDisconnectMenuItemEnabled, value); }
         }
 
         /// <summary>
@@ -650,8 +660,8 @@ namespace MainApp.ViewModel
         /// <param name="vpnServiceStatus">VPNStatus</param>
         public void VPNStatusChanged(IVPNServiceStatus vpnServiceStatus)
         {
-            //Should only be connecting (0)  after a full connection, otherwise it could be a restoring state, if so don't update UI
-            if ((vpnServiceStatus.ConnectState == VPNServiceStatusConnectState.Connecting && this.connectedVPNProfileId > 0) || vpnServiceStatus.ConnectState == VPNServiceStatusConnectState.Connected || vpnServiceStatus.IsError != 0)
+            //Disconnected counts only after this app asked for a connection, otherwise it could be a restoring state, if so don't update UI
+            if ((vpnServiceStatus.ConnectState == VPNServiceStatusConnectState.Disconnected && this.connectedVPNProfileId > 0) || vpnServiceStatus.ConnectState == VPNServiceStatusConnectState.Connected)
             {
                 {
                     bool connectionSuccessful = vpnServiceStatus.ConnectState == VPNServiceStatusConnectState.Connected;
@@ -669,7 +679,7 @@ namespace MainApp.ViewModel
                             ClientMessaging.SendMessage(new ShowToastMessage(NACToast.INIT.DISMISSAFTERXWITHFADING, title, toastContent, 2500));
                         }
                     }
-                    else if (!ClientConfigurationHelper2.Config.Restoring)
+                    else if (!ClientConfigurationHelper2.Config.Restoring && !ClientMessaging.ManualVPNDisconnectRequested)
                     {
                         {
                             ClientMessaging.SendMessage(new ConnectionUnsuccessful());
@@ -679,9 +689,7 @@ namespace MainApp.ViewModel
                     }
                 }
 
-                // The connection helper is fetched on the first status event. Connect/disconnect
-                // code that reads connectionHelper before any status event has arrived finds it
-                // null.
+                // The connection helper is also taken when the profiles are loaded.
                 if (this.connectionHelper == null)
                 {
                     this.connectionHelper = ClientMessaging.ConnectionHelper;
@@ -886,6 +894,10 @@ namespace MainApp.ViewModel
                                 if (Common.Helpers.ClientConfigurationHelper2.NeedsAuthentication)
                                 {
                                     log.Debug("TabVPN   WE  NEED AUTHENTICATION, connecting because I already have a license!");
+                                    this.ConnectedVPNProfileID = profileModel.Id;
+                                    this.ConnectedVPNProfileContext = profileModel.Context;
+                                    this.ConnectedVPNProfileName = profileModel.Description;
+                                    ClientMessaging.ManualVPNDisconnectRequested = false;
                                     ClientMessaging.ConnectionHelper.Connect(profileModel.VPNProfileConfig);
                                 }
                                 else

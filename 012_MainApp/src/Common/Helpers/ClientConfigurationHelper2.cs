@@ -9,9 +9,15 @@ namespace MainApp.Common.Helpers
     {
         public static ClientConfiguration Config { get; } = new ClientConfiguration();
 
-        public static bool IsSupportedServerVersion { get; set; }
+        /// <summary>
+        /// No management server hands a version to this client, so its version is supported.
+        /// </summary>
+        public static bool IsSupportedServerVersion { get; set; } = true;
 
-        public static bool NeedsAuthentication { get; set; }
+        /// <summary>
+        /// The system service authenticates each connection that it makes.
+        /// </summary>
+        public static bool NeedsAuthentication { get; set; } = true;
 
         public static void UpdateStatus(string status, bool isError)
         {

@@ -2,11 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
+using NLog;
 using Obsavio.NetworkAccessClient.Common.Config;
 using Obsavio.NetworkAccessClient.Common.UI.Model;
+using MainApp.Views.Subviews;
+using Message = MainApp.Helpers.MessageBuilder.Message;
 
 namespace MainApp.Common.Helpers
 {
@@ -65,11 +71,29 @@ namespace MainApp.Common.Helpers
         }
     }
 
+    /// <summary>
+    /// Shortcuts that start this app with ConnectArgument and a profile's string ID ("Machine:4"),
+    /// which connects that profile.
+    /// </summary>
     public static class ShortCutHelpers
     {
+        public const string ConnectArgument = "connect-vpn-profile";
+
+        private static Logger logger = LogManager.GetLogger("ShortCutHelpers");
+
+        /// <summary>
+        /// A new folder of the user's application data (the shortcuts keep pointing at it) with the
+        /// app's icon once per profile, named by the profile's context and ID ("Machine.4.ico").
+        /// </summary>
         public static string CreateIcons(IEnumerable<VPNProfileModel> profiles)
         {
-            return null;
+            string iconDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Obsavio", "ShortcutIcons", DateTime.Now.Ticks.ToString());
+            Directory.CreateDirectory(iconDir);
+            using (Icon icon = Icon.ExtractAssociatedIcon(Process.GetCurrentProcess().MainModule.FileName))
+                foreach (VPNProfileModel profile in profiles)
+                    using (FileStream file = File.Create(Path.Combine(iconDir, profile.Context + "." + profile.Id + ".ico")))
+                        icon.Save(file);
+            return iconDir;
         }
 
         public static string GetDesktopFolderPath()
@@ -82,8 +106,32 @@ namespace MainApp.Common.Helpers
             return Environment.GetFolderPath(Environment.SpecialFolder.StartMenu);
         }
 
+        /// <summary>
+        /// One shortcut in dir per icon of iconDir, named after its profile, that starts this app
+        /// with ConnectArgument, the profile's string ID and the arguments; Windows' shell writes it.
+        /// </summary>
         public static void CreateShortcuts(string iconDir, string dir, string arguments)
         {
+            Type shellType = Type.GetTypeFromProgID("WScript.Shell");
+            foreach (string icon in Directory.GetFiles(iconDir, "*.ico"))
+            {
+                string stringId = Path.GetFileNameWithoutExtension(icon).Replace('.', ':');
+                Tuple<VPNProfileContext, int> key = ClientMessaging.VpnProfileProvider.GetVPNProfileFromStringId(stringId);
+                if (key == null)
+                    continue;
+                string name = ClientMessaging.VpnProfileProvider.GetProfileById(key.Item1, key.Item2).Description;
+                string link = Path.Combine(dir, string.Concat(name.Select(c => Path.GetInvalidFileNameChars().Contains(c) ? '_' : c)) + ".lnk");
+                if (shellType == null)
+                {
+                    logger.Error("No shell to write the shortcut {0}", link);
+                    continue;
+                }
+                dynamic shortcut = ((dynamic)Activator.CreateInstance(shellType)).CreateShortcut(link);
+                shortcut.TargetPath = Process.GetCurrentProcess().MainModule.FileName;
+                shortcut.Arguments = ConnectArgument + " " + stringId + arguments;
+                shortcut.IconLocation = icon;
+                shortcut.Save();
+            }
         }
     }
 
@@ -104,9 +152,12 @@ namespace MainApp.Common.Helpers
 
     public class FilterHelper
     {
+        /// <summary>
+        /// The filter text is found in the profile's name (its description) or server, case aside.
+        /// </summary>
         public bool IsMatchingFilter(VPNProfile profile, string filter)
         {
-            return (profile.Name ?? "").IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0;
+            return new[] { profile.Name, profile.ServerAddress }.Any(value => (value ?? "").IndexOf(filter.Trim(), StringComparison.OrdinalIgnoreCase) >= 0);
         }
     }
 
@@ -115,19 +166,40 @@ namespace MainApp.Common.Helpers
     /// </summary>
     public class CollectionViewListener
     {
+        private readonly ICollectionView profiles;
+
+        public CollectionViewListener(ICollectionView profiles)
+        {
+            this.profiles = profiles;
+        }
+
         public event PropertyChangedEventHandler CollectionViewPropertyChanged;
 
         public FilterHelper FilterHelper { get; } = new FilterHelper();
 
+        /// <summary>
+        /// The main window that shows the tab (its code-behind sets it once loaded).
+        /// </summary>
         public Window View { get; set; }
 
+        /// <summary>
+        /// The profile whose properties are shown: the list's current one.
+        /// </summary>
         public object GetDataContextForProperties()
         {
-            return null;
+            return profiles.CurrentItem;
         }
 
+        /// <summary>
+        /// Shows the profile's properties in a dialog like the given one; what OK gives is saved.
+        /// </summary>
         public void PostPropertyEditMessage(Window dialog, VPNProfileModel profile)
         {
+            VPNProfile config = profile.VPNProfileConfig;
+            var message = new Message { KeepAliveTimeout = config.KeepAliveTimeout, ConnectTimeout = config.ConnectTimeout, RetryTimeout = config.RetryTimeout, AccessControlTimeout = config.AccessControlTimeout, MaxRetryAttempts = config.MaxRetryAttempts };
+            var properties = new VPNProfilePropertiesDialog { Owner = dialog.Owner, DataContext = message };
+            if (properties.ShowDialog() == true)
+                LocalConfiguration.SaveVPNProfileProperties(profile, message);
         }
     }
 
@@ -151,28 +223,73 @@ namespace MainApp.Common.Helpers
         {
         }
 
+        /// <summary>
+        /// The listed profiles as context, ID and profile; a Machine profile's ID is negative, as
+        /// the apps hand IDs on (GetSignedProfileId).
+        /// </summary>
         public static IEnumerable<Tuple<VPNProfileContext, int, VPNProfile>> GetVPNProfiles()
         {
-            return new VPNProfileProvider().GetAllProfiles().Select(p => Tuple.Create(p.Context, p.Id, p.VPNProfileConfig)).ToList();
+            return ClientMessaging.VpnProfileProvider.GetAllProfiles().Select(p => Tuple.Create(p.Context, GetSignedProfileId(p.Context, p.Id), p.VPNProfileConfig)).ToList();
         }
 
+        /// <summary>
+        /// The ID of the listed profile that the string ID ("Machine:4") names, negative for a
+        /// Machine profile; 0 when none is.
+        /// </summary>
+        public static int GetSignedProfileId(string stringId)
+        {
+            Tuple<VPNProfileContext, int> key = ClientMessaging.VpnProfileProvider.GetVPNProfileFromStringId(stringId);
+            return key == null ? 0 : GetSignedProfileId(key.Item1, key.Item2);
+        }
+
+        private static int GetSignedProfileId(VPNProfileContext context, int id)
+        {
+            return context == VPNProfileContext.Machine ? -id : id;
+        }
+
+        /// <summary>
+        /// A model of the stored profile; its configuration's default-settings value is the
+        /// stored default mark where the configuration gives none.
+        /// </summary>
         public static VPNProfileModel ConstructVPNProfileModelFromConfiguration(VPNProfile configuration, VPNProfileContext context)
         {
+            configuration.Configuration.DefaultSettings = configuration.Configuration.DefaultSettings ?? configuration.IsDefault;
             return new VPNProfileModel(configuration);
         }
 
+        /// <summary>
+        /// The file's profile, in the User context when user-context profiles are allowed, else
+        /// in the Machine context; InvalidOperationException when the file holds none.
+        /// </summary>
         public static VPNProfileModel ImportVPNProfile(string fileName)
         {
-            return new VPNProfileModel(VPNProfileImportExport.ReadProfileFile(fileName));
+            VPNProfile profile = VPNProfileImportExport.ReadProfileFile(fileName);
+            profile.Context = ClientMessaging.VpnProfileProvider.IsUserContextProfilesEnabled() ? VPNProfileContext.User : VPNProfileContext.Machine;
+            return new VPNProfileModel(profile);
         }
 
         public static void InsertVPNProfile(VPNProfileModel profile)
         {
-            new VPNProfileProvider().CreateProfile(profile);
+            ClientMessaging.VpnProfileProvider.CreateProfile(profile);
         }
 
         public static void ExportVPNProfile(VPNProfileModel profile, string fileName)
         {
+            VPNProfileImportExport.WriteProfileFile(profile.VPNProfileConfig, fileName);
+        }
+
+        /// <summary>
+        /// Stores the timeouts and retries that the properties dialog gave.
+        /// </summary>
+        public static void SaveVPNProfileProperties(VPNProfileModel profile, Message message)
+        {
+            VPNProfile config = profile.VPNProfileConfig;
+            config.KeepAliveTimeout = message.KeepAliveTimeout;
+            config.ConnectTimeout = message.ConnectTimeout;
+            config.RetryTimeout = message.RetryTimeout;
+            config.AccessControlTimeout = message.AccessControlTimeout;
+            config.MaxRetryAttempts = message.MaxRetryAttempts;
+            ClientMessaging.VpnProfileProvider.SaveProfile(profile);
         }
     }
 }

@@ -57,6 +57,7 @@ namespace MainApp.Views.Subviews
             Double.TryParse(this.MaxRetryAttemptsText.Text, out MaxRetryDbValue);
 
             message.MaxRetryAttempts = ((int)MaxRetryDbValue);
+            this.DialogResult = true;
         }
 
     }
