@@ -123,6 +123,12 @@ namespace MainApp.ViewModel
             };
             SelectedTabViewModel = tabViewModels[0];
             Messenger.Default.Register<Message>(this, Messenger_Default_Register);
+            // What the VPN tab asks of the window: toasts, messages with buttons, the log and the
+            // status view.
+            ClientMessaging.AttachListener<ShowToastMessage>(this, toast => DispatcherHelper.CheckBeginInvokeOnUI(() => Dialogs.ShowToast(toast)));
+            Messenger.Default.Register<Message>(this, message => DispatcherHelper.CheckBeginInvokeOnUI(() => Dialogs.ShowMessage(message)));
+            ClientMessaging.AttachListener<OpenLogAction>(this, OpenLog);
+            ClientMessaging.AttachListener<ShowStatusScreenCommand>(this, () => SelectedTabViewModel = tabViewModels[0]);
             ClientMessaging.SendMessage(new ProfilesLoaded());
             ClientMessaging.VpnProfileProvider.StartExternalMonitoring();
             ClientMessaging.VpnStatusProvider.Start();
@@ -139,6 +145,17 @@ namespace MainApp.ViewModel
             foreach (ViewModelBase tab in tabViewModels)
                 tab.Cleanup();
             Cleanup();
+        }
+
+        /// <summary>
+        /// Opens the app's log file, when its logging writes one.
+        /// </summary>
+        private void OpenLog()
+        {
+            string logFile = LogManager.Configuration?.AllTargets.OfType<NLog.Targets.FileTarget>()
+                .Select(target => target.FileName.Render(LogEventInfo.CreateNullEvent())).FirstOrDefault();
+            if (logFile != null && File.Exists(logFile))
+                System.Diagnostics.Process.Start(logFile);
         }
 
         void OnSessionSwitch(object sender, EventArgs e)

@@ -684,6 +684,8 @@ namespace MainApp.ViewModel
                         {
                             ClientMessaging.SendMessage(new ConnectionUnsuccessful());
                             ClientMessaging.SendMessage(new ShowToastMessage(NACToast.INIT.DISMISSWITHBUTTON, "Connection failed", string.Format("Your connection to {0} was unable to establish an encrypted session", this.ConnectedVPNProfileName)));
+                            if (vpnServiceStatus.IsError != 0)
+                                ClientMessaging.SendMessage(new ConnectionError());
                             ConnectedVPNProfileID = 0;
                         }
                     }

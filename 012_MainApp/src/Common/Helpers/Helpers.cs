@@ -65,9 +65,12 @@ namespace MainApp.Common.Helpers
 
     public static class ViewElementHelpers
     {
+        /// <summary>
+        /// The element's window; the main window for an element that is in none yet.
+        /// </summary>
         public static DependencyObject GetWindow(DependencyObject element)
         {
-            return Window.GetWindow(element);
+            return Window.GetWindow(element) ?? Application.Current.MainWindow;
         }
     }
 

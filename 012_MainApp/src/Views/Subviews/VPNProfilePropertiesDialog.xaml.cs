@@ -22,7 +22,7 @@ namespace MainApp.Views.Subviews
 
         /// <summary>
         /// Copies each timeout and retry field from the text boxes into the bound Message; the
-        /// DataContext must be a Message or the cast throws.
+        /// DataContext must be a Message or the cast throws. OK then closes the dialog.
         /// </summary>
         private void Validate(object sender, RoutedEventArgs e)
         {
