@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using MainApp.Common.Helpers;
+using Microsoft.Win32;
+using Obsavio.NetworkAccessClient.Common.Config;
+using Obsavio.NetworkAccessClient.Common.Config.Utils;
+using Obsavio.NetworkAccessClient.Common.Helpers;
+using Obsavio.NetworkAccessClient.Common.UI;
+using Obsavio.NetworkAccessClient.Common.UI.Model;
+using Xunit;
+using Message = MainApp.Helpers.MessageBuilder.Message;
+
+namespace MainApp.Tests
+{
+    /// <summary>
+    /// The VPN tab's jobs through the helpers, providers and service calls that its view model
+    /// makes (the view model itself holds WPF types), with the providers that MainViewModel hands
+    /// on through ClientMessaging. Each test leaves the client's registry keys as it found them.
+    /// </summary>
+    [Collection("MainApp")]
+    public class VpnTabTests : IDisposable
+    {
+        private const string ClientKey = @"Software\Obsavio";
+        private readonly ServiceFixture f;
+        private readonly bool machineKeyExisted = KeyExists(RegUtils.GetNativeLocalMachineBaseKey());
+        private readonly bool userKeyExisted = KeyExists(Registry.CurrentUser);
+        private readonly VPNProfileProvider profiles = new VPNProfileProvider();
+
+        public VpnTabTests(ServiceFixture fixture)
+        {
+            f = fixture;
+            ClientMessaging.VpnProfileProvider = profiles;
+            ClientMessaging.ConnectionHelper = new VPNConnectionHelper(f.Connection);
+        }
+
+        private static bool KeyExists(RegistryKey hive)
+        {
+            using (RegistryKey key = hive.OpenSubKey(ClientKey))
+                return key != null;
+        }
+
+        public void Dispose()
+        {
+            if (!machineKeyExisted)
+                RegUtils.GetNativeLocalMachineBaseKey().DeleteSubKeyTree(ClientKey, false);
+            if (!userKeyExisted)
+                Registry.CurrentUser.DeleteSubKeyTree(ClientKey, false);
+        }
+
+        private VPNProfileModel Store(VPNProfileContext context, string name, string server)
+        {
+            var model = new VPNProfileModel(context) { Description = name };
+            model.VPNProfileConfig.ServerAddress = server;
+            profiles.CreateProfile(model);
+            return model;
+        }
+
+        [Fact]
+        public void ProfileList_HoldsBothContexts_AndTheFilterNarrowsItByNameOrServer()
+        {
+            Store(VPNProfileContext.Machine, "Head office", "vpn.example.com");
+            Store(VPNProfileContext.User, "Home", "home.example.net");
+            var listed = ClientMessaging.VpnProfileProvider.GetAllProfiles().ToList();
+            var filter = new FilterHelper();
+            Func<string, string[]> shown = text => listed.Where(p => filter.IsMatchingFilter(p.VPNProfileConfig, text)).Select(p => p.Description).ToArray();
+
+            Assert.Equal(new[] { "Head office", "Home" }, shown(""));
+            Assert.Equal(new[] { "Head office" }, shown("OFFICE"));
+            Assert.Equal(new[] { "Home" }, shown(" example.net"));
+            Assert.Empty(shown("branch"));
+        }
+
+        [Fact]
+        public void EditProperties_StoresTheDialogsTimeoutsAndRetries()
+        {
+            VPNProfileModel model = Store(VPNProfileContext.User, "Home", "home.example.net");
+
+            LocalConfiguration.SaveVPNProfileProperties(model, new Message { KeepAliveTimeout = 30, ConnectTimeout = 20, RetryTimeout = 10, AccessControlTimeout = 60, MaxRetryAttempts = 3 });
+
+            VPNProfile stored = new VPNProfiles().GetProfileById(VPNProfileContext.User, model.Id);
+            Assert.Equal(new[] { 30, 20, 10, 60, 3 }, new[] { stored.KeepAliveTimeout, stored.ConnectTimeout, stored.RetryTimeout, stored.AccessControlTimeout, stored.MaxRetryAttempts });
+            Assert.Equal("Home", stored.Name);
+        }
+
+        [Fact]
+        public void ExportThenImport_StoresACopyWithoutTheCertificate_InTheAllowedContext()
+        {
+            VPNProfileModel model = Store(VPNProfileContext.Machine, "Head office", "vpn.example.com");
+            model.VPNProfileConfig.CertificateThumbprint = "AB12";
+            string file = Path.GetTempFileName();
+            try
+            {
+                model.VPNProfileConfig.SetCertificate(null);
+                LocalConfiguration.ExportVPNProfile(model, file);
+                VPNProfileModel imported = LocalConfiguration.ImportVPNProfile(file);
+                LocalConfiguration.InsertVPNProfile(imported);
+
+                Assert.Equal(VPNProfileContext.Machine, imported.Context);
+                Assert.NotEqual(model.Id, imported.Id);
+                VPNProfile stored = new VPNProfiles().GetProfileById(VPNProfileContext.Machine, imported.Id);
+                Assert.Equal("Head office", stored.Name);
+                Assert.Equal("vpn.example.com", stored.ServerAddress);
+                Assert.Equal("", stored.CertificateThumbprint);
+
+                File.WriteAllText(file, "not a profile");
+                Assert.Throws<InvalidOperationException>(() => LocalConfiguration.ImportVPNProfile(file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void Shortcuts_NameEachProfileByItsStringId_WhichGivesTheSignedIdToConnect()
+        {
+            VPNProfileModel machine = Store(VPNProfileContext.Machine, "Head office", "vpn.example.com");
+            VPNProfileModel user = Store(VPNProfileContext.User, "Home", "home.example.net");
+
+            string iconDir = ShortCutHelpers.CreateIcons(new[] { machine, user });
+            try
+            {
+                string[] stringIds = Directory.GetFiles(iconDir, "*.ico").Select(icon => Path.GetFileNameWithoutExtension(icon).Replace('.', ':')).OrderBy(id => id).ToArray();
+                Assert.Equal(new[] { "Machine:" + machine.Id, "User:" + user.Id }, stringIds);
+                Assert.Equal(new[] { -machine.Id, user.Id }, stringIds.Select(LocalConfiguration.GetSignedProfileId));
+                Assert.Equal(0, LocalConfiguration.GetSignedProfileId("Machine:999"));
+            }
+            finally
+            {
+                Directory.Delete(iconDir, true);
+            }
+        }
+
+        [Fact]
+        public void ConnectById_FindsTheProfileOfTheSignedId_AndTheStatusNamesIt_UntilDisconnected()
+        {
+            Store(VPNProfileContext.User, "Home", "home.example.net");
+            VPNProfileModel machine = Store(VPNProfileContext.Machine, "Head office", "vpn.example.com");
+            var raised = new ConcurrentQueue<IVPNServiceStatus>();
+            var status = new VPNServiceStatusProvider();
+            status.StatusChanged += raised.Enqueue;
+            status.Start();
+            try
+            {
+                var found = LocalConfiguration.GetVPNProfiles().First(p => p.Item2 == -machine.Id);
+                VPNProfileModel model = LocalConfiguration.ConstructVPNProfileModelFromConfiguration(found.Item3, found.Item1);
+                Assert.True(model.VPNProfileConfig.Configuration.DefaultSettings.HasValue);
+                Assert.False(ClientMessaging.ConnectionHelper.IsVPNConnected);
+
+                ClientMessaging.ConnectionHelper.Connect(model.VPNProfileConfig);
+                Assert.True(WaitFor(() => status.Status.ConnectState == VPNServiceStatusConnectState.Connected));
+                Assert.Equal("Head office", status.Status.ProfileName);
+                Assert.Equal(VPNServiceStatusProfileContext.Machine, status.Status.ProfileContext);
+                Assert.True(ClientMessaging.ConnectionHelper.IsVPNConnected);
+
+                ClientMessaging.ConnectionHelper.DisconnectFormVPN();
+                Assert.True(WaitFor(() => status.Status.ConnectState == VPNServiceStatusConnectState.Disconnected));
+                Assert.Equal(0, status.Status.IsError);
+                Assert.Contains(raised, s => s.ConnectState == VPNServiceStatusConnectState.Connecting);
+            }
+            finally
+            {
+                status.Stop();
+            }
+        }
+
+        private static bool WaitFor(Func<bool> condition)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed.TotalSeconds < 10)
+                Thread.Sleep(50);
+            return condition();
+        }
+    }
+}
