@@ -478,7 +478,7 @@ namespace MainApp.ViewModel
                     // The shortcut argument carries the numeric handle of this process's mutex.
                     // The finally block runs even if taking the mutex failed.
                     ShortCutHelpers.CreateShortcuts(iconDir, dir, "" + " /mutex_handle:" + mutex.Handle.ToInt32());
-                    Marshal.Release(mutex.Handle);
+                    mutex.Close();
                 }
             };
             Task task = new Task(action);
@@ -528,7 +528,7 @@ namespace MainApp.ViewModel
                 finally
                 {
                     ShortCutHelpers.CreateShortcuts(iconDir, dir, "" + " /mutex_handle:" + mutex.Handle.ToInt32());
-                    System.Runtime.InteropServices.Marshal.Release(mutex.Handle);
+                    mutex.Close();
                 }
             };
             Task task = new Task(action);
