@@ -12,10 +12,13 @@ namespace VPNService
             service.Start();
             Console.WriteLine("VPNService stand-in listening on 127.0.0.1:8132.");
             Console.WriteLine("Type a connect state (name or number of EVPNConnectState) to announce it to the clients.");
+            Console.WriteLine("Health state: 'health <file>' or 'health <name>=<value>'; rulesets: 'ruleset <CmdFwGetRuleset* command> <file>'.");
 
             string line;
             while ((line = Console.ReadLine()) != null)
             {
+                if (service.Health.Command(line))
+                    continue;
                 EVPNConnectState state;
                 if (!Enum.TryParse(line.Trim(), true, out state))
                     continue;

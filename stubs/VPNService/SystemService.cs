@@ -27,6 +27,8 @@ namespace VPNService
 
         public EVPNConnectState ConnectState { get; set; }
 
+        public HealthState Health { get; } = new HealthState();
+
         public void Start()
         {
             m_listener = new TcpListener(IPAddress.Loopback, 8132);
@@ -136,6 +138,15 @@ namespace VPNService
                     break;
                 case VPNCommands.CmdStatus:
                     reply.Int32Val = (int)ConnectState;
+                    break;
+                case VPNCommands.CmdGetHealthstateFromFile:
+                case VPNCommands.CmdGetHealthstateFromDownloadFile:
+                case VPNCommands.CmdGetHealthstateParseClientInfo:
+                case VPNCommands.CmdFwGetRuleset:
+                case VPNCommands.CmdFwGetRulesetPolsrv:
+                case VPNCommands.CmdFwGetRulesetPolsrvVpn:
+                case VPNCommands.CmdFwGetRulesetPolsrvQuarantine:
+                    Health.Answer(request, reply);
                     break;
                 default:
                     return;
