@@ -101,21 +101,21 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string AM_ClientOrigin_CurrentUser {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_ClientOrigin_CurrentUser", resourceCulture);
             }
         }
         
         public static string AM_ClientOrigin_LocalComputer {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_ClientOrigin_LocalComputer", resourceCulture);
             }
         }
         
         public static string AM_ClientOrigin_VPN {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_ClientOrigin_VPN", resourceCulture);
             }
         }
         
@@ -171,49 +171,49 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string AM_HealthEngine_Update {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_HealthEngine_Update", resourceCulture);
             }
         }
         
         public static string AM_HealthStatus_Healthy {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_HealthStatus_Healthy", resourceCulture);
             }
         }
         
         public static string AM_HealthStatus_InProbation {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_HealthStatus_InProbation", resourceCulture);
             }
         }
         
         public static string AM_HealthStatus_NotRestricted {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_HealthStatus_NotRestricted", resourceCulture);
             }
         }
         
         public static string AM_HealthStatus_Restricted {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_HealthStatus_Restricted", resourceCulture);
             }
         }
         
         public static string AM_HealthStatus_Unhealthy {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_HealthStatus_Unhealthy", resourceCulture);
             }
         }
         
         public static string AM_HealthStatus_Untrusted {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_HealthStatus_Untrusted", resourceCulture);
             }
         }
         
@@ -234,7 +234,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string AM_PersonalFirewall_Enable {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_PersonalFirewall_Enable", resourceCulture);
             }
         }
         
@@ -262,7 +262,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string AM_RegistryCheck {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_RegistryCheck", resourceCulture);
             }
         }
         
@@ -276,70 +276,70 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string AM_Unknown {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_Unknown", resourceCulture);
             }
         }
         
         public static string AM_WindowsSystem_Update {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_WindowsSystem_Update", resourceCulture);
             }
         }
         
         public static string AM_Wsc_DiskEncryption_Enable {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_Wsc_DiskEncryption_Enable", resourceCulture);
             }
         }
         
         public static string AM_Wsc_Firewall_Enable {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_Wsc_Firewall_Enable", resourceCulture);
             }
         }
         
         public static string AM_Wsc_InternetSecuritySettings {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_Wsc_InternetSecuritySettings", resourceCulture);
             }
         }
         
         public static string AM_Wsc_Service_Enable {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_Wsc_Service_Enable", resourceCulture);
             }
         }
         
         public static string AM_Wsc_SpywareProtect_Enable {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_Wsc_SpywareProtect_Enable", resourceCulture);
             }
         }
         
         public static string AM_Wsc_UAC_Enable {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_Wsc_UAC_Enable", resourceCulture);
             }
         }
         
         public static string AM_Wsc_VirusProtect_Enable {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_Wsc_VirusProtect_Enable", resourceCulture);
             }
         }
         
         public static string AM_Wsc_WinUpd_Enable {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AM_Wsc_WinUpd_Enable", resourceCulture);
             }
         }
         

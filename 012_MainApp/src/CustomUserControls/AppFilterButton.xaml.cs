@@ -31,8 +31,14 @@ namespace MainApp.CustomUserControls
         internal ArrowButton parent;
         #endregion
 
+        public ArrowButton()
+        {
+            InitializeComponent();
+        }
+
         private void onClick(object e, RoutedEventArgs o)
         {
+            Click?.Invoke(this, o);
         }
 
 

@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading.Tasks;
+using MainApp.Constants.Health;
 using MainApp.ViewModel.TabSettings;
 using NLog;
+using Obsavio.NetworkAccessClient.Common.IPC;
+using Obsavio.NetworkAccessClient.Common.Styling.Languages;
 
 /* In scope of namespace MainApp.Models */
 
@@ -134,9 +139,18 @@ namespace MainApp.Models
         private string vpnLastFailReason;
         private string vpnLastGoodReason;
 
+        private const int ReplyTimeoutMs = 5000;
+
+        private readonly ServiceConnection connection;
+
+        public HealthDataProvider(ServiceConnection connection)
+        {
+            this.connection = connection;
+        }
+
         /// <summary>
-        /// This returns a new, empty HealthModel on each call, and none of the cached reply or
-        /// state fields are read.
+        /// The health state that the service holds, with its access-control information, its
+        /// rulesets and the VPN connection state. Boxes stay unknown when the service does not answer.
         /// </summary>
         public HealthModel GetHealthData() // handles the checking of service states (healthcheck, pfw, wsc)
         {
@@ -144,6 +158,7 @@ namespace MainApp.Models
             HealthModel model = new HealthModel();
             logger.Trace("HealthDataProvider::GetHealthData() - Created internal HealthModel object.");
 
+            Fill(model, Ask(VPNCommands.CmdGetHealthstateFromFile));
             return model;
         }
 
@@ -152,9 +167,123 @@ namespace MainApp.Models
             return Task.Run(() => GetHealthData());
         }
 
+        /// <summary>
+        /// Validates now: the service evaluates the health again. Null when it does not answer.
+        /// </summary>
         public Task<HealthModel> GetPostureInformationFromDSProxyAsync()
         {
-            return Task.Run(() => GetHealthData());
+            return Task.Run(() =>
+            {
+                VPNIPCMessage reply = Ask(VPNCommands.CmdGetHealthstateFromDownloadFile);
+                if (reply == null)
+                    return null;
+                HealthModel model = new HealthModel();
+                Fill(model, reply);
+                return model;
+            });
+        }
+
+        private VPNIPCMessage Ask(VPNCommands command)
+        {
+            return connection.SendMessage(new VPNIPCMessage { Command = command }, ReplyTimeoutMs);
+        }
+
+        /// <summary>
+        /// The health reply holds the state and the health actions still required; each box
+        /// shows whether its action is among them.
+        /// </summary>
+        private void Fill(HealthModel model, VPNIPCMessage healthReply)
+        {
+            lastHACheckReply = healthReply;
+            EHAHealthState state = healthReply == null ? EHAHealthState.HealthstateUnknown : (EHAHealthState)healthReply.Int32Val;
+            ulong actions = 0;
+            if (healthReply != null)
+                ulong.TryParse(healthReply.StringVal, out actions);
+            bool known = state == EHAHealthState.HealthstateOk || state == EHAHealthState.HealthstateFail || state == EHAHealthState.HealthstateUntrusted;
+
+            model.OverallResult = state == EHAHealthState.HealthstateOk ? PostureResult.Pass : known ? PostureResult.Fail : PostureResult.Unknown;
+            model.StatusIndicator = state == EHAHealthState.HealthstateOk ? MonitorState.SUCCESS : state == EHAHealthState.HealthstateUntrusted ? MonitorState.WARNING : known ? MonitorState.FAIL : MonitorState.DEFAULT;
+            model.StatusText = model.HealthStateText = Text(state);
+
+            void Box(ulong action, bool security, string actionText, Action<int, string, string> set)
+            {
+                bool required = (actions & action) != 0;
+                MonitorState box = !known ? MonitorState.UNKNOWN : security ? (required ? MonitorState.NOT_SECURE : MonitorState.SECURE) : (required ? MonitorState.DISABLED : MonitorState.ENABLED);
+                set(box.Value, box.Text, required ? actionText : "");
+                HealthSource source = new HealthSource { Result = !known ? Result.Evaluating : required ? Result.Fail : Result.Pass, RequiredMode = MonitorState.IsFirewallAction(action) ? ResultMode.Critical : ResultMode.Info };
+                model.SourceResults.Add(new HealthSourceResult { Source = source });
+            }
+            Box(MonitorState.WscActions.HEALTH_ACTION_WSC_WSC_ENABLE_MANUAL, false, Resources.AM_Wsc_Service_Enable, (i, t, a) => { model.ServiceIndicator = i; model.ServiceText = t; model.ServiceActionText = a; });
+            Box(MonitorState.WscActions.HEALTH_ACTION_WSC_FW_ENABLE_MANUAL, false, Resources.AM_Wsc_Firewall_Enable, (i, t, a) => { model.FirewallIndicator = i; model.FirewallText = t; model.FirewallActionText = a; });
+            Box(MonitorState.WscActions.HEALTH_ACTION_WSC_UPDATE_ENABLE_MANUAL, false, Resources.AM_Wsc_WinUpd_Enable, (i, t, a) => { model.WinUpdlIndicator = i; model.WinUpdText = t; model.WinUpdActionText = a; });
+            Box(MonitorState.WscActions.HEALTH_ACTION_WSC_AV_ENABLE_MANUAL, false, Resources.AM_Wsc_VirusProtect_Enable, (i, t, a) => { model.VirusProtectionlIndicator = i; model.VirusProtectionText = t; model.VirusProtectionActionText = a; });
+            Box(MonitorState.WscActions.HEALTH_ACTION_WSC_AS_ENABLE_MANUAL, false, Resources.AM_Wsc_SpywareProtect_Enable, (i, t, a) => { model.SpywareProtectionIndicator = i; model.SpywareProtectionText = t; model.SpywareProtectionActionText = a; });
+            Box(MonitorState.WscActions.HEALTH_ACTION_WSC_INTERNET_ENABLE_MANUAL, true, Resources.AM_Wsc_InternetSecuritySettings, (i, t, a) => { model.InternetSecSettsIndicator = i; model.InternetSecSettsText = t; model.InternetSecSettsActionText = a; });
+            Box(MonitorState.WscActions.HEALTH_ACTION_WSC_UAC_ENABLE_MANUAL, false, Resources.AM_Wsc_UAC_Enable, (i, t, a) => { model.UACIndicator = i; model.UACText = t; model.UACActionText = a; });
+            Box(MonitorState.WscActions.HEALTH_ACTION_WSC_DISKENC_ENABLE_MANUAL, false, Resources.AM_Wsc_DiskEncryption_Enable, (i, t, a) => { model.DiskEncryptionIndicator = i; model.DiskEncryptionText = t; model.DiskEncryptionActionText = a; });
+            Box(MonitorState.PfwActions.HEALTH_ACTION_PFW_ENABLE_MANUAL, false, Resources.AM_PersonalFirewall_Enable, (i, t, a) => { model.BarFirewallStatusIndicator = i; model.BarFirewallStatusText = t; model.BarFirewallActionText = a; });
+            Box(MonitorState.HealthActions.HEALTH_ACTION_HEALTH_ENGINE_UPDATE, true, Resources.AM_HealthEngine_Update, (i, t, a) => { model.VersionText = t; model.VersionActionText = a; });
+            Box(MonitorState.HealthActions.HEALTH_ACTION_HEALTH_REGISTRY_REPAIR, true, Resources.AM_RegistryCheck, (i, t, a) => { model.RegistryCheckIndicator = i; model.RegistryCheckText = t; model.RegistryCheckActionText = a; });
+            Box(MonitorState.HealthActions.HEALTH_ACTION_HEALTH_REQUIRED_SECURITY_UDPATE, true, Resources.AM_WindowsSystem_Update, (i, t, a) => { model.WindowsSystemStatusIndicator = i; model.WindowsSystemStatusText = t; model.WindowsSystemActionText = a; });
+
+            MonitorState vpn = GetConnectionStatus() ? MonitorState.ENABLED : MonitorState.DISABLED;
+            model.OverVPNIndicator = vpn.Value;
+            model.OverVPNText = vpn.Text;
+
+            // the access-control information: the isolation state and the client's "name=value" lines
+            VPNIPCMessage info = Ask(VPNCommands.CmdGetHealthstateParseClientInfo);
+            EHAIsolationState isolation = info == null ? EHAIsolationState.IsolationstateUnknown : (EHAIsolationState)info.Int32Val;
+            model.AccControlResult = (AccControlResult)isolation;
+            model.AccessControlText = Text(isolation);
+            Dictionary<string, string> values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            foreach (string line in (info?.StringVal ?? "").Split('\n').Where(l => l.Contains('=')))
+                values[line.Substring(0, line.IndexOf('=')).Trim()] = line.Substring(line.IndexOf('=') + 1).Trim();
+            string Value(string name) => values.TryGetValue(name, out string v) ? v : "";
+            model.Hostname = Value("hostname");
+            model.Username = Value("username");
+            model.Sid = Value("sid");
+            model.Rulename = Value("rule");
+            EHAClientOrigin origin;
+            Enum.TryParse(Value("origin"), true, out origin);
+            model.ClientOrigin = model.ClientTypeText = Text(origin);
+
+            VPNIPCMessage ruleset = Ask(VPNCommands.CmdFwGetRulesetPolsrv);
+            model.RulesetText = ruleset?.StringVal;
+            model.RulesetHashValueText = ruleset?.StringVal2;
+            model.QuarRulesetHashValueText = Ask(VPNCommands.CmdFwGetRulesetPolsrvQuarantine)?.StringVal2;
+        }
+
+        private static string Text(EHAHealthState state)
+        {
+            switch (state)
+            {
+                case EHAHealthState.HealthstateOk: return Resources.AM_HealthStatus_Healthy;
+                case EHAHealthState.HealthstateFail: return Resources.AM_HealthStatus_Unhealthy;
+                case EHAHealthState.HealthstateUntrusted: return Resources.AM_HealthStatus_Untrusted;
+                default: return Resources.AM_Unknown;
+            }
+        }
+
+        private static string Text(EHAIsolationState isolation)
+        {
+            switch (isolation)
+            {
+                case EHAIsolationState.IsolationstateNotrestricted: return Resources.AM_HealthStatus_NotRestricted;
+                case EHAIsolationState.IsolationstateInprobation: return Resources.AM_HealthStatus_InProbation;
+                case EHAIsolationState.IsolationstateRestrictedaccess: return Resources.AM_HealthStatus_Restricted;
+                default: return Resources.AM_Unknown;
+            }
+        }
+
+        private static string Text(EHAClientOrigin origin)
+        {
+            switch (origin)
+            {
+                case EHAClientOrigin.ClientoriginLocalcomputer: return Resources.AM_ClientOrigin_LocalComputer;
+                case EHAClientOrigin.ClientoriginCurrentuser: return Resources.AM_ClientOrigin_CurrentUser;
+                case EHAClientOrigin.ClientoriginVpn: return Resources.AM_ClientOrigin_VPN;
+                default: return Resources.AM_Unknown;
+            }
         }
 
         /// <summary>
@@ -164,7 +293,7 @@ namespace MainApp.Models
         public bool GetConnectionStatus()
         {
             logger.Trace("HealthDataProvider::GetConnectionStatus()");
-            var vpnstatus = App.SvcConnection.SendMessage(new VPNIPCMessage { Command = VPNCommands.CmdStatus }, 5000);
+            var vpnstatus = Ask(VPNCommands.CmdStatus);
             // Any other status, including a transitional one, counts as not connected.
             if (vpnstatus == null || vpnstatus.Int32Val != (int)EVPNConnectState.ConnectstateConnected)
             {

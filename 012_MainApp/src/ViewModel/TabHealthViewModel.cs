@@ -71,8 +71,21 @@ namespace MainApp.ViewModel
         }
         public TabHealthViewModel()
         {
-            
+            logger = LogManager.GetLogger("TabHealthViewModel");
+            EnableHealthBoxes = true;
+            this.healthDataProvider = new HealthDataProvider(App.SvcConnection);
+            this.HealthValidateCommand = new AsyncCommand(this.ValidateAsync);
+            this.AccessControlDialogCommand = new RelayCommand(this.OpenAccessControlDialogWindow);
+            this.RulesetDialogCommand = new RelayCommand(this.OpenRulesetDialogWindow);
+            Messenger.Default.Register<MainApp.Helpers.MessageBuilder.Message>(this, Messenger_Default_Register);
+
+            // the boxes show the service's health state at once, then refresh on the timer
+            _ = this.GetPostureInformationAsync(false);
+            this.autoRefreshTimer = new AsyncDispatcherTimer(TimeSpan.FromSeconds(AutoRefreshSeconds), () => this.GetPostureInformationAsync(false));
+            this.autoRefreshTimer.Start();
         }
+
+        private const int AutoRefreshSeconds = 10;
         public HealthModel HealthModel
         {
             get
@@ -169,9 +182,35 @@ namespace MainApp.ViewModel
             return true;
         }
         
+        /// <summary>
+        /// Validate now: the service evaluates the health again and the boxes follow its answer.
+        /// </summary>
+        private async Task ValidateAsync()
+        {
+            if (await this.GetPostureInformationAsync() != null)
+            {
+                isValidationRequired = false;
+                this.RecordButtonEnable();
+            }
+        }
+
         private void RecordButtonEnable()
         {
             this.recordButtonEnable = this.CheckIfButtonShouldBeEnabled();
+        }
+
+        private void OpenAccessControlDialogWindow()
+        {
+            var dialog = new AccessControlInfoDialog
+            {
+                Owner = Application.Current.MainWindow,
+                DataContext = HealthModel,
+                ResizeMode = ResizeMode.NoResize,
+                ShowInTaskbar = false,
+                WindowStartupLocation = WindowStartupLocation.CenterOwner
+            };
+
+            dialog.ShowDialog();
         }
 
         private void OpenRulesetDialogWindow()
@@ -181,6 +220,7 @@ namespace MainApp.ViewModel
             var ovm = new RulesetInfoDialog
             {
                 Owner = Application.Current.MainWindow,
+                DataContext = HealthModel,
                 ResizeMode = ResizeMode.NoResize,
                 ShowInTaskbar = false,
                 WindowStartupLocation = WindowStartupLocation.CenterOwner

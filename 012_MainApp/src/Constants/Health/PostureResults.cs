@@ -1,19 +1,24 @@
 namespace MainApp.Constants.Health
 {
     /// <summary>
-    /// The overall result of a health (posture) validation.
+    /// The overall result of a health (posture) validation, from the service's health state.
     /// </summary>
     public enum PostureResult
     {
-        Pass
+        Unknown,
+        Pass,
+        Fail
     }
 
     /// <summary>
-    /// The result of the access-control check.
+    /// The result of the access-control check: the service's isolation state.
     /// </summary>
     public enum AccControlResult
     {
-        Pass
+        Unknown = (int)EHAIsolationState.IsolationstateUnknown,
+        Pass = (int)EHAIsolationState.IsolationstateNotrestricted,
+        Probation = (int)EHAIsolationState.IsolationstateInprobation,
+        Fail = (int)EHAIsolationState.IsolationstateRestrictedaccess
     }
 
     /// <summary>
@@ -22,6 +27,7 @@ namespace MainApp.Constants.Health
     public enum Result
     {
         Pass,
+        Fail,
         Info,
         Evaluating
     }

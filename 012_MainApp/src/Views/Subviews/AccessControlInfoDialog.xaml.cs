@@ -12,5 +12,10 @@ namespace MainApp.Views.Subviews
         {
             InitializeComponent();
         }
+
+        private void OKButton_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
     }
 }
