@@ -207,7 +207,7 @@ namespace MainApp.Models
 
             void Box(ulong action, bool security, string actionText, Action<int, string, string> set)
             {
-                bool required = (actions & action) != 0;
+                bool required = known && (actions & action) != 0;
                 MonitorState box = !known ? MonitorState.UNKNOWN : security ? (required ? MonitorState.NOT_SECURE : MonitorState.SECURE) : (required ? MonitorState.DISABLED : MonitorState.ENABLED);
                 set(box.Value, box.Text, required ? actionText : "");
                 HealthSource source = new HealthSource { Result = !known ? Result.Evaluating : required ? Result.Fail : Result.Pass, RequiredMode = MonitorState.IsFirewallAction(action) ? ResultMode.Critical : ResultMode.Info };
