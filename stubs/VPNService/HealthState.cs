@@ -77,7 +77,7 @@ namespace VPNService
             return false;
         }
 
-        public static bool IsRuleset(VPNCommands command)
+        private static bool IsRuleset(VPNCommands command)
         {
             return command >= VPNCommands.CmdFwGetRuleset && command <= VPNCommands.CmdFwGetRulesetPolsrvQuarantine;
         }
