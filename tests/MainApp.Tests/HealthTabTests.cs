@@ -13,36 +13,18 @@ using Xunit;
 
 namespace MainApp.Tests
 {
-    /// <summary>One stand-in service and one connection as the main app: PlbClient is a singleton on a fixed port.</summary>
-    public sealed class HealthServiceFixture : IDisposable
-    {
-        public readonly SystemService Service = new SystemService();
-        public readonly ServiceConnection Connection;
-
-        public HealthServiceFixture()
-        {
-            Service.Start();
-            Connection = new ServiceConnection(VPNIdentities.IdMainApp, m => { });
-            Connection.Connect();
-        }
-
-        public void Dispose()
-        {
-            Service.Stop();
-        }
-    }
-
     /// <summary>
     /// The Health tab's jobs through HealthDataProvider, as TabHealthViewModel calls it (its
     /// class holds WPF types, so it is not loaded here).
     /// </summary>
-    public class HealthTabTests : IClassFixture<HealthServiceFixture>, IDisposable
+    [Collection("MainApp")]
+    public class HealthTabTests : IDisposable
     {
-        private readonly HealthServiceFixture f;
+        private readonly ServiceFixture f;
         private readonly HealthDataProvider provider;
         private readonly string healthFile = Path.GetTempFileName();
 
-        public HealthTabTests(HealthServiceFixture fixture)
+        public HealthTabTests(ServiceFixture fixture)
         {
             f = fixture;
             provider = new HealthDataProvider(f.Connection);
@@ -84,6 +66,7 @@ namespace MainApp.Tests
 
             f.Service.ConnectState = EVPNConnectState.ConnectstateConnecting;
             Assert.Equal("Disabled", (await provider.UpdatePostureInformationFromDSProxy()).OverVPNText);
+            f.Service.ConnectState = EVPNConnectState.ConnectstateDisconnected;
         }
 
         [Fact]

@@ -651,10 +651,10 @@ namespace MainApp.ViewModel
         public void VPNStatusChanged(IVPNServiceStatus vpnServiceStatus)
         {
             //Should only be connecting (0)  after a full connection, otherwise it could be a restoring state, if so don't update UI
-            if (((int)vpnServiceStatus.ConnectState == 0 && this.connectedVPNProfileId > 0) || (int)vpnServiceStatus.ConnectState == 1 || (int)vpnServiceStatus.ConnectState == 6 || (int)vpnServiceStatus.ConnectState == 2)
+            if ((vpnServiceStatus.ConnectState == VPNServiceStatusConnectState.Connecting && this.connectedVPNProfileId > 0) || vpnServiceStatus.ConnectState == VPNServiceStatusConnectState.Connected || vpnServiceStatus.IsError != 0)
             {
                 {
-                    bool connectionSuccessful = (int)vpnServiceStatus.ConnectState == 1 || (int)vpnServiceStatus.ConnectState == 6;
+                    bool connectionSuccessful = vpnServiceStatus.ConnectState == VPNServiceStatusConnectState.Connected;
                     if (connectionSuccessful)
                     {
                         {
@@ -693,11 +693,11 @@ namespace MainApp.ViewModel
                 {
                     // The status is copied into a local so the queued delegate uses the value seen
                     // when the event was raised.
-                    var _currentVPNStatus = (int)vpnServiceStatus.ConnectState;
+                    var _currentVPNStatus = vpnServiceStatus.ConnectState;
                     DispatcherHelper.UIDispatcher.BeginInvoke(
                         System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate ()
                         {
-                            if (_currentVPNStatus == 1 || _currentVPNStatus == 6)
+                            if (_currentVPNStatus == VPNServiceStatusConnectState.Connected)
                             {
                                 // By the time this delegate runs the helper may no longer report a
                                 // connection. In that case the menus are left untouched rather
@@ -723,7 +723,7 @@ namespace MainApp.ViewModel
                 }
                 else
                 {
-                    if ((int)vpnServiceStatus.ConnectState == 1 || (int)vpnServiceStatus.ConnectState == 6)
+                    if (vpnServiceStatus.ConnectState == VPNServiceStatusConnectState.Connected)
                     {
                         this.DisconnectMenuItemEnabled = true;
                         this.ConnectMenuItemEnabled = false;
