@@ -37,6 +37,8 @@ namespace VPNService
 
         public EVPNConnectState ConnectState { get; set; }
 
+        public HealthState Health { get; } = new HealthState();
+
         /// <summary>
         /// The master password that the apps ask for before they open; none when null or empty.
         /// </summary>
@@ -163,6 +165,15 @@ namespace VPNService
                     break;
                 case VPNCommands.CmdStatus:
                     reply.Int32Val = (int)ConnectState;
+                    break;
+                case VPNCommands.CmdGetHealthstateFromFile:
+                case VPNCommands.CmdGetHealthstateFromDownloadFile:
+                case VPNCommands.CmdGetHealthstateParseClientInfo:
+                case VPNCommands.CmdFwGetRuleset:
+                case VPNCommands.CmdFwGetRulesetPolsrv:
+                case VPNCommands.CmdFwGetRulesetPolsrvVpn:
+                case VPNCommands.CmdFwGetRulesetPolsrvQuarantine:
+                    Health.Answer(request, reply);
                     break;
                 case VPNCommands.CmdVpnConnect:
                     Connect((VPNProfileContext)request.ProfileContext, request.Int32Val);
