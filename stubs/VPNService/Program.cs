@@ -12,11 +12,14 @@ namespace VPNService
             service.Start();
             Console.WriteLine("VPNService stand-in listening on 127.0.0.1:8132.");
             Console.WriteLine("Type a connect state (name or number of EVPNConnectState) to announce it to the clients.");
+            Console.WriteLine("Health state: 'health <file>' or 'health <name>=<value>'; rulesets: 'ruleset <CmdFwGetRuleset* command> <file>'.");
             Console.WriteLine("'password <text>' sets the master password ('password' alone clears it); 'dhcp <addresses>' sets the access-control service addresses from DHCP.");
 
             string line;
             while ((line = Console.ReadLine()) != null)
             {
+                if (service.Health.Command(line))
+                    continue;
                 string[] words = line.Trim().Split(new[] { ' ' }, 2);
                 if (words[0] == "password")
                 {
