@@ -45,7 +45,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string AboutMenuItemText {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AboutMenuItemText", resourceCulture);
             }
         }
         
@@ -346,7 +346,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string AuthenticationClientMenuItemText {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("AuthenticationClientMenuItemText", resourceCulture);
             }
         }
         
@@ -1932,6 +1932,13 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
             }
         }
         
+        public static string ClearCredentialsMenuItemText {
+            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get {
+                return ResourceManager.GetString("ClearCredentialsMenuItemText", resourceCulture);
+            }
+        }
+        
         public static string ClearPolSrvConfirmationMessage {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
@@ -1949,7 +1956,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string ClientDetails {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("ClientDetails", resourceCulture);
             }
         }
         
@@ -1977,7 +1984,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string Close {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("Close", resourceCulture);
             }
         }
         
@@ -1998,7 +2005,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string Connect {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("Connect", resourceCulture);
             }
         }
         
@@ -2327,7 +2334,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string ErrorTitle {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("ErrorTitle", resourceCulture);
             }
         }
         
@@ -2362,7 +2369,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string FirewallAuthenticationTitle {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("FirewallAuthenticationTitle", resourceCulture);
             }
         }
         
@@ -2418,7 +2425,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string InfoTitle {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("InfoTitle", resourceCulture);
             }
         }
         
@@ -2488,7 +2495,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string ManageVPNProfiles {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("ManageVPNProfiles", resourceCulture);
             }
         }
         
@@ -3391,7 +3398,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string RequestPasswordChange {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("RequestPasswordChange", resourceCulture);
             }
         }
         
@@ -3468,7 +3475,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string ShowMenuItemText {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("ShowMenuItemText", resourceCulture);
             }
         }
         

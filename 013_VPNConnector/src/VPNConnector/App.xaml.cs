@@ -3,10 +3,8 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using VPNConnector.ViewModel;
-using Obsavio.NetworkAccessClient.Common.Config.Types.Branding;
 using Obsavio.NetworkAccessClient.Common.Helpers;
 using Obsavio.NetworkAccessClient.Common.IPC;
-using Obsavio.NetworkAccessClient.Common.Storage;
 using Obsavio.NetworkAccessClient.Common.Styling.Languages;
 using Obsavio.NetworkAccessClient.Common.UI;
 using NLog;
@@ -15,10 +13,7 @@ using System.Diagnostics;
 using ServiceConnectionException = Obsavio.NetworkAccessClient.Common.IPC.ServiceConnectionException;
 using System.Windows.Controls;
 using Obsavio.NetworkAccessClient.Common.UI.Model;
-using Obsavio.NetworkAccessClient.Common.Exceptions;
-using Obsavio.NetworkAccessClient.Common.UI.Controls;
 using Obsavio.NetworkAccessClient.Common.Styling;
-using Obsavio.NetworkAccessClient.Common.Styling.TrustedDevice;
 using System.Drawing;
 using Runtime2;
 
@@ -55,6 +50,13 @@ namespace VPNConnector
         private static System.Windows.Forms.ToolStripItem trayExitItem = null;
 
         private bool isInitialized;
+
+        /// <summary>
+        /// The last notification that the service pushed, shown by showToast.
+        /// </summary>
+        private static ToastNotifications.ToastType toastType;
+
+        private static string toastText;
         #endregion
 
         #region Properties
@@ -86,6 +88,11 @@ namespace VPNConnector
         /// Gets or sets VPN profile provider.
         /// </summary>
         public static Obsavio.NetworkAccessClient.Common.UI.Model.IVPNProfileProvider VPNProfileProvider { get; private set; }
+
+        /// <summary>
+        /// Gets the profiles that the connect and password change pages choose from.
+        /// </summary>
+        public static VPNConnector.Source.VPNProfileStore VPNProfileStore { get; private set; }
 
         /// <summary>
         /// Gets or sets settings provider.
@@ -136,6 +143,14 @@ namespace VPNConnector
 
         private void App_Startup()
         {
+            InitTrayIcon();
+            TakeMessageFromUser();
+            ((ViewModelLocator)Resources["Locator"]).Main.OpenStartPage();
+            if (StartWithHiddenMainWindow)
+            {
+                mainWindow.Hide();
+            }
+            isInitialized = true;
         }
 
         /// <summary>
@@ -143,6 +158,14 @@ namespace VPNConnector
         /// </summary>
         private void InitTrayIcon()
         {
+            TrayIcon = new System.Windows.Forms.NotifyIcon
+            {
+                Icon = Icon.ExtractAssociatedIcon(Assembly.GetExecutingAssembly().Location),
+                Text = Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.VPNConnectorWindowTitle,
+                Visible = true,
+            };
+            TrayIcon.DoubleClick += NotifyIcon_DoubleClick;
+            SetupContextMenu();
         }
 
         /// <summary>
@@ -150,6 +173,10 @@ namespace VPNConnector
         /// </summary>
         public static void HideTrayIcon()
         {
+            if (TrayIcon != null)
+            {
+                TrayIcon.Visible = false;
+            }
         }
 
         private static void OnAppDomainUnhandedException(object sender, UnhandledExceptionEventArgs e)
@@ -159,10 +186,23 @@ namespace VPNConnector
 
         private static void showToast()
         {
+            ToastNotifications.Show(toastType, toastText);
         }
 
+        /// <summary>
+        /// Shows the tray icon, which the service may have hidden, and the notification in it.
+        /// </summary>
         private void showToastMsgAndTrayIcon(VPNProfileContext profileContext)
         {
+            Logger.Info("Notification for a {0} profile: {1}", profileContext, toastText);
+            Dispatcher.Invoke(() =>
+            {
+                if (TrayIcon != null)
+                {
+                    TrayIcon.Visible = true;
+                }
+            });
+            showToast();
         }
 
         /// <summary>
@@ -258,6 +298,11 @@ namespace VPNConnector
         /// <param name="e">event argument</param>
         protected override void OnStartup(StartupEventArgs e)
         {
+            base.OnStartup(e);
+            if (!isInitialized)
+            {
+                App_Startup();
+            }
         }
 
         /// <summary>
@@ -266,6 +311,11 @@ namespace VPNConnector
         /// <param name="obj">Service event's argument.</param>
         public static void RefreshServiceStatus(IVPNServiceStatus obj)
         {
+            if (obj == null || Current == null)
+            {
+                return;
+            }
+            Current.Dispatcher.BeginInvoke(new Action(() => notifyViewAboutNewServiceStatus(obj)));
         }
 
         /// <summary>
@@ -274,6 +324,20 @@ namespace VPNConnector
         /// <param name="status">New service status.</param>
         private static void notifyViewAboutNewServiceStatus(IVPNServiceStatus status)
         {
+            MainViewModel main = ((ViewModelLocator)Current.Resources["Locator"]).Main;
+            if (status.ConnectState == VPNServiceStatusConnectState.Connected || status.ConnectState == VPNServiceStatusConnectState.Connecting)
+            {
+                main.SwitchFromConnectToStatusPageIfRequired();
+            }
+            else if (status.ConnectState == VPNServiceStatusConnectState.Disconnected)
+            {
+                main.SwitchFromStatusToConnectPageIfRequired();
+            }
+
+            if (status.IsError != 0)
+            {
+                ShowVPNConnector();
+            }
         }
 
         /// <summary>
@@ -281,10 +345,87 @@ namespace VPNConnector
         /// </summary>
         private static void initVPNManagerServiceConnection()
         {
+            VPNProfileProvider = new Obsavio.NetworkAccessClient.Common.UI.Model.VPNProfileProvider(VPNProfileSearchFilter.All, null);
+            VPNProfileStore = new VPNConnector.Source.VPNProfileStore(VPNProfileProvider);
+            settingsProvider = new Obsavio.NetworkAccessClient.Common.UI.Model.VPNSettingsProvider();
+            authClientSettingsProvider = new Obsavio.NetworkAccessClient.Common.UI.Model.AuthClientSettingsProvider();
+            webView2SettingsProvider = new Obsavio.NetworkAccessClient.Common.UI.Model.WebView2SettingProvider();
+            FWAuthHelper = new FWAuthHelper(authClientSettingsProvider);
+
+            SvcConnection = new ServiceConnection(VPNIdentities.IdVpnConnector, OnDataReceived);
+            try
+            {
+                SvcConnection.Connect();
+            }
+            catch (ServiceConnectionException ex)
+            {
+                // The status provider tells the pages that the service is unavailable; the
+                // connection is tried again until the service answers.
+                Logger.Warn(ex, "The system service cannot be reached yet");
+                new System.Threading.Thread(ConnectWhenServiceAvailable) { IsBackground = true }.Start();
+            }
+        }
+
+        /// <summary>
+        /// Tries to connect to the service every few seconds until it answers.
+        /// </summary>
+        private static void ConnectWhenServiceAvailable()
+        {
+            while (true)
+            {
+                System.Threading.Thread.Sleep(3000);
+                try
+                {
+                    SvcConnection.Connect();
+                    Logger.Info("Connected to the system service");
+                    return;
+                }
+                catch (ServiceConnectionException)
+                {
+                }
+            }
+        }
+
+        /// <summary>
+        /// The messages that the service pushes: show or hide the tray icon, notifications and
+        /// status changes.
+        /// </summary>
+        private static void OnDataReceived(VPNIPCMessage msg)
+        {
+            switch (msg.Command)
+            {
+                case VPNCommands.CmdNorlalioShowicon:
+                    Current.Dispatcher.BeginInvoke(new Action(() => { if (TrayIcon != null) TrayIcon.Visible = true; }));
+                    break;
+                case VPNCommands.CmdNorlalioHideicon:
+                    Current.Dispatcher.BeginInvoke(new Action(HideTrayIcon));
+                    break;
+                case VPNCommands.CmdNotifyVpnInfo:
+                case VPNCommands.CmdNotifyVpnWarning:
+                case VPNCommands.CmdNotifyVpnError:
+                    toastType = msg.Command == VPNCommands.CmdNotifyVpnError ? ToastNotifications.ToastType.Error
+                        : msg.Command == VPNCommands.CmdNotifyVpnWarning ? ToastNotifications.ToastType.Warning : ToastNotifications.ToastType.Info;
+                    toastText = msg.StringVal;
+                    ((App)Current).showToastMsgAndTrayIcon((VPNProfileContext)msg.ProfileContext);
+                    break;
+            }
         }
 
         public static void ShowVPNConnector(Tuple<VPNProfileContext, int> tuple_data = null)
         {
+            mainWindow.Dispatcher.Invoke(() =>
+            {
+                mainWindow.Show();
+                if (mainWindow.WindowState == WindowState.Minimized)
+                {
+                    mainWindow.WindowState = WindowState.Normal;
+                }
+                mainWindow.Activate();
+                if (tuple_data != null)
+                {
+                    ((ViewModelLocator)Current.Resources["Locator"]).Main.OpenConnectorPageWithCurrentProfile(tuple_data.Item1, tuple_data.Item2);
+                }
+            });
         }
 
         #endregion
@@ -295,8 +436,17 @@ namespace VPNConnector
             return true;
         }
 
+        /// <summary>
+        /// Hooks the main window's message 1025, by which a second start hands over its profile.
+        /// </summary>
         private static bool TakeMessageFromUser()
         {
+            System.Windows.Interop.HwndSource source = System.Windows.Interop.HwndSource.FromHwnd(new System.Windows.Interop.WindowInteropHelper(mainWindow).EnsureHandle());
+            if (source == null)
+            {
+                return false;
+            }
+            source.AddHook(mainWindow.WndProc);
             return true;
         }
 
@@ -305,6 +455,22 @@ namespace VPNConnector
         /// </summary>
         public static void SetupContextMenu()
         {
+            System.Windows.Forms.ContextMenuStrip menu = new System.Windows.Forms.ContextMenuStrip();
+            trayOpenItem = menu.Items.Add(Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.ShowMenuItemText, null, ctxIcon_openApp);
+            traySitesMenu = new System.Windows.Forms.ToolStripMenuItem(Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.AuthenticationClientMenuItemText);
+            if (FWAuthHelper.SiteURL != null)
+            {
+                traySitesMenu.DropDownItems.Add(FWAuthHelper.SiteURL.ToString(), null, ctxIcon_GotoURL).Tag = FWAuthHelper.SiteURL;
+            }
+            traySitesMenu.Enabled = traySitesMenu.DropDownItems.Count != 0;
+            menu.Items.Add(traySitesMenu);
+            trayLoadSiteItem = menu.Items.Add(Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.FirewallAuthenticationTitle, null, LoadSite);
+            trayClearCredentialItem = menu.Items.Add(Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.ClearCredentialsMenuItemText, null, clearCredential);
+            traySeparatorItem = new System.Windows.Forms.ToolStripSeparator();
+            menu.Items.Add(traySeparatorItem);
+            trayAboutItem = menu.Items.Add(Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.AboutMenuItemText, null, aboutContextMenu);
+            trayExitItem = menu.Items.Add(Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.Close, null, ExitContextMenu);
+            TrayIcon.ContextMenuStrip = menu;
         }
 
         /// <summary>
@@ -314,6 +480,7 @@ namespace VPNConnector
         /// <param name="e">EventArgs</param>
         private static void ctxIcon_openApp(object sender, EventArgs e)
         {
+            ShowVPNConnector();
         }
 
         /// <summary>
@@ -323,6 +490,7 @@ namespace VPNConnector
         /// <param name="e">EventArgs</param>
         private static void NotifyIcon_DoubleClick(object sender, EventArgs e)
         {
+            ShowVPNConnector();
         }
 
         /// <summary>
@@ -332,6 +500,8 @@ namespace VPNConnector
         /// <param name="e">EventArgs</param>
         private static void aboutContextMenu(object sender, EventArgs e)
         {
+            MessageBox.Show(string.Format("{0} {1}", Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.VPNConnectorWindowTitle, Assembly.GetExecutingAssembly().GetName().Version),
+                Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.AboutMenuItemText);
         }
 
         /// <summary>
@@ -341,6 +511,8 @@ namespace VPNConnector
         /// <param name="e">EventArgs</param>
         private static void ExitContextMenu(object sender, EventArgs e)
         {
+            HideTrayIcon();
+            Current.Shutdown();
         }
 
         /// <summary>
@@ -350,6 +522,7 @@ namespace VPNConnector
         /// <param name="e">EventArgs</param>
         private static void ctxIcon_GotoURL(object sender, EventArgs e)
         {
+            Process.Start(((Uri)((System.Windows.Forms.ToolStripItem)sender).Tag).ToString());
         }
 
         /// <summary>
@@ -359,6 +532,9 @@ namespace VPNConnector
         /// <param name="e">EventArgs</param>
         private static void LoadSite(object sender, EventArgs e)
         {
+            FWAuthHelper.ReloadAndCheckSiteAutoDiscovery();
+            SetupContextMenu();
+            FWAuthHelper.OpenLogin();
         }
 
         /// <summary>
@@ -368,6 +544,7 @@ namespace VPNConnector
         /// <param name="e">EventArgs</param>
         private static void clearCredential(object sender, EventArgs e)
         {
+            TemporaryCredentialStore.ClearCredentials();
         }
         #endregion
     }

@@ -6,6 +6,8 @@ using System.ComponentModel;
 using System.Windows;
 using NLog;
 using System.Runtime.CompilerServices;
+using GalaSoft.MvvmLight.Ioc;
+using System.Linq;
 
 namespace VPNConnector.Source
 {
@@ -59,7 +61,36 @@ namespace VPNConnector.Source
             [MethodImpl(MethodImplOptions.NoInlining)]
             private set;
         }
+
+        /// <Summary>
+        /// The main window's frame, found by its name "MainFrame" once.
+        /// </Summary>
+        public Frame dr
+        {
+            get
+            {
+                if (App.currentMainFrame == null)
+                    App.currentMainFrame = FindVpnPanelFromSiblings(App.AppMainWindow, "MainFrame") as Frame;
+                return App.currentMainFrame;
+            }
+        }
+
+        /// <Summary>
+        /// The content that the frame shows now.
+        /// </Summary>
+        public object ds
+        {
+            get { return dr.Content; }
+        }
         #endregion
+
+        /// <summary>
+        /// The instance that ViewModelLocator registered, for callers that are not handed one.
+        /// </summary>
+        public static IFrameNavigationService GetInstance()
+        {
+            return SimpleIoc.Default.GetInstance<IFrameNavigationService>();
+        }
 
         /// <summary>
         /// Initializes a new instance of the FrameNavigationService class.
@@ -79,6 +110,18 @@ namespace VPNConnector.Source
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void GoBack()
         {
+            if (_historic.Count > 1)
+            {
+                string pageKey = _historic[_historic.Count - 2];
+                _historic.RemoveRange(_historic.Count - 2, 2);
+                Uri pageUri;
+                lock (_pagesByKey)
+                {
+                    if (!_pagesByKey.TryGetValue(pageKey, out pageUri))
+                        pageUri = new Uri(pageKey, UriKind.Relative);
+                }
+                NavigateToPage(pageUri);
+            }
         }
 
         /// <summary>
@@ -88,6 +131,7 @@ namespace VPNConnector.Source
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void NavigateTo(string pageKey)
         {
+            NavigateTo(pageKey, null);
         }
 
         /// <summary>
@@ -98,6 +142,54 @@ namespace VPNConnector.Source
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual void NavigateTo(string pageKey, object parameter)
         {
+            Uri pageUri;
+            lock (_pagesByKey)
+            {
+                if (!_pagesByKey.TryGetValue(pageKey, out pageUri))
+                    throw new ArgumentException(string.Format("No such page: {0}", pageKey), nameof(pageKey));
+            }
+            NavigateToPage(pageUri);
+            Parameter = parameter;
+        }
+
+        /// <summary>
+        /// Loads the page at pageUri, shows it in the frame and keeps its key (the URI where none
+        /// is configured) for GoBack.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Page NavigateToPage(Uri pageUri)
+        {
+            Page page = (Page)Application.LoadComponent(pageUri);
+            dr.Navigate(page);
+            string pageKey = GetPageKey(pageUri);
+            _historic.Add(pageKey);
+            CurrentPageKey = pageKey;
+            OnPropertyChanged(nameof(CurrentPageKey));
+            return page;
+        }
+
+        /// <summary>
+        /// Loads the page at pageUri and shows it in a window of its own over the main window.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Page NavigateForDialog(Uri pageUri)
+        {
+            Page page = (Page)Application.LoadComponent(pageUri);
+            Window dialog = new Window { Content = page, Title = page.Title, Owner = App.AppMainWindow, SizeToContent = SizeToContent.WidthAndHeight };
+            dialog.Show();
+            return page;
+        }
+
+        /// <summary>
+        /// The key under which pageUri is configured, or the URI itself.
+        /// </summary>
+        private string GetPageKey(Uri pageUri)
+        {
+            lock (_pagesByKey)
+            {
+                string pageKey = _pagesByKey.FirstOrDefault(p => p.Value.OriginalString == pageUri.OriginalString).Key;
+                return pageKey ?? pageUri.OriginalString;
+            }
         }
 
         /// <summary>
@@ -108,6 +200,10 @@ namespace VPNConnector.Source
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Configure(string pageKey, Uri pageUri)
         {
+            lock (_pagesByKey)
+            {
+                _pagesByKey[pageKey] = pageUri;
+            }
         }
         #region FindV3
 
@@ -117,6 +213,19 @@ namespace VPNConnector.Source
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static FrameworkElement FindVpnPanelFromSiblings(DependencyObject depObj, string name)
         {
+            if (depObj == null)
+                return null;
+
+            foreach (object child in LogicalTreeHelper.GetChildren(depObj))
+            {
+                FrameworkElement element = child as FrameworkElement;
+                if (element != null && element.Name == name)
+                    return element;
+
+                FrameworkElement found = child is DependencyObject ? FindVpnPanelFromSiblings((DependencyObject)child, name) : null;
+                if (found != null)
+                    return found;
+            }
             return null;
         }
         #endregion FindV3
@@ -138,6 +247,7 @@ namespace VPNConnector.Source
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

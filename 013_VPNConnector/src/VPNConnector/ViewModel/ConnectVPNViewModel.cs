@@ -89,16 +89,16 @@ namespace VPNConnector.ViewModel
         {
             VPNStatusViewModel statusViewModel = (VPNStatusViewModel)
                                        frameNavigationService.NavigateToPage(new Uri("/UI/View/VPNStatusView.xaml", UriKind.Relative)).DataContext;
-            statusViewModel.SelectedProfileId = SelectedVpnProfile.Id;
+            statusViewModel.SelectedVpnProfile = SelectedVpnProfile;
 
-            statusViewModel.GroupPassword = CertOrLicPassword;
-            statusViewModel.TwoFactorPassword = OneTimePassword;
+            statusViewModel.CertificateOrLicensePassword = CertOrLicPassword;
+            statusViewModel.OneTimePassword = OneTimePassword;
             // The account password is passed only when credential input is required. Otherwise
             // null is sent, so an earlier entry is not reused.
             if (isInputCredentialsRequired == true) 
-                statusViewModel.Password = UserPassword;
+                statusViewModel.UserPassword = UserPassword;
             else
-                statusViewModel.Password = null;
+                statusViewModel.UserPassword = null;
           
             // Connect
             statusViewModel.TriggerVPNConnect(true, () =>
@@ -116,7 +116,7 @@ namespace VPNConnector.ViewModel
         private void SwitchToConnectClicked()
         {
             // Uses the shared navigation instance, not the one given to the constructor.
-            IFrameNavigationService navigationService = IFrameNavigationService.GetInstance();
+            IFrameNavigationService navigationService = FrameNavigationService.GetInstance();
             navigationService.NavigateToPage(new Uri("/UI/View/MainView.xaml", UriKind.Relative));
         }
 
@@ -199,8 +199,8 @@ namespace VPNConnector.ViewModel
         {
             if (vpnProfilesMainList.Count != 0)
             {
-                // SingleOrDefault throws if two profiles share the id.
-                SelectedVpnProfile = vpnProfilesMainList.SingleOrDefault(p => p.Id == selectedProfileId);
+                // A Machine and a User profile may share the id; the context tells them apart.
+                SelectedVpnProfile = vpnProfilesMainList.SingleOrDefault(p => p.Context == profileContext && p.Id == selectedProfileId);
             }
             else
             {
@@ -215,8 +215,8 @@ namespace VPNConnector.ViewModel
                 vpnProfilesMainList.Clear();
                 // Local profiles take precedence when that list is non-null. If both lists are
                 // null, the field becomes null.
-                vpnProfilesMainList = GetObservableCollection(profileContext.LocalProfiles != null ? profileContext.LocalProfiles : profileContext.Profiles);
-                SelectedVpnMainProfile = profileContext.GetCurrentProfile();
+                vpnProfilesMainList = GetObservableCollection(App.VPNProfileStore.LocalProfiles != null ? App.VPNProfileStore.LocalProfiles : App.VPNProfileStore.Profiles);
+                SelectedVpnMainProfile = App.VPNProfileStore.GetCurrentProfile();
                 SelectedVpnProfile = SelectedVpnMainProfile;
                 // No current profile in the context means nothing is selected.
                 if (SelectedVpnMainProfile == null)
@@ -236,14 +236,14 @@ namespace VPNConnector.ViewModel
 
         public void ReloadProfileList(bool isEdited)
         {
-            VPNProfileContext profileContext = Obsavio.NetworkAccessClient.Common.Config.ConfigManager.VPNProfileContext;
+            VPNProfileStore profileContext = App.VPNProfileStore;
             IList<VPNProfileModel> profileModels = null;
             if (null != profileContext)
             {
                 // While connected or connecting, the list is only re-published and
                 // InitActiveProfile is skipped.
-                if (TunnelManager.ClientConnectionStatus == ClientConnectionStatusType.Connected
-                    || TunnelManager.ClientConnectionStatus == ClientConnectionStatusType.Connecting)
+                if (App.VPNStatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Connected
+                    || App.VPNStatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Connecting)
                 {
                     NotifyUI(vpnProfilesMainList.ToList());
                     return;
@@ -270,6 +270,15 @@ namespace VPNConnector.ViewModel
                     UnlockUserSelectionManeuver();
                 }
             }
+        }
+
+        /// <summary>
+        /// Shows the profiles in the page's list.
+        /// </summary>
+        private void NotifyUI(IList<VPNProfileModel> profileModels)
+        {
+            VpnProfilesMainList = new ObservableCollection<VPNProfileModel>(profileModels);
+            RaisePropertyChanged(nameof(VpnProfilesMainList));
         }
 
         private void LockMainThreadSelectionManeuver()

@@ -7,11 +7,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Collections.ObjectModel;
 using Obsavio.NetworkAccessClient.Common.Config;
-using Obsavio.NetworkAccessClient.Common.UI.Controllers;
-using Obsavio.NetworkAccessClient.Common.Config.JsonPost;
-using Obsavio.NetworkAccessClient.Common.Helpers.SecurityLogger;
-using static Obsavio.NetworkAccessClient.Common.Config.IPValidator;
-using Obsavio.NetworkAccessClient.Common.Config.JsonGet;
 using VPNConnector.Source;
 using Obsavio.NetworkAccessClient.Common.Helpers;
 
@@ -97,7 +92,7 @@ namespace VPNConnector.ViewModel
             // navigation parameter to the Home page.
             LoadVPNConnectionData(out VPNConnectionData);
             // The page key "Home" has to match a page registered with the navigation service.
-            navigationService_.Navigate("Home", VPNConnectionData);                       
+            navigationService_.NavigateTo("Home", VPNConnectionData);                       
         }
 
         /// <summary>

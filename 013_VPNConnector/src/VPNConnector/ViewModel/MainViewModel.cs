@@ -9,7 +9,6 @@ using Obsavio.NetworkAccessClient.Common.IPC;
 using Obsavio.NetworkAccessClient.Common.Helpers;
 using NLog;
 using Obsavio.NetworkAccessClient.Common.Config;
-using Obsavio.NetworkAccessClient.Common.Helpers.Common;
 
 namespace VPNConnector.ViewModel
 {
@@ -60,8 +59,8 @@ namespace VPNConnector.ViewModel
             Uri targetUri;
             // While a tunnel is up or coming up, the status page is shown instead of the password
             // change page.
-            if ((TunnelManager.ClientConnectionStatus == ClientConnectionStatusType.Connected)
-                    || (TunnelManager.ClientConnectionStatus == ClientConnectionStatusType.Connecting))
+            if ((App.VPNStatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Connected)
+                    || (App.VPNStatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Connecting))
             {
                 targetUri = new Uri("/UI/View/VPNStatusView.xaml", UriKind.Relative);
             }

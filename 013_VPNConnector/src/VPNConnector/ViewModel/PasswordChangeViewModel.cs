@@ -1,6 +1,7 @@
 using Obsavio.NetworkAccessClient.Common.Config;
 using Obsavio.NetworkAccessClient.Common.IPC;
 using Obsavio.NetworkAccessClient.Common.UI;
+using Obsavio.NetworkAccessClient.Common.UI.Model;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using System;
@@ -93,7 +94,7 @@ namespace VPNConnector.ViewModel
         private void ChangePasswordCommandMethod()
         {
             PasswordChangeResult result;
-            VPNProfileContext profileContext = ConfigManager.VPNProfileContext;
+            VPNProfileStore profileContext = App.VPNProfileStore;
             F51Client client = new F51Client();
             client.LoadConfigFile(profileContext);
            
@@ -105,19 +106,19 @@ namespace VPNConnector.ViewModel
             if (result != PasswordChangeResult.Success)
             {
                 EnablePasswordChangeFailedLabel = Visibility.Visible;
-                VPNProfile profile;
+                VPNProfileModel profile;
                 // The local list is checked first. SingleOrDefault throws if two profiles share
                 // the id.
-                profile = profileContext.LocalProfiles.SingleOrDefault(p => p.ID == profileContext.GetActiveProfileId());
+                profile = profileContext.LocalProfiles.SingleOrDefault(p => p.Id == profileContext.GetActiveProfileId());
                 if (profile == null)
-                    profile = profileContext.NonLocalProfileList.SingleOrDefault(p => p.ID == profileContext.GetActiveProfileId());
+                    profile = profileContext.NonLocalProfileList.SingleOrDefault(p => p.Id == profileContext.GetActiveProfileId());
 
                 if (profile != null)
                 {
                     profileContext.SaveConfig(profile);
                     profileContext.LocalProfiles.Remove(profile);
                     profileContext.NonLocalProfileList.Remove(profile);
-                    ConfigManager.VPNProfileContext.InitActiveProfile();
+                    App.VPNProfileStore.InitActiveProfile();
                 }
 
             }
@@ -138,7 +139,7 @@ namespace VPNConnector.ViewModel
         {
             // Only Connected returns to the status page. Connecting and every other status go to
             // the start page.
-            if (Obsavio.NetworkAccessClient.Common.IPC.TunnelManager.ClientConnectionStatus == ClientConnectionStatusType.Connected)
+            if (App.VPNStatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Connected)
             {
                 frameNavigationService.NavigateToPage(new Uri("/UI/View/VPNStatusView.xaml", UriKind.Relative));
             }

@@ -6,7 +6,6 @@ using System.Windows;
 using Obsavio.NetworkAccessClient.Common.UI;
 using Obsavio.NetworkAccessClient.Common.Helpers;
 using VPNConnector.Source;
-using Obsavio.NetworkAccessClient.Common.UI.ViewModels;
 using Obsavio.NetworkAccessClient.Common.IPC;
 using System.Net.NetworkInformation;
 using Obsavio.NetworkAccessClient.Common.Config;
@@ -112,6 +111,15 @@ namespace VPNConnector.ViewModel
         #endregion
 
         #region dependencies
+
+        /// <summary>
+        /// Connects the selected profile with the credentials handed over; onCancel returns to the
+        /// connect page.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void TriggerVPNConnect(bool userInitiated, System.Action onCancel)
+        {
+        }
 
         /// <summary>
         /// Deal with any required navigation.

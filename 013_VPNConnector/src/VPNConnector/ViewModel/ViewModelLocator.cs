@@ -1,9 +1,9 @@
 using Obsavio.NetworkAccessClient.Common.Helpers;
 using Obsavio.NetworkAccessClient.Common.UI.Model;
-using Obsavio.NetworkAccessClient.Common.UI.ViewModels;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Ioc;
 using NLog;
+using System;
 using System.Runtime.CompilerServices;
 using VPNConnector.Source;
 
@@ -55,7 +55,7 @@ namespace VPNConnector.ViewModel
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                MainViewModel retval = null;
+                MainViewModel retval = SimpleIoc.Default.GetInstance<MainViewModel>();
                 return retval;
             }
         }
@@ -67,7 +67,7 @@ namespace VPNConnector.ViewModel
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                ConnectVPNViewModel retval = null;
+                ConnectVPNViewModel retval = SimpleIoc.Default.GetInstance<ConnectVPNViewModel>();
                 return retval;
             }
         }
@@ -80,7 +80,7 @@ namespace VPNConnector.ViewModel
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                WelcomeViewModel retval = null;
+                WelcomeViewModel retval = SimpleIoc.Default.GetInstance<WelcomeViewModel>();
                 return retval;
             }
         }
@@ -93,7 +93,7 @@ namespace VPNConnector.ViewModel
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                VPNStatusViewModel retval = null;
+                VPNStatusViewModel retval = SimpleIoc.Default.GetInstance<VPNStatusViewModel>();
                 return retval;
             }
         }
@@ -106,7 +106,7 @@ namespace VPNConnector.ViewModel
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                ConnectionDetailsViewModel retval = null;
+                ConnectionDetailsViewModel retval = SimpleIoc.Default.GetInstance<ConnectionDetailsViewModel>();
                 return retval;
             }
         }
@@ -119,7 +119,7 @@ namespace VPNConnector.ViewModel
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                MOTDViewModel retval = null;
+                MOTDViewModel retval = SimpleIoc.Default.GetInstance<MOTDViewModel>();
                 return retval;
             }
         }
@@ -132,7 +132,7 @@ namespace VPNConnector.ViewModel
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                PasswordChangeViewModel retval = null;
+                PasswordChangeViewModel retval = SimpleIoc.Default.GetInstance<PasswordChangeViewModel>();
                 return retval;
             }
         }
@@ -148,6 +148,12 @@ namespace VPNConnector.ViewModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void SetupServices()
         {
+            FrameNavigationService navigationService = new FrameNavigationService();
+            foreach (string page in new[] { "OurVpnConnect", "ConnectorView", "ConnectVPNView", "VPNStatusView", "PasswordChangeView", "ManageVPNProfiles", "WelcomeView", "MainView" })
+            {
+                navigationService.Configure(page, new Uri("/UI/View/" + page + ".xaml", UriKind.Relative));
+            }
+            SimpleIoc.Default.Register<IFrameNavigationService>(() => navigationService);
         }
 
         /// <summary>
