@@ -1,21 +1,44 @@
 // Console host of the system service stand-in (see SystemService.cs).
 using System;
+using System.Collections.Generic;
 using System.Threading;
 
 namespace VPNService
 {
     public static class Program
     {
+        /// <summary>
+        /// The console's words for the messages that the service pushes to the apps unasked.
+        /// </summary>
+        private static readonly Dictionary<string, VPNCommands> PushCommands = new Dictionary<string, VPNCommands>
+        {
+            { "showicon", VPNCommands.CmdNorlalioShowicon },
+            { "hideicon", VPNCommands.CmdNorlalioHideicon },
+            { "info", VPNCommands.CmdNotifyVpnInfo },
+            { "warning", VPNCommands.CmdNotifyVpnWarning },
+            { "error", VPNCommands.CmdNotifyVpnError },
+        };
+
         public static void Main()
         {
             SystemService service = new SystemService();
             service.Start();
             Console.WriteLine("VPNService stand-in listening on 127.0.0.1:8132.");
             Console.WriteLine("Type a connect state (name or number of EVPNConnectState) to announce it to the clients.");
+            Console.WriteLine("Type showicon or hideicon, or info, warning or error and a text, to push it to the clients.");
 
             string line;
             while ((line = Console.ReadLine()) != null)
             {
+                string[] words = line.Trim().Split(new[] { ' ' }, 2);
+                VPNCommands push;
+                if (PushCommands.TryGetValue(words[0].ToLowerInvariant(), out push))
+                {
+                    service.Broadcast(SystemService.Frame(new VPNIPCMessage { Command = push, StringVal = words.Length > 1 ? words[1] : "" }));
+                    Console.WriteLine($"Pushed {push}");
+                    continue;
+                }
+
                 EVPNConnectState state;
                 if (!Enum.TryParse(line.Trim(), true, out state))
                     continue;

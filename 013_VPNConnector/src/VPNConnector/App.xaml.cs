@@ -353,6 +353,7 @@ namespace VPNConnector
             FWAuthHelper = new FWAuthHelper(authClientSettingsProvider);
 
             SvcConnection = new ServiceConnection(VPNIdentities.IdVpnConnector, OnDataReceived);
+            VPNConnectionHelper = new VPNConnectionHelper(SvcConnection);
             try
             {
                 SvcConnection.Connect();
