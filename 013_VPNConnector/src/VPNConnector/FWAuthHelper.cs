@@ -1,5 +1,8 @@
 using System;
+using Obsavio.NetworkAccessClient.Common.Styling.Languages;
 using Obsavio.NetworkAccessClient.Common.UI.Model;
+using Obsavio.NetworkAccessClient.Common.UI.View;
+using Obsavio.NetworkAccessClient.Common.UI.ViewModel;
 using NLog;
 
 namespace VPNConnector
@@ -53,7 +56,8 @@ namespace VPNConnector
         }
 
         /// <summary>
-        /// Opens the site in the firewall login dialog with the credentials of this session.
+        /// Opens the site in the firewall login dialog with the credentials of this session, which
+        /// it submits when the login page asks for them.
         /// </summary>
         public void OpenLogin()
         {
@@ -61,6 +65,9 @@ namespace VPNConnector
                 return;
 
             logger.Info("Opening the firewall login at {0}", SiteURL);
+            FWAuthDialogModel model = new FWAuthDialogModel(() => logger.Info("Logged in at {0}", SiteURL), false,
+                TemporaryCredentialStore.UserName, TemporaryCredentialStore.UserPassword);
+            new FWAuthDialog(new FWAuthDialogViewModel(Resources.FirewallAuthenticationTitle, SiteURL, model)).Show();
         }
     }
 }
