@@ -354,6 +354,9 @@ namespace VPNConnector
 
             SvcConnection = new ServiceConnection(VPNIdentities.IdVpnConnector, OnDataReceived);
             VPNConnectionHelper = new VPNConnectionHelper(SvcConnection);
+            VPNServiceStatusProvider statusProvider = new VPNServiceStatusProvider();
+            statusProvider.StatusChanged += RefreshServiceStatus;
+            VPNStatusProvider = statusProvider;
             try
             {
                 SvcConnection.Connect();
