@@ -162,7 +162,7 @@ namespace VPNConnector
             {
                 Icon = Icon.ExtractAssociatedIcon(Assembly.GetExecutingAssembly().Location),
                 Text = Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.VPNConnectorWindowTitle,
-                Visible = true,
+                Visible = settingsProvider.GetSettings().ShowTrayIcon,
             };
             TrayIcon.DoubleClick += NotifyIcon_DoubleClick;
             SetupContextMenu();
@@ -349,7 +349,6 @@ namespace VPNConnector
             VPNProfileStore = new VPNConnector.Source.VPNProfileStore(VPNProfileProvider);
             settingsProvider = new Obsavio.NetworkAccessClient.Common.UI.Model.VPNSettingsProvider();
             authClientSettingsProvider = new Obsavio.NetworkAccessClient.Common.UI.Model.AuthClientSettingsProvider();
-            webView2SettingsProvider = new Obsavio.NetworkAccessClient.Common.UI.Model.WebView2SettingProvider();
             FWAuthHelper = new FWAuthHelper(authClientSettingsProvider);
 
             SvcConnection = new ServiceConnection(VPNIdentities.IdVpnConnector, OnDataReceived);

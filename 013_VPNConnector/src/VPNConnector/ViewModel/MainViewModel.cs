@@ -76,24 +76,19 @@ namespace VPNConnector.ViewModel
         {
             Uri connectorUri = new Uri("/UI/View/ConnectorView.xaml", UriKind.Relative);
 
-            // If the current item is a page with a view model, the profile is pushed into it
-            // without navigating. Otherwise the connector page is loaded. The cast needs that view
-            // model to be a ConnectVPNViewModel.
-            if (frameNavigationService.ds is Page)
+            // If the current item is the connector page, the profile is pushed into its view model
+            // without navigating. Otherwise the connector page is loaded first and then given the
+            // profile.
+            Page page = frameNavigationService.ds as Page;
+            if (page == null || !(page.DataContext is ConnectVPNViewModel))
             {
-                if (((Page)frameNavigationService.ds).DataContext == null)
-                {
-                    frameNavigationService.NavigateToPage(connectorUri);
-                }
-                else
-                {
-                    ConnectVPNViewModel connectViewModel = (ConnectVPNViewModel)((Page)frameNavigationService.ds).DataContext;
-                    connectViewModel.SetSelectedProfile(context, profileId);
-                }
+                page = frameNavigationService.NavigateToPage(connectorUri);
             }
-            else
+
+            ConnectVPNViewModel connectViewModel = page.DataContext as ConnectVPNViewModel;
+            if (connectViewModel != null)
             {
-                frameNavigationService.NavigateToPage(connectorUri);
+                connectViewModel.SetSelectedProfile(context, profileId);
             }
         }
 

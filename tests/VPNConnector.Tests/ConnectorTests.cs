@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using Common.Tests;
+using Obsavio.NetworkAccessClient.Common.Config;
+using Obsavio.NetworkAccessClient.Common.Helpers;
+using Obsavio.NetworkAccessClient.Common.IPC;
+using Obsavio.NetworkAccessClient.Common.UI;
+using Obsavio.NetworkAccessClient.Common.UI.Model;
+using VPNConnector;
+using VPNService;
+using Xunit;
+
+namespace VPNConnector.Tests
+{
+    /// <summary>
+    /// The connector's start as App.initVPNManagerServiceConnection makes it (App itself is a WPF
+    /// type): the service connection as the connector, the status provider and its refresh.
+    /// </summary>
+    [Collection("Registry")]
+    public class ConnectorTests : RegistryTest
+    {
+        private static bool WaitFor(Func<bool> condition, int seconds)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed.TotalSeconds < seconds)
+                Thread.Sleep(50);
+            return condition();
+        }
+
+        [Fact]
+        public void Start_ConnectsAsTheConnector_AndStatusChangesReachTheRefresh()
+        {
+            SystemService service = new SystemService();
+            service.Start();
+            try
+            {
+                ServiceConnection connection = new ServiceConnection(VPNIdentities.IdVpnConnector, m => { });
+                connection.Connect();
+                VPNServiceStatusProvider provider = new VPNServiceStatusProvider();
+                ConcurrentQueue<IVPNServiceStatus> refreshed = new ConcurrentQueue<IVPNServiceStatus>();
+                provider.StatusChanged += refreshed.Enqueue;
+                provider.Start();
+                Assert.True(WaitFor(() => service.HasClient(VPNIdentities.IdVpnConnector), 5));
+
+                VPNProfile profile = new VPNProfile { ID = 9019, Context = VPNProfileContext.User, Name = "Branch", ServerAddress = "vpn.example.com", AuthType = VPNAuthType.X509 };
+                new VPNProfiles().SaveProfile(profile);
+                new VPNConnectionHelper(connection).Connect(profile);
+
+                Assert.True(WaitFor(() => refreshed.Any(s => s.ConnectState == VPNServiceStatusConnectState.Connected), 10));
+                IVPNServiceStatus status = provider.Status;
+                Assert.True(status.IsServiceAvailable);
+                Assert.Equal(VPNServiceStatusProfileContext.User, status.ProfileContext);
+                Assert.Equal(9019, status.ProfileId);
+                Assert.Equal("Branch", status.ProfileName);
+                Assert.Contains(refreshed, s => s.ConnectState == VPNServiceStatusConnectState.Connecting);
+                provider.Stop();
+            }
+            finally
+            {
+                service.Stop();
+            }
+        }
+
+        [Fact]
+        public void LoginSite_FromTheAuthClientSettings()
+        {
+            AuthClientSettingsProvider settingsProvider = new AuthClientSettingsProvider();
+            FWAuthHelper helper = new FWAuthHelper(settingsProvider);
+            AuthClientSettingsModel settings = settingsProvider.GetSettings();
+
+            settings.AuthClientUrl.Value = "fw.example.com";
+            settingsProvider.SaveSettings(settings);
+            helper.ReloadAndCheckSiteAutoDiscovery();
+            Assert.Null(helper.SiteURL);
+
+            settings.AuthClientEnabled.Value = true;
+            settingsProvider.SaveSettings(settings);
+            helper.ReloadAndCheckSiteAutoDiscovery();
+            Assert.Equal(new Uri("https://fw.example.com/"), helper.SiteURL);
+
+            settings.AuthClientUrl.Value = "http://fw.example.com:8080/login";
+            settingsProvider.SaveSettings(settings);
+            helper.ReloadAndCheckSiteAutoDiscovery();
+            Assert.Equal(new Uri("http://fw.example.com:8080/login"), helper.SiteURL);
+
+            settings.AuthClientUrl.Value = "http://[fw";
+            settingsProvider.SaveSettings(settings);
+            helper.ReloadAndCheckSiteAutoDiscovery();
+            Assert.Null(helper.SiteURL);
+        }
+    }
+}
