@@ -390,8 +390,8 @@ namespace VPNConnector
         }
 
         /// <summary>
-        /// The messages that the service pushes: show or hide the tray icon, notifications and
-        /// status changes.
+        /// The messages that the service pushes: show or hide the tray icon, and notifications;
+        /// status changes come through the status provider.
         /// </summary>
         private static void OnDataReceived(VPNIPCMessage msg)
         {
