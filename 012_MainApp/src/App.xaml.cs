@@ -164,6 +164,8 @@ namespace MainApp
 
                         App app = new App();
                         MainWindow window = new MainWindow();
+                        // The tabs' dialogs take the window as their owner before it is shown.
+                        new System.Windows.Interop.WindowInteropHelper(window).EnsureHandle();
 
                         MainViewModel mainViewModel = null;
                         if (args.Count() >= 1)

@@ -45,8 +45,8 @@ namespace MainApp.Views
 
         private void Close()
         {
-            if (Parent is ContentControl host)
-                host.Content = null;
+            // The main window's frame shows the page; its content is no logical child.
+            ((MainWindow)Window.GetWindow(this)).GridPageScollView.Content = null;
         }
     }
 

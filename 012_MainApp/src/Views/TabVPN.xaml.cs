@@ -89,14 +89,15 @@ namespace MainApp.Views
         void ProfileSorting()
         {
             Tuple<VPNProfileSortType, VPNProfileSortOrder> sorting = VPNMisc.GetVPNProfileSorting();
-            GridViewColumnHeader header = ((GridView)itemsListView.View).Columns.Select(c => c.Header as GridViewColumnHeader)
-                .FirstOrDefault(h => (h?.Tag as string) == GetSortTypeName(sorting.Item1));
-            if (header == null)
+            // The header knows its column only once the list is laid out, so the column is found by its header.
+            GridViewColumn column = ((GridView)itemsListView.View).Columns
+                .FirstOrDefault(c => ((c.Header as GridViewColumnHeader)?.Tag as string) == GetSortTypeName(sorting.Item1));
+            if (column == null)
                 return;
-            _lastHeaderClicked = header;
+            _lastHeaderClicked = (GridViewColumnHeader)column.Header;
             _lastDirection = ToListSortDirection(sorting.Item2);
             itemsListView.Items.SortDescriptions.Clear();
-            itemsListView.Items.SortDescriptions.Add(new SortDescription(((Binding)header.Column.DisplayMemberBinding).Path.Path, _lastDirection));
+            itemsListView.Items.SortDescriptions.Add(new SortDescription(((Binding)column.DisplayMemberBinding).Path.Path, _lastDirection));
         }
 
         /// <summary>
@@ -106,6 +107,8 @@ namespace MainApp.Views
         {
             itemsListView.SelectedItem = ((FrameworkElement)sender).DataContext;
             itemsListView.ContextMenu.PlacementTarget = (UIElement)sender;
+            // The menu would take the row's profile from its placement target; its commands are the tab's.
+            itemsListView.ContextMenu.DataContext = DataContext;
             itemsListView.ContextMenu.IsOpen = true;
         }
 
