@@ -421,8 +421,8 @@ namespace MainApp.ViewModel
 
             if (result == true)
             {
-                //Get the selected VPNConnectionModel
-                VPNProfileModel selectionVPNConnectionModel = this.SelectedVPNProfile;
+                //Get a copy of the selected VPNConnectionModel, so the listed one keeps its certificate
+                VPNProfileModel selectionVPNConnectionModel = this.SelectedVPNProfile.Clone() as VPNProfileModel;
 
                 //Do not export the client certifictes.
                 selectionVPNConnectionModel.VPNProfileConfig.SetCertificate(null);
