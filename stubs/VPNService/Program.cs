@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using Obsavio.NetworkAccessClient.Common.IPC;
 
 namespace VPNService
 {
@@ -57,9 +58,7 @@ namespace VPNService
                 EVPNConnectState state;
                 if (!Enum.TryParse(line.Trim(), true, out state))
                     continue;
-                service.ConnectState = state;
-                service.Broadcast(SystemService.Frame(new VPNIPCMessage { Command = VPNCommands.CmdStatus, Int32Val = (int)state }));
-                Console.WriteLine($"Connect state is {state}");
+                service.SetState(state, new SHMVPNData());
             }
             Thread.Sleep(Timeout.Infinite);
         }

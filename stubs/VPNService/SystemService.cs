@@ -226,7 +226,7 @@ namespace VPNService
         /// Publishes the state in the shared memory and announces it to the clients; returns the
         /// change's number.
         /// </summary>
-        private int SetState(EVPNConnectState state, SHMVPNData data)
+        public int SetState(EVPNConnectState state, SHMVPNData data)
         {
             lock (m_stateLock)
             {
