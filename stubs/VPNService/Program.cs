@@ -57,9 +57,7 @@ namespace VPNService
                 EVPNConnectState state;
                 if (!Enum.TryParse(line.Trim(), true, out state))
                     continue;
-                service.ConnectState = state;
-                service.Broadcast(SystemService.Frame(new VPNIPCMessage { Command = VPNCommands.CmdStatus, Int32Val = (int)state }));
-                Console.WriteLine($"Connect state is {state}");
+                service.SetState(state);
             }
             Thread.Sleep(Timeout.Infinite);
         }

@@ -34,6 +34,7 @@ namespace VPNService
         private readonly object m_stateLock = new object();
         private MemoryMappedFile m_map;
         private int m_stateSerial;
+        private SHMVPNData m_data;
 
         public EVPNConnectState ConnectState { get; set; }
 
@@ -223,6 +224,15 @@ namespace VPNService
         }
 
         /// <summary>
+        /// A connect state typed at the console, for the profile of the last change.
+        /// </summary>
+        public void SetState(EVPNConnectState state)
+        {
+            lock (m_stateLock)
+                SetState(state, m_data);
+        }
+
+        /// <summary>
         /// Publishes the state in the shared memory and announces it to the clients; returns the
         /// change's number.
         /// </summary>
@@ -234,6 +244,7 @@ namespace VPNService
                     return m_stateSerial;
                 ConnectState = state;
                 data.ConnectState = (int)state;
+                m_data = data;
                 byte[] block = new byte[Marshal.SizeOf(typeof(SHMVPNData))];
                 GCHandle handle = GCHandle.Alloc(block, GCHandleType.Pinned);
                 try

@@ -1,43 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Obsavio.NetworkAccessClient.Common.Config;
 using Obsavio.NetworkAccessClient.Common.WebApi;
 using Xunit;
 
 namespace Common.Tests
 {
-    /// <summary>
-    /// The cloud service stand-in on a free port, with the data file it ships with.
-    /// </summary>
-    public class CloudServiceFixture : IDisposable
-    {
-        private readonly CloudService.CloudService service;
-
-        public CloudServiceFixture()
-        {
-            Port = FreePort();
-            service = new CloudService.CloudService(Port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "cloudservice.json"));
-            service.Start();
-        }
-
-        public int Port { get; }
-
-        public static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        public void Dispose() => service.Stop();
-    }
-
     [Collection("Registry")]
     public class CloudGenWanProviderTests : RegistryTest, IClassFixture<CloudServiceFixture>
     {

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Common.Tests;
 using Obsavio.NetworkAccessClient.Common.Config;
 using Obsavio.NetworkAccessClient.Common.UI.Model;
@@ -12,36 +9,18 @@ using Xunit;
 
 namespace UI.Tests
 {
-    /// <summary>
-    /// The cloud service stand-in on a free port, with the data file it ships with; the provider
-    /// is pointed at it.
-    /// </summary>
-    public class CloudService : IDisposable
-    {
-        private readonly global::CloudService.CloudService service;
-
-        public CloudService()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            service = new global::CloudService.CloudService(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "cloudservice.json"));
-            service.Start();
-            Environment.SetEnvironmentVariable("BNAC_PROVIDER_HOST", "http://127.0.0.1:" + port);
-        }
-
-        public void Dispose() => service.Stop();
-    }
-
     [Collection("Registry")]
-    public class CloudTests : RegistryTest, IClassFixture<CloudService>
+    public class CloudTests : RegistryTest, IClassFixture<CloudServiceFixture>
     {
         private const string AmsGateway = "9f1c2a40-0000-4000-8000-000000000011";
         private const string BerlinSite = "9f1c2a40-0000-4000-8000-000000000021";
 
-        public CloudTests(CloudService cloud)
+        /// <summary>
+        /// The sign-in's provider asks the stand-in.
+        /// </summary>
+        public CloudTests(CloudServiceFixture cloud)
         {
+            Environment.SetEnvironmentVariable("BNAC_PROVIDER_HOST", "http://127.0.0.1:" + cloud.Port);
         }
 
         /// <summary>
