@@ -147,7 +147,8 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
         }
 
         /// <summary>
-        /// The profiles before and after this one in the list that the edit page steps through.
+        /// Called before a removal; no page steps through the list from one profile to the next,
+        /// so there are no neighbours to set.
         /// </summary>
         public void ConfigureNextAndPrevious()
         {
