@@ -8,13 +8,13 @@ namespace mshtml
 {
     public interface IHTMLElement
     {
-        string outerHTML { get; set; }
+        string outerHTML { get; }
         void click();
     }
 
     public interface IHTMLInputElement
     {
-        string type { get; set; }
+        string type { get; }
         string value { get; set; }
     }
 
