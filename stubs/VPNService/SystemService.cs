@@ -18,7 +18,7 @@ using Obsavio.NetworkAccessClient.Common.IPC;
 
 namespace VPNService
 {
-    public class SystemService
+    public partial class SystemService
     {
         private class Client
         {
@@ -160,6 +160,12 @@ namespace VPNService
                 case VPNCommands.CmdVpnDisconnect:
                     SetState(EVPNConnectState.ConnectstateDisconnected, new SHMVPNData());
                     return;
+                case VPNCommands.CmdVpnChangePwd:
+                    reply.Int32Val = ChangePassword((VPNProfileContext)request.ProfileContext, request.Int32Val, request.StringVal, request.StringVal2) ? 1 : 0;
+                    break;
+                case VPNCommands.CmdVpnStatconnection:
+                    reply.StringVal = GetConnectionDetails();
+                    break;
                 default:
                     return;
             }
@@ -215,6 +221,7 @@ namespace VPNService
                     view.WriteArray(0, block, 0, block.Length);
                 Broadcast(Frame(new VPNIPCMessage { Ident = VPNIdentities.IdSystemService, Command = VPNCommands.CmdStatus, Int32Val = (int)state }));
                 Console.WriteLine($"Connect state is {state}");
+                OnStateSet(state, data);
                 return ++m_stateSerial;
             }
         }
