@@ -1,33 +1,57 @@
 // Console host of the system service stand-in (see SystemService.cs).
 using System;
+using System.Collections.Generic;
 using System.Threading;
 
 namespace VPNService
 {
     public static class Program
     {
+        /// <summary>
+        /// The console's words for the messages that the service pushes to the apps unasked.
+        /// </summary>
+        private static readonly Dictionary<string, VPNCommands> PushCommands = new Dictionary<string, VPNCommands>
+        {
+            { "showicon", VPNCommands.CmdNorlalioShowicon },
+            { "hideicon", VPNCommands.CmdNorlalioHideicon },
+            { "info", VPNCommands.CmdNotifyVpnInfo },
+            { "warning", VPNCommands.CmdNotifyVpnWarning },
+            { "error", VPNCommands.CmdNotifyVpnError },
+        };
+
         public static void Main()
         {
             SystemService service = new SystemService();
             service.Start();
             Console.WriteLine("VPNService stand-in listening on 127.0.0.1:8132.");
             Console.WriteLine("Type a connect state (name or number of EVPNConnectState) to announce it to the clients.");
+            Console.WriteLine("Type showicon or hideicon, or info, warning or error and a text, to push it to the clients.");
             Console.WriteLine("\"password <user> <password>\" gives a user a password; \"motd <text>\" sets and pushes the message of the day.");
 
             string line;
             while ((line = Console.ReadLine()) != null)
             {
-                string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
-                if (words.Length == 3 && words[0] == "password")
+                string[] words = line.Trim().Split(new[] { ' ' }, 2);
+                VPNCommands push;
+                if (PushCommands.TryGetValue(words[0].ToLowerInvariant(), out push))
                 {
-                    service.SetPassword(words[1], words[2]);
+                    service.Broadcast(SystemService.Frame(new VPNIPCMessage { Command = push, StringVal = words.Length > 1 ? words[1] : "" }));
+                    Console.WriteLine($"Pushed {push}");
                     continue;
                 }
-                if (words.Length > 0 && words[0] == "motd")
+
+                if (words[0] == "password" && words.Length > 1 && words[1].Trim().Contains(" "))
                 {
-                    service.SetMessageOfTheDay(line.Trim().Substring(4).Trim());
+                    string[] account = words[1].Trim().Split(new[] { ' ' }, 2);
+                    service.SetPassword(account[0], account[1].Trim());
                     continue;
                 }
+                if (words[0] == "motd")
+                {
+                    service.SetMessageOfTheDay(words.Length > 1 ? words[1].Trim() : "");
+                    continue;
+                }
+
                 EVPNConnectState state;
                 if (!Enum.TryParse(line.Trim(), true, out state))
                     continue;

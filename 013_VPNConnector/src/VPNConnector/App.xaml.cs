@@ -353,6 +353,10 @@ namespace VPNConnector
             FWAuthHelper = new FWAuthHelper(authClientSettingsProvider);
 
             SvcConnection = new ServiceConnection(VPNIdentities.IdVpnConnector, OnDataReceived);
+            VPNConnectionHelper = new VPNConnectionHelper(SvcConnection);
+            VPNServiceStatusProvider statusProvider = new VPNServiceStatusProvider();
+            statusProvider.StatusChanged += RefreshServiceStatus;
+            VPNStatusProvider = statusProvider;
             try
             {
                 SvcConnection.Connect();
