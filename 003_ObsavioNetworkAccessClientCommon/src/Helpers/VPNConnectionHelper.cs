@@ -1,10 +1,12 @@
 using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Security;
 using System.Security.Cryptography.X509Certificates;
 using Obsavio.NetworkAccessClient.Common.Config;
 using Obsavio.NetworkAccessClient.Common.Config.Utils;
 using Obsavio.NetworkAccessClient.Common.IPC;
+using Newtonsoft.Json;
 
 namespace Obsavio.NetworkAccessClient.Common.Helpers
 {
@@ -62,6 +64,35 @@ namespace Obsavio.NetworkAccessClient.Common.Helpers
         public void DisconnectFormVPN()
         {
             m_connection.SendMessage(new VPNIPCMessage { Command = VPNCommands.CmdVpnDisconnect }, 0);
+        }
+
+        /// <summary>
+        /// Asks the service to change the password of the profile's user at the VPN server; false
+        /// when it refuses (a wrong old password) or does not answer.
+        /// </summary>
+        public bool ChangePassword(VPNProfile profile, SecureString oldPassword, SecureString newPassword)
+        {
+            VPNIPCMessage reply = m_connection.SendMessage(new VPNIPCMessage
+            {
+                Command = VPNCommands.CmdVpnChangePwd,
+                ProfileContext = (int)profile.Context,
+                Int32Val = profile.ID,
+                StringVal = oldPassword.ToUnsecureString(),
+                StringVal2 = newPassword.ToUnsecureString()
+            }, StatusTimeoutMs);
+            return reply != null && reply.Int32Val == 1;
+        }
+
+        /// <summary>
+        /// The service's details of the connection (JSON of VPNConnectionStatusMessage); null
+        /// while none is up or the service does not answer.
+        /// </summary>
+        public VPNConnectionStatusMessage GetConnectionStatus()
+        {
+            VPNIPCMessage reply = m_connection.SendMessage(new VPNIPCMessage { Command = VPNCommands.CmdVpnStatconnection }, StatusTimeoutMs);
+            if (reply == null || string.IsNullOrEmpty(reply.StringVal))
+                return null;
+            return JsonConvert.DeserializeObject<VPNConnectionStatusMessage>(reply.StringVal);
         }
 
         /// <summary>

@@ -325,6 +325,7 @@ namespace VPNConnector
         private static void notifyViewAboutNewServiceStatus(IVPNServiceStatus status)
         {
             MainViewModel main = ((ViewModelLocator)Current.Resources["Locator"]).Main;
+            ((ViewModelLocator)Current.Resources["Locator"]).VPNStatusPage.SetUIFromVPNStatus();
             if (status.ConnectState == VPNServiceStatusConnectState.Connected || status.ConnectState == VPNServiceStatusConnectState.Connecting)
             {
                 main.SwitchFromConnectToStatusPageIfRequired();
@@ -354,6 +355,7 @@ namespace VPNConnector
 
             SvcConnection = new ServiceConnection(VPNIdentities.IdVpnConnector, OnDataReceived);
             VPNConnectionHelper = new VPNConnectionHelper(SvcConnection);
+            GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.Register(() => VPNConnectionHelper);
             VPNServiceStatusProvider statusProvider = new VPNServiceStatusProvider();
             statusProvider.StatusChanged += RefreshServiceStatus;
             VPNStatusProvider = statusProvider;
@@ -411,6 +413,15 @@ namespace VPNConnector
                         : msg.Command == VPNCommands.CmdNotifyVpnWarning ? ToastNotifications.ToastType.Warning : ToastNotifications.ToastType.Info;
                     toastText = msg.StringVal;
                     ((App)Current).showToastMsgAndTrayIcon((VPNProfileContext)msg.ProfileContext);
+                    break;
+                case VPNCommands.CmdMotd:
+                case VPNCommands.CmdMotd2:
+                    // A message pushed after a connect (CMD_MOTD2) closes back to the page it came over.
+                    Current.Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        ShowVPNConnector();
+                        ((ViewModelLocator)Current.Resources["Locator"]).Main.OpenConnectorPageWithMOTD(msg.StringVal, msg.Command == VPNCommands.CmdMotd2);
+                    }));
                     break;
             }
         }

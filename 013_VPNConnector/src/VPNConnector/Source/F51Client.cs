@@ -1,5 +1,9 @@
-using System;
+using System.Linq;
 using System.Security;
+using GalaSoft.MvvmLight.Ioc;
+using Obsavio.NetworkAccessClient.Common.Helpers;
+using Obsavio.NetworkAccessClient.Common.UI.Model;
+using VPNConnector.ViewModel;
 
 namespace VPNConnector.Source
 {
@@ -7,6 +11,7 @@ namespace VPNConnector.Source
     {
         Success,
         Failed,
+        PasswordsDoNotMatch,
     }
 
     /// <summary>
@@ -21,9 +26,25 @@ namespace VPNConnector.Source
             this.profileStore = profileStore;
         }
 
+        /// <summary>
+        /// The new password must be given twice alike; the service checks the old one. The
+        /// profile is the store's active one when it has this id, else the first listed of it.
+        /// </summary>
         public PasswordChangeResult ChangePassword(int profileId, SecureString oldPassword, SecureString newPassword, SecureString confirmPassword)
         {
-            throw new NotImplementedException();
+            newPassword = newPassword ?? new SecureString();
+            if (!newPassword.IsEqualTo(confirmPassword ?? new SecureString()))
+                return PasswordChangeResult.PasswordsDoNotMatch;
+
+            VPNProfileModel profile = profileStore.GetCurrentProfile();
+            if (profile == null || profile.Id != profileId)
+                profile = profileStore.Profiles?.FirstOrDefault(p => p.Id == profileId);
+            if (profile == null)
+                return PasswordChangeResult.Failed;
+
+            VPNConnectionHelper connectionHelper = SimpleIoc.Default.GetInstance<VPNConnectionHelper>();
+            return connectionHelper.ChangePassword(profile.VPNProfileConfig, oldPassword ?? new SecureString(), newPassword)
+                ? PasswordChangeResult.Success : PasswordChangeResult.Failed;
         }
     }
 }

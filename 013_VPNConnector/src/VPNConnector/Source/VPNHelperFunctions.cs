@@ -6,6 +6,11 @@ using NLog;
 using System.Security.Cryptography.X509Certificates;
 using System.Runtime.CompilerServices;
 using Microsoft.Win32;
+using System.Diagnostics;
+using System.Threading;
+using GalaSoft.MvvmLight.Ioc;
+using Obsavio.NetworkAccessClient.Common.Helpers;
+using Obsavio.NetworkAccessClient.Common.Styling.Languages;
 
 namespace VPNConnector.Source
 {
@@ -20,12 +25,19 @@ namespace VPNConnector.Source
         private static Logger logger = LogManager.GetLogger(nameof(VPNHelperFunctions));
 
         /// <summary>
+        /// How long ConnectVPNWait waits for the connection.
+        /// </summary>
+        private const int ConnectWaitMs = 30000;
+
+        /// <summary>
         /// Show a "Select Certificate" system dialog.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static X509Certificate2 SelectCertificateFunction(VPNProfile vpnProfile)
         {
-            X509Certificate2 retval = null;
+            int count;
+            X509Certificate2 retval = VPNConnectionHelper.GetNewestStoreCertificateForProfile(vpnProfile, out count);
+            logger.Debug("{0} store certificates match profile {1}", count, vpnProfile.ID);
             return retval;
         }
 
@@ -42,8 +54,33 @@ namespace VPNConnector.Source
             msg = null;
             nonAuthFailureLogOnInfo = null;
             debugInfoForNonAuthFailure = null;
+            VPNProfile profile = new VPNProfiles().GetProfileById(VPNProfileContext, index);
+            if (profile == null)
+            {
+                msg = Resources.InvalidVPNProfileStoreErrorMessage;
+                return false;
+            }
+            if (IsUserNameRequired(profile) && string.IsNullOrWhiteSpace(userName))
+            {
+                msg = Resources.CredentialsRequired;
+                return false;
+            }
+
+            // The session's credentials, which the firewall login uses too.
+            TemporaryCredentialStore.UserName = userName ?? "";
+            TemporaryCredentialStore.UserPassword = userPassword ?? new SecureString();
+            TemporaryCredentialStore.CertificateOrLicensePassword = CertificateOrLicensePassword ?? new SecureString();
+            SimpleIoc.Default.GetInstance<VPNConnectionHelper>().Connect(profile);
             bool retval = true;
             return retval;
+        }
+
+        /// <summary>
+        /// Whether the profile's authentication takes a user name (user and password).
+        /// </summary>
+        public static bool IsUserNameRequired(VPNProfile vpnProfile)
+        {
+            return vpnProfile.AuthType == VPNAuthType.UserPassword || vpnProfile.AuthType == VPNAuthType.Obsavio;
         }
 
         /// <summary>
@@ -57,10 +94,18 @@ namespace VPNConnector.Source
         {
             // Same rule as ConnectVPNNoWait: each out parameter is set before returning.
             // recheckPeriodMs is a uint, so a negative period cannot be passed.
-            msg = null;
-            nonAuthFailureLogOnInfo = null;
-            debugInfoForNonAuthFailure = null;
-            bool retval = true;
+            if (!ConnectVPNNoWait(VPNProfileContext, index, userName, userPassword, CertificateOrLicensePassword, oneTimePassword, authorization,
+                out msg, out nonAuthFailureLogOnInfo, out debugInfoForNonAuthFailure))
+                return false;
+
+            VPNConnectionHelper connectionHelper = SimpleIoc.Default.GetInstance<VPNConnectionHelper>();
+            Stopwatch watch = Stopwatch.StartNew();
+            bool retval = connectionHelper.IsVPNConnected;
+            while (recheckVpnState && !retval && watch.ElapsedMilliseconds < ConnectWaitMs)
+            {
+                Thread.Sleep((int)recheckPeriodMs);
+                retval = connectionHelper.IsVPNConnected;
+            }
             return retval;
         }
     }

@@ -24,7 +24,7 @@ namespace VPNConnector.ViewModel
         /// </summary>
         private static Logger logger = LogManager.GetLogger("ConnectVPNViewModel");
         IFrameNavigationService frameNavigationService;
-        private ObservableCollection<VPNProfileModel> vpnProfilesMainList;
+        private ObservableCollection<VPNProfileModel> vpnProfilesMainList = new ObservableCollection<VPNProfileModel>();
         private VPNProfileModel selectedVpnProfile;
         private VPNProfileModel selectedVpnMainProfile;
         private bool hasStoredWindowsCredentials;
@@ -73,11 +73,32 @@ namespace VPNConnector.ViewModel
         public ConnectVPNViewModel(IFrameNavigationService navigationService)
         {
             ConnectCommand = new RelayCommand<object>(ConnectCommandMethod, CanConnectCommand);
+            LoadedCommand = new RelayCommand(LoadedCommandMethod);
+            ProfileMainSelectionChangedCommand = new RelayCommand(ProfileMainSelectionChangedMethod);
             frameNavigationService = navigationService;
         }
         public void LoadedCommandMethod()
         {
+            OnLoadedCommandMethod();
+        }
 
+        /// <summary>
+        /// The profile chosen in the list is the one to connect; one with user and password
+        /// authentication asks for them, starting with the profile's user name.
+        /// </summary>
+        private void ProfileMainSelectionChangedMethod()
+        {
+            SelectedVpnProfile = SelectedVpnMainProfile;
+            hasSelectedProfile = SelectedVpnProfile != null;
+            IsInputCredentialsRequired = hasSelectedProfile && VPNHelperFunctions.IsUserNameRequired(SelectedVpnProfile.VPNProfileConfig);
+            if (hasSelectedProfile)
+            {
+                UserNameInputText = SelectedVpnProfile.VPNProfileConfig.Username;
+            }
+            RaisePropertyChanged(nameof(SelectedVpnProfile));
+            RaisePropertyChanged(nameof(SelectedVpnMainProfile));
+            RaisePropertyChanged(nameof(IsInputCredentialsRequired));
+            RaisePropertyChanged(nameof(UserNameInputText));
         }
 
         /// <summary>
@@ -90,6 +111,7 @@ namespace VPNConnector.ViewModel
             VPNStatusViewModel statusViewModel = (VPNStatusViewModel)
                                        frameNavigationService.NavigateToPage(new Uri("/UI/View/VPNStatusView.xaml", UriKind.Relative)).DataContext;
             statusViewModel.SelectedVpnProfile = SelectedVpnProfile;
+            statusViewModel.UserName = UserNameInputText;
 
             statusViewModel.CertificateOrLicensePassword = CertOrLicPassword;
             statusViewModel.OneTimePassword = OneTimePassword;
@@ -251,10 +273,10 @@ namespace VPNConnector.ViewModel
                 else
                 {
                     LockMainThreadSelectionManeuver();
-                    profileModels = vpnProfilesMainList.ToList();
 
                     // Must run before GetActiveProfileId is read below.
                     profileContext.InitActiveProfile();
+                    profileModels = profileContext.Profiles;
                     // Subscribers are told whether the active profile uses SAML. Nothing fires if
                     // no listed profile has the active id.
                     if (null != PasswordTrigger)
@@ -279,6 +301,10 @@ namespace VPNConnector.ViewModel
         {
             VpnProfilesMainList = new ObservableCollection<VPNProfileModel>(profileModels);
             RaisePropertyChanged(nameof(VpnProfilesMainList));
+            // The selection stays on its profile, else goes to the store's active one.
+            SelectedVpnMainProfile = profileModels.FirstOrDefault(p => SelectedVpnProfile != null && p.Context == SelectedVpnProfile.Context && p.Id == SelectedVpnProfile.Id)
+                ?? App.VPNProfileStore.GetCurrentProfile();
+            ProfileMainSelectionChangedMethod();
         }
 
         private void LockMainThreadSelectionManeuver()

@@ -14,7 +14,7 @@ namespace VPNConnector.ViewModel
 {
     /// <summary>
     /// Bound to the connection details view. The navigation service comes from the constructor and
-    /// must not be null, because both commands use it.
+    /// must not be null, because closing goes back through it.
     /// </summary>
     public class ConnectionDetailsViewModel : ViewModelBase
     {
@@ -63,8 +63,8 @@ namespace VPNConnector.ViewModel
         #region methods
 
         /// <summary>
-        /// Runs when the view's Loaded event fires through the bound command, so the screen
-        /// navigates to Home right after it loads.
+        /// Runs when the view's Loaded event fires through the bound command and shows the
+        /// connection's details.
         /// </summary>
         public void LoadedCommandMethod()
         {
@@ -74,7 +74,7 @@ namespace VPNConnector.ViewModel
 
         public void CloseCommandMethod()
         {
-            VPNUpAndRunning();
+            navigationService_.GoBack();
           
         }
 
@@ -82,26 +82,43 @@ namespace VPNConnector.ViewModel
 
         #region methods
         /// <summary>
-        /// Shared by both commands: loading the screen and closing it do the same thing, which is
-        /// to build the connection data and navigate to "Home" with it.
+        /// Builds the connection data and shows it; without a connection every field is empty.
         /// </summary>
         private void VPNUpAndRunning()
         {         
             Dictionary<string, object> VPNConnectionData;
-            // The dictionary must be filled before navigating, because it is passed as the
-            // navigation parameter to the Home page.
             LoadVPNConnectionData(out VPNConnectionData);
-            // The page key "Home" has to match a page registered with the navigation service.
-            navigationService_.NavigateTo("Home", VPNConnectionData);                       
+            object value;
+            VPNServerContent = VPNConnectionData.TryGetValue(nameof(VPNServerContent), out value) ? (string)value : null;
+            VPNUserNameContent = VPNConnectionData.TryGetValue(nameof(VPNUserNameContent), out value) ? (string)value : null;
+            ClientIDContent = VPNConnectionData.TryGetValue(nameof(ClientIDContent), out value) ? (string)value : null;
+            DomainContent = VPNConnectionData.TryGetValue(nameof(DomainContent), out value) ? (string)value : null;
+            ClientIPContent = VPNConnectionData.TryGetValue(nameof(ClientIPContent), out value) ? (ObservableCollection<string>)value : null;
+            PolicyContent = VPNConnectionData.TryGetValue(nameof(PolicyContent), out value) ? (ObservableCollection<string>)value : null;
+            DNSContent = VPNConnectionData.TryGetValue(nameof(DNSContent), out value) ? (ObservableCollection<string>)value : null;
+            RoutesContent = VPNConnectionData.TryGetValue(nameof(RoutesContent), out value) ? (ObservableCollection<string>)value : null;
+            RaisePropertyChanged(string.Empty);
         }
 
         /// <summary>
-        /// Always returns true and hands back a new, empty dictionary, so the Home page receives no
-        /// entries from this screen.
+        /// Asks the service for the details of the connection, keyed by the properties that show
+        /// them; false, with an empty dictionary, while no connection is up.
         /// </summary>
         public static bool LoadVPNConnectionData(out Dictionary<string, object> VPNConnectionData)
         {
             VPNConnectionData = new Dictionary<string, object>();
+            VPNConnectionStatusMessage status = App.VPNConnectionHelper.GetConnectionStatus();
+            if (status == null)
+                return false;
+
+            VPNConnectionData[nameof(VPNServerContent)] = status.VpnServerPort == 0 ? status.VpnServerIp : status.VpnServerIp + ":" + status.VpnServerPort;
+            VPNConnectionData[nameof(VPNUserNameContent)] = status.UserName;
+            VPNConnectionData[nameof(ClientIDContent)] = App.VPNStatusProvider.Status.ClientId;
+            VPNConnectionData[nameof(DomainContent)] = string.Join(", ", status.Domain ?? new List<string>());
+            VPNConnectionData[nameof(ClientIPContent)] = new ObservableCollection<string>(status.ClientIp ?? new List<string>());
+            VPNConnectionData[nameof(PolicyContent)] = new ObservableCollection<string>(status.Policy ?? new List<string>());
+            VPNConnectionData[nameof(DNSContent)] = new ObservableCollection<string>(status.Dns ?? new List<string>());
+            VPNConnectionData[nameof(RoutesContent)] = new ObservableCollection<string>(status.Routes ?? new List<string>());
             return true;
         }
         #endregion

@@ -36,6 +36,7 @@ namespace VPNConnector.ViewModel
         {
             this.messageText = messageText;
             this.closeOnConfirmation = closeOnConfirmation;
+            RaisePropertyChanged(nameof(MessageText));
         }
 
         /// <summary>

@@ -51,7 +51,7 @@ namespace VPNConnector.ViewModel
 
         private void ConnectionDetailsCommandMethod()
         {
-            frameNavigationService.NavigateToPage(new Uri("/UI/View/ConnectorView.xaml", UriKind.Relative));
+            frameNavigationService.NavigateToPage(new Uri("/UI/View/ConnectionDetailsView.xaml", UriKind.Relative));
         }
 
         private void ChangePasswordCommandMethod()
@@ -98,13 +98,13 @@ namespace VPNConnector.ViewModel
         }
 
         /// <summary>
-        /// Loads the connector page, then opens a dialog for the same URI. The dialog's DataContext
-        /// is cast to MOTDViewModel, so it must be one.
+        /// Loads the connector page, then opens the message of the day's page as a dialog. The
+        /// dialog's DataContext is cast to MOTDViewModel, so it must be one.
         /// </summary>
         public void OpenConnectorPageWithMOTD(string messageText, bool closeOnConfirmation)
         {
-            Uri motdUri = new Uri("/UI/View/ConnectorView.xaml", UriKind.Relative);
-            frameNavigationService.NavigateToPage(motdUri);
+            frameNavigationService.NavigateToPage(new Uri("/UI/View/ConnectorView.xaml", UriKind.Relative));
+            Uri motdUri = new Uri("/UI/View/MOTDView.xaml", UriKind.Relative);
 
             MOTDViewModel motdViewModel = (MOTDViewModel)frameNavigationService.NavigateForDialog(motdUri).DataContext;
             motdViewModel.SetMOTDProperties(messageText, closeOnConfirmation);

@@ -8,6 +8,7 @@ using System;
 using System.Linq;
 using System.Security;
 using System.Windows;
+using Obsavio.NetworkAccessClient.Common.Styling.Languages;
 using VPNConnector.Source;
 
 namespace VPNConnector.ViewModel
@@ -106,6 +107,9 @@ namespace VPNConnector.ViewModel
             if (result != PasswordChangeResult.Success)
             {
                 EnablePasswordChangeFailedLabel = Visibility.Visible;
+                PasswordErrorMessage = result == PasswordChangeResult.PasswordsDoNotMatch ? Resources.PasswordErrorDoNotMatch : Resources.InvalidPasswordMessage;
+                RaisePropertyChanged(nameof(EnablePasswordChangeFailedLabel));
+                RaisePropertyChanged(nameof(PasswordErrorMessage));
                 VPNProfileModel profile;
                 // The local list is checked first. SingleOrDefault throws if two profiles share
                 // the id.
@@ -126,6 +130,7 @@ namespace VPNConnector.ViewModel
             {
                 // On success the failure label is hidden and the connector page opens.
                 EnablePasswordChangeFailedLabel = Visibility.Hidden;
+                RaisePropertyChanged(nameof(EnablePasswordChangeFailedLabel));
                 frameNavigationService.NavigateToPage(new Uri("/UI/View/ConnectorView.xaml", UriKind.Relative));
             }
         }

@@ -11,6 +11,7 @@ using System.Net.NetworkInformation;
 using Obsavio.NetworkAccessClient.Common.Config;
 using System.Security;
 using System.Runtime.CompilerServices;
+using Obsavio.NetworkAccessClient.Common.Styling.Languages;
 
 namespace VPNConnector.ViewModel
 {
@@ -36,7 +37,20 @@ namespace VPNConnector.ViewModel
         public VPNStatusViewModel(IFrameNavigationService navigationService)
         {
             _navigationService = navigationService;
+            LoadedCommand = new RelayCommand(LoadedCommandMethod);
+            ReconnectCommand = new RelayCommand(() => ReconectCommandExecute(null), () => ReconectCommandCan(null));
+            DisconnectAndCancelCommand = new RelayCommand<object>(DisconnectAndCancelCommandExecute, DisconnectAndCancelCommandCan);
         }
+
+        /// <summary>
+        /// The text set by SetCustomStatusMessage, shown in place of the state's own.
+        /// </summary>
+        private string customStatusMessage;
+
+        /// <summary>
+        /// What cancelling a connect that is under way does after disconnecting.
+        /// </summary>
+        private System.Action cancelAction;
 
         #region Commands
 
@@ -47,6 +61,7 @@ namespace VPNConnector.ViewModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void LoadedCommandMethod()
         {
+            SetUIFromVPNStatus();
         }
 
         /// <summary>
@@ -56,6 +71,11 @@ namespace VPNConnector.ViewModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ReconectCommandExecute(object variable)
         {
+            // Only a profile that this page connected can be connected again.
+            if (SelectedVpnProfile != null)
+            {
+                TriggerVPNConnect(true, cancelAction);
+            }
         }
 
         /// <summary>
@@ -65,6 +85,12 @@ namespace VPNConnector.ViewModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         void DisconnectAndCancelCommandExecute(object variable)
         {
+            // Ends the connection, or the connect under way, and returns to the connect page.
+            App.VPNConnectionHelper.DisconnectFormVPN();
+            if (cancelAction != null)
+            {
+                cancelAction();
+            }
         }
 
         /// <summary>
@@ -119,7 +145,24 @@ namespace VPNConnector.ViewModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void TriggerVPNConnect(bool userInitiated, System.Action onCancel)
         {
+            string msg;
+            SecureString nonAuthFailureLogOnInfo;
+            string debugInfoForNonAuthFailure;
+            cancelAction = onCancel;
+            ResetCustomStatusMessage();
+            logger.Info("Connecting profile {0} {1} (asked by the user: {2})", SelectedVpnProfile.Context, SelectedVpnProfile.Id, userInitiated);
+            if (!VPNHelperFunctions.ConnectVPNNoWait(SelectedVpnProfile.Context, SelectedVpnProfile.Id, UserName, UserPassword, CertificateOrLicensePassword,
+                IsOneTimePasswordRequired ? OneTimePassword : null, null, out msg, out nonAuthFailureLogOnInfo, out debugInfoForNonAuthFailure))
+            {
+                HasErrorRetry = true;
+                SetCustomStatusMessage(msg);
+                return;
+            }
+            ProfileNameLabel = SelectedVpnProfile.Description;
+            SetCustomStatusMessage(string.Format(Resources.ConnectingTo, SelectedVpnProfile.Description));
         }
+
+        private static Logger logger = LogManager.GetLogger(nameof(VPNStatusViewModel));
 
         /// <summary>
         /// Deal with any required navigation.
@@ -141,6 +184,44 @@ namespace VPNConnector.ViewModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetUIFromVPNStatus()
         {
+            IVPNServiceStatus status = App.VPNStatusProvider.Status;
+            ServiceAvailable = status.IsServiceAvailable;
+            ConnectBindingStatus = (int)status.ConnectState;
+            HasErrorRetry = status.IsError != 0;
+            if (!string.IsNullOrEmpty(status.ProfileName))
+            {
+                ProfileNameLabel = status.ProfileName;
+            }
+
+            // The service's own message tells of an error; a custom one stays until the state
+            // that it announces has come.
+            if (HasErrorRetry || status.ConnectState != VPNServiceStatusConnectState.Connecting)
+            {
+                customStatusMessage = null;
+            }
+            switch (status.ConnectState)
+            {
+                case VPNServiceStatusConnectState.Connecting:
+                    StatusMessage = string.Format(Resources.ConnectingTo, ProfileNameLabel);
+                    break;
+                case VPNServiceStatusConnectState.Connected:
+                    StatusMessage = string.Format(Resources.ConnectedTo, ProfileNameLabel);
+                    break;
+                case VPNServiceStatusConnectState.Disconnecting:
+                    StatusMessage = Resources.Disconnecting;
+                    break;
+                case VPNServiceStatusConnectState.Reconnecting:
+                    StatusMessage = Resources.Reconnecting;
+                    break;
+                default:
+                    StatusMessage = Resources.Disconnected;
+                    break;
+            }
+            if (HasErrorRetry && !string.IsNullOrEmpty(status.StatusMessage))
+            {
+                StatusMessage = status.StatusMessage;
+            }
+            SetBindingStatusForUI();
         }
 
         /// <summary>
@@ -149,11 +230,15 @@ namespace VPNConnector.ViewModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetCustomStatusMessage(string customStatusMessage)
         {
+            this.customStatusMessage = customStatusMessage;
+            SetBindingStatusForUI();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ResetCustomStatusMessage()
         {
+            customStatusMessage = null;
+            SetBindingStatusForUI();
         }
         #endregion
 
@@ -161,6 +246,15 @@ namespace VPNConnector.ViewModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         void SetBindingStatusForUI()
         {
+            if (customStatusMessage != null)
+            {
+                StatusMessage = customStatusMessage;
+            }
+            RaisePropertyChanged(nameof(ProfileNameLabel));
+            RaisePropertyChanged(nameof(StatusMessage));
+            RaisePropertyChanged(nameof(ConnectBindingStatus));
+            RaisePropertyChanged(nameof(ServiceAvailable));
+            RaisePropertyChanged(nameof(HasErrorRetry));
         }
 
         /// <summary>

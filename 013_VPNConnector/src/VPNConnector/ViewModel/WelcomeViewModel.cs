@@ -18,7 +18,17 @@ namespace VPNConnector.ViewModel
         public WelcomeViewModel(IFrameNavigationService navigationService)
         {
             _navigationService = navigationService;
+            LoadedCommand = new RelayCommand(LoadedCommandExecute);
+            GetStartedCommand = new RelayCommand(() => _navigationService.NavigateToPage(new System.Uri("/UI/View/ManageVPNProfiles.xaml", System.UriKind.Relative)));
+            UACShieldIcon = System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(System.Drawing.SystemIcons.Shield.Handle,
+                System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
         }
+
+        /// <summary>
+        /// Whether profiles may be kept for the user; else a new profile is the machine's, which
+        /// takes an administrator.
+        /// </summary>
+        private bool isUserProfilesAllowed;
 
         /// <summary>
         /// Gets the LoadedCommand.
@@ -27,6 +37,7 @@ namespace VPNConnector.ViewModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         void LoadedCommandExecute()
         {
+            RefreshIsUserProfilesAllowedControls();
         }
 
         /// <summary>
@@ -37,11 +48,17 @@ namespace VPNConnector.ViewModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void RefreshIsUserProfilesAllowedControls()
         {
+            isUserProfilesAllowed = App.VPNProfileProvider.IsUserContextProfilesEnabled();
+            UpdateUACIconVisibilityForUI();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         void UpdateUACIconVisibilityForUI()
         {
+            bool elevated = new System.Security.Principal.WindowsPrincipal(System.Security.Principal.WindowsIdentity.GetCurrent())
+                .IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator);
+            UACShieldIconVisibility = isUserProfilesAllowed || elevated ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
+            RaisePropertyChanged(nameof(UACShieldIconVisibility));
         }
 
         public System.Windows.Media.Imaging.BitmapSource UACShieldIcon { get; }
