@@ -360,7 +360,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string Cancel {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("Cancel", resourceCulture);
             }
         }
         
@@ -388,7 +388,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string CertLicensePassword {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("CertLicensePassword", resourceCulture);
             }
         }
         
@@ -1963,14 +1963,14 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string ClientID {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("ClientID", resourceCulture);
             }
         }
         
         public static string ClientIP {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("ClientIP", resourceCulture);
             }
         }
         
@@ -1991,7 +1991,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string ConfirmNewPassword {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("ConfirmNewPassword", resourceCulture);
             }
         }
         
@@ -2012,14 +2012,14 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string ConnectedTo {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("ConnectedTo", resourceCulture);
             }
         }
         
         public static string ConnectingTo {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("ConnectingTo", resourceCulture);
             }
         }
         
@@ -2152,7 +2152,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string CredentialsRequired {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("CredentialsRequired", resourceCulture);
             }
         }
         
@@ -2229,21 +2229,21 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string Disconnect {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("Disconnect", resourceCulture);
             }
         }
         
         public static string Disconnected {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("Disconnected", resourceCulture);
             }
         }
         
         public static string Disconnecting {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("Disconnecting", resourceCulture);
             }
         }
         
@@ -2257,14 +2257,14 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string DNSServers {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("DNSServers", resourceCulture);
             }
         }
         
         public static string Domain {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("Domain", resourceCulture);
             }
         }
         
@@ -2376,7 +2376,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string GetStartedButtonText {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("GetStartedButtonText", resourceCulture);
             }
         }
         
@@ -2411,7 +2411,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string ImportVPNProfileMenuItem {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("ImportVPNProfileMenuItem", resourceCulture);
             }
         }
         
@@ -2453,14 +2453,14 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string InvalidPasswordMessage {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("InvalidPasswordMessage", resourceCulture);
             }
         }
         
         public static string InvalidVPNProfileStoreErrorMessage {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("InvalidVPNProfileStoreErrorMessage", resourceCulture);
             }
         }
         
@@ -2509,7 +2509,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string MOTDTitle {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("MOTDTitle", resourceCulture);
             }
         }
         
@@ -2537,7 +2537,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string NewPassword {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("NewPassword", resourceCulture);
             }
         }
         
@@ -2600,14 +2600,14 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string OldPassword {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("OldPassword", resourceCulture);
             }
         }
         
         public static string OneTimePassword {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("OneTimePassword", resourceCulture);
             }
         }
         
@@ -2621,7 +2621,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string PasswordErrorDoNotMatch {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("PasswordErrorDoNotMatch", resourceCulture);
             }
         }
         
@@ -2684,7 +2684,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string Policies {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("Policies", resourceCulture);
             }
         }
         
@@ -2733,7 +2733,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string ProfileDescription {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("ProfileDescription", resourceCulture);
             }
         }
         
@@ -3384,7 +3384,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string Reconnecting {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("Reconnecting", resourceCulture);
             }
         }
         
@@ -3405,14 +3405,14 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string Retry {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("Retry", resourceCulture);
             }
         }
         
         public static string Routes {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("Routes", resourceCulture);
             }
         }
         
@@ -3573,14 +3573,14 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string UserName {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("UserName", resourceCulture);
             }
         }
         
         public static string UserPassword {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("UserPassword", resourceCulture);
             }
         }
         
@@ -3748,7 +3748,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string VPNServer {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("VPNServer", resourceCulture);
             }
         }
         
@@ -3811,7 +3811,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string Welcome {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("Welcome", resourceCulture);
             }
         }
         
@@ -3832,7 +3832,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.Languages {
         public static string WelcomeMessageVPNConnector {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return null;
+                return ResourceManager.GetString("WelcomeMessageVPNConnector", resourceCulture);
             }
         }
         

@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Linq;
+using System.Security;
+using System.Threading;
+using Common.Tests;
+using GalaSoft.MvvmLight.Ioc;
+using Obsavio.NetworkAccessClient.Common.Config;
+using Obsavio.NetworkAccessClient.Common.Config.Utils;
+using Obsavio.NetworkAccessClient.Common.Helpers;
+using Obsavio.NetworkAccessClient.Common.IPC;
+using Obsavio.NetworkAccessClient.Common.Styling.Languages;
+using Obsavio.NetworkAccessClient.Common.UI;
+using Obsavio.NetworkAccessClient.Common.UI.Model;
+using VPNConnector.Source;
+using VPNService;
+using Xunit;
+
+namespace VPNConnector.Tests
+{
+    /// <summary>
+    /// The stand-in service and the connector's link to it as App.initVPNManagerServiceConnection
+    /// makes them: the connection as the connector, the connection helper that the pages resolve
+    /// from SimpleIoc, and the status provider.
+    /// </summary>
+    public sealed class ConnectorServiceFixture : IDisposable
+    {
+        public readonly SystemService Service = new SystemService();
+        public readonly ConcurrentQueue<VPNIPCMessage> Pushed = new ConcurrentQueue<VPNIPCMessage>();
+        public readonly VPNConnectionHelper Helper;
+        public readonly VPNServiceStatusProvider StatusProvider = new VPNServiceStatusProvider();
+
+        public ConnectorServiceFixture()
+        {
+            Service.Start();
+            ServiceConnection connection = new ServiceConnection(VPNIdentities.IdVpnConnector, Pushed.Enqueue);
+            connection.Connect();
+            Helper = new VPNConnectionHelper(connection);
+            SimpleIoc.Default.Unregister<VPNConnectionHelper>();
+            SimpleIoc.Default.Register(() => Helper);
+            StatusProvider.Start();
+        }
+
+        public void Dispose()
+        {
+            StatusProvider.Stop();
+            Service.Stop();
+        }
+    }
+
+    /// <summary>
+    /// The jobs of the connector's pages through what their view models call (the view models
+    /// themselves hold WPF types).
+    /// </summary>
+    [Collection("Registry")]
+    public class PagesTests : RegistryTest, IClassFixture<ConnectorServiceFixture>
+    {
+        private readonly ConnectorServiceFixture f;
+
+        public PagesTests(ConnectorServiceFixture fixture)
+        {
+            f = fixture;
+            f.Helper.DisconnectFormVPN();
+            WaitFor(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Disconnected, 5);
+        }
+
+        private static bool WaitFor(Func<bool> condition, int seconds)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed.TotalSeconds < seconds)
+                Thread.Sleep(50);
+            return condition();
+        }
+
+        private static VPNProfile SaveProfile(int id, VPNAuthType authType, string userName)
+        {
+            VPNProfile profile = new VPNProfile { ID = id, Context = VPNProfileContext.User, Name = "Office " + id, ServerAddress = "vpn.example.com:4433", AuthType = authType, Username = userName };
+            new VPNProfiles().SaveProfile(profile);
+            return profile;
+        }
+
+        private static bool Connect(VPNProfile profile, string userName, out string msg)
+        {
+            SecureString nonAuthFailureLogOnInfo;
+            string debugInfo;
+            return VPNHelperFunctions.ConnectVPNNoWait(profile.Context, profile.ID, userName, "secret".FromUnsecureString(), null, null, null,
+                out msg, out nonAuthFailureLogOnInfo, out debugInfo);
+        }
+
+        private F51Client PasswordClient()
+        {
+            VPNProfileStore store = new VPNProfileStore(new VPNProfileProvider());
+            store.InitActiveProfile();
+            F51Client client = new F51Client();
+            client.LoadConfigFile(store);
+            return client;
+        }
+
+        [Fact]
+        public void Connect_StatusGoesConnectingThenConnected()
+        {
+            VPNProfile profile = SaveProfile(9201, VPNAuthType.UserPassword, "alice");
+            ConcurrentQueue<IVPNServiceStatus> seen = new ConcurrentQueue<IVPNServiceStatus>();
+            Action<IVPNServiceStatus> onChange = seen.Enqueue;
+            f.StatusProvider.StatusChanged += onChange;
+            try
+            {
+                string msg;
+                Assert.True(Connect(profile, "alice", out msg));
+                Assert.True(WaitFor(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
+                Assert.Contains(seen, s => s.ConnectState == VPNServiceStatusConnectState.Connecting);
+                Assert.Equal("Office 9201", f.StatusProvider.Status.ProfileName);
+            }
+            finally
+            {
+                f.StatusProvider.StatusChanged -= onChange;
+            }
+        }
+
+        [Fact]
+        public void Connect_EmptyUserName_RefusedOnlyWhereTheProfileNeedsOne()
+        {
+            string msg;
+            Assert.False(Connect(SaveProfile(9202, VPNAuthType.UserPassword, null), " ", out msg));
+            Assert.Equal(Resources.CredentialsRequired, msg);
+            Assert.NotNull(msg);
+            Assert.False(Connect(SaveProfile(9203, VPNAuthType.Obsavio, null), null, out msg));
+            Assert.False(WaitFor(() => f.StatusProvider.Status.ConnectState != VPNServiceStatusConnectState.Disconnected, 1));
+
+            Assert.True(Connect(SaveProfile(9204, VPNAuthType.X509, null), null, out msg));
+            Assert.True(WaitFor(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
+        }
+
+        [Fact]
+        public void Connect_ProfileNotInTheStore_IsRefused()
+        {
+            string msg;
+            Assert.False(Connect(new VPNProfile { ID = 9205, Context = VPNProfileContext.User }, "alice", out msg));
+            Assert.Equal(Resources.InvalidVPNProfileStoreErrorMessage, msg);
+        }
+
+        [Fact]
+        public void StatusPage_Disconnect_ThenReconnect()
+        {
+            VPNProfile profile = SaveProfile(9206, VPNAuthType.X509, null);
+            SecureString nonAuthFailureLogOnInfo;
+            string msg, debugInfo;
+            Assert.True(VPNHelperFunctions.ConnectVPNWait(profile.Context, profile.ID, null, null, null, null, null, true, 100,
+                out msg, out nonAuthFailureLogOnInfo, out debugInfo));
+
+            f.Helper.DisconnectFormVPN();
+            Assert.True(WaitFor(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Disconnected, 10));
+
+            Assert.True(Connect(profile, null, out msg));
+            Assert.True(WaitFor(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
+        }
+
+        [Fact]
+        public void PasswordChange_RightOldPassword_ChangesIt()
+        {
+            VPNProfile profile = SaveProfile(9207, VPNAuthType.UserPassword, "carol");
+            f.Service.SetPassword("carol", "old-secret");
+            F51Client client = PasswordClient();
+
+            Assert.Equal(PasswordChangeResult.Success, client.ChangePassword(profile.ID, "old-secret".FromUnsecureString(), "new-secret".FromUnsecureString(), "new-secret".FromUnsecureString()));
+            Assert.Equal(PasswordChangeResult.Failed, client.ChangePassword(profile.ID, "old-secret".FromUnsecureString(), "other".FromUnsecureString(), "other".FromUnsecureString()));
+            Assert.Equal(PasswordChangeResult.Success, client.ChangePassword(profile.ID, "new-secret".FromUnsecureString(), "other".FromUnsecureString(), "other".FromUnsecureString()));
+        }
+
+        [Fact]
+        public void PasswordChange_WrongOldOrMismatchingNew_IsRefused()
+        {
+            VPNProfile profile = SaveProfile(9208, VPNAuthType.UserPassword, "dave");
+            f.Service.SetPassword("dave", "old-secret");
+            F51Client client = PasswordClient();
+
+            Assert.Equal(PasswordChangeResult.Failed, client.ChangePassword(profile.ID, "wrong".FromUnsecureString(), "new-secret".FromUnsecureString(), "new-secret".FromUnsecureString()));
+            Assert.Equal(PasswordChangeResult.PasswordsDoNotMatch, client.ChangePassword(profile.ID, "old-secret".FromUnsecureString(), "new-secret".FromUnsecureString(), "new-secreT".FromUnsecureString()));
+            Assert.Equal(PasswordChangeResult.PasswordsDoNotMatch, client.ChangePassword(profile.ID, "old-secret".FromUnsecureString(), "new-secret".FromUnsecureString(), null));
+            Assert.Equal(PasswordChangeResult.Failed, client.ChangePassword(9299, "old-secret".FromUnsecureString(), "new-secret".FromUnsecureString(), "new-secret".FromUnsecureString()));
+            // none of these changed it
+            Assert.Equal(PasswordChangeResult.Success, client.ChangePassword(profile.ID, "old-secret".FromUnsecureString(), "new-secret".FromUnsecureString(), "new-secret".FromUnsecureString()));
+        }
+
+        [Fact]
+        public void ConnectionDetails_OfTheConnectedProfile()
+        {
+            Assert.Null(f.Helper.GetConnectionStatus());
+
+            string msg;
+            Assert.True(Connect(SaveProfile(9209, VPNAuthType.UserPassword, "erin"), "erin", out msg));
+            Assert.True(WaitFor(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
+
+            VPNConnectionStatusMessage details = f.Helper.GetConnectionStatus();
+            Assert.Equal("Office 9209", details.ProfileName);
+            Assert.Equal("vpn.example.com", details.VpnServerIp);
+            Assert.Equal(4433u, details.VpnServerPort);
+            Assert.Equal("erin", details.UserName);
+            Assert.Equal("UserPassword", details.AuthType);
+            Assert.Single(details.ClientIp);
+        }
+
+        [Fact]
+        public void MessageOfTheDay_PushedNow_AndAfterTheNextConnect()
+        {
+            f.Service.SetMessageOfTheDay("Maintenance at 22:00");
+            Assert.True(WaitFor(() => f.Pushed.Any(m => m.Command == VPNCommands.CmdMotd && m.StringVal == "Maintenance at 22:00"), 5));
+
+            string msg;
+            Assert.True(Connect(SaveProfile(9210, VPNAuthType.X509, null), null, out msg));
+            Assert.True(WaitFor(() => f.Pushed.Any(m => m.Command == VPNCommands.CmdMotd2 && m.StringVal == "Maintenance at 22:00"), 10));
+            f.Service.SetMessageOfTheDay("");
+        }
+    }
+}
