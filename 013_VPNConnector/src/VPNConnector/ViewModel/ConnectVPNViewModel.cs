@@ -99,6 +99,9 @@ namespace VPNConnector.ViewModel
             RaisePropertyChanged(nameof(SelectedVpnMainProfile));
             RaisePropertyChanged(nameof(IsInputCredentialsRequired));
             RaisePropertyChanged(nameof(UserNameInputText));
+            // A password can be changed for a profile that signs in with one.
+            GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<MainViewModel>().EnableChangePasswordTabItem =
+                IsInputCredentialsRequired ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
         }
 
         /// <summary>
@@ -254,6 +257,11 @@ namespace VPNConnector.ViewModel
             logger.Debug("Loaded");
 
             ReloadProfileList(false);
+            // Without any profile there is nothing to connect: the welcome page helps set one up.
+            if (vpnProfilesMainList.Count == 0)
+            {
+                frameNavigationService.NavigateToPage(new Uri("/UI/View/WelcomeView.xaml", UriKind.Relative));
+            }
         }
 
         public void ReloadProfileList(bool isEdited)

@@ -175,6 +175,7 @@ namespace VPNConnector.ViewModel
             set
             {
                 enableChangePasswordTabItem = value;
+                RaisePropertyChanged(nameof(EnableChangePasswordTabItem));
             }
         }
 
