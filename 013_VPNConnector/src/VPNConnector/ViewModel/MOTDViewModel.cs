@@ -51,7 +51,10 @@ namespace VPNConnector.ViewModel
                 Uri startUri = new Uri("/UI/View/OurVpnConnect.xaml", UriKind.Relative);
                 if (frameNavigationService.dr.CanGoBack)
                 {
-                    frameNavigationService.NavigateToPage(frameNavigationService.dr.RemoveBackEntry().Source);
+                    // A page shown as an object keeps its pack URI as an absolute Source, or none;
+                    // only a relative one can be loaded again.
+                    Uri backUri = frameNavigationService.dr.RemoveBackEntry().Source;
+                    frameNavigationService.NavigateToPage(backUri != null && !backUri.IsAbsoluteUri ? backUri : startUri);
                 }
                 else
                 {

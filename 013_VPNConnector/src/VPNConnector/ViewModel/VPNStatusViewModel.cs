@@ -149,7 +149,8 @@ namespace VPNConnector.ViewModel
             SecureString nonAuthFailureLogOnInfo;
             string debugInfoForNonAuthFailure;
             cancelAction = onCancel;
-            ResetCustomStatusMessage();
+            customStatusMessage = null;
+            ProfileNameLabel = SelectedVpnProfile.Description;
             logger.Info("Connecting profile {0} {1} (asked by the user: {2})", SelectedVpnProfile.Context, SelectedVpnProfile.Id, userInitiated);
             if (!VPNHelperFunctions.ConnectVPNNoWait(SelectedVpnProfile.Context, SelectedVpnProfile.Id, UserName, UserPassword, CertificateOrLicensePassword,
                 IsOneTimePasswordRequired ? OneTimePassword : null, null, out msg, out nonAuthFailureLogOnInfo, out debugInfoForNonAuthFailure))
@@ -158,8 +159,9 @@ namespace VPNConnector.ViewModel
                 SetCustomStatusMessage(msg);
                 return;
             }
-            ProfileNameLabel = SelectedVpnProfile.Description;
-            SetCustomStatusMessage(string.Format(Resources.ConnectingTo, SelectedVpnProfile.Description));
+            HasErrorRetry = false;
+            StatusMessage = string.Format(Resources.ConnectingTo, ProfileNameLabel);
+            SetBindingStatusForUI();
         }
 
         private static Logger logger = LogManager.GetLogger(nameof(VPNStatusViewModel));
@@ -187,18 +189,18 @@ namespace VPNConnector.ViewModel
             IVPNServiceStatus status = App.VPNStatusProvider.Status;
             ServiceAvailable = status.IsServiceAvailable;
             ConnectBindingStatus = (int)status.ConnectState;
-            HasErrorRetry = status.IsError != 0;
             if (!string.IsNullOrEmpty(status.ProfileName))
             {
                 ProfileNameLabel = status.ProfileName;
             }
 
-            // The service's own message tells of an error; a custom one stays until the state
-            // that it announces has come.
-            if (HasErrorRetry || status.ConnectState != VPNServiceStatusConnectState.Connecting)
+            // A custom message (a connect that was refused) stays while the service stays
+            // disconnected without an error of its own.
+            if (status.IsError != 0 || status.ConnectState != VPNServiceStatusConnectState.Disconnected)
             {
                 customStatusMessage = null;
             }
+            HasErrorRetry = status.IsError != 0 || customStatusMessage != null;
             switch (status.ConnectState)
             {
                 case VPNServiceStatusConnectState.Connecting:
@@ -217,7 +219,7 @@ namespace VPNConnector.ViewModel
                     StatusMessage = Resources.Disconnected;
                     break;
             }
-            if (HasErrorRetry && !string.IsNullOrEmpty(status.StatusMessage))
+            if (status.IsError != 0 && !string.IsNullOrEmpty(status.StatusMessage))
             {
                 StatusMessage = status.StatusMessage;
             }
