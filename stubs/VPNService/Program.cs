@@ -26,12 +26,27 @@ namespace VPNService
             Console.WriteLine("VPNService stand-in listening on 127.0.0.1:8132.");
             Console.WriteLine("Type a connect state (name or number of EVPNConnectState) to announce it to the clients.");
             Console.WriteLine("Type showicon or hideicon, or info, warning or error and a text, to push it to the clients.");
-            Console.WriteLine("\"password <user> <password>\" gives a user a password; \"motd <text>\" sets and pushes the message of the day.");
+            Console.WriteLine("Health state: 'health <file>' or 'health <name>=<value>'; rulesets: 'ruleset <CmdFwGetRuleset* command> <file>'.");
+            Console.WriteLine("'password <text>' sets the master password ('password' alone clears it); 'dhcp <addresses>' sets the access-control service addresses from DHCP.");
+            Console.WriteLine("'user <name> <password>' gives a VPN user a password; 'motd <text>' sets and pushes the message of the day.");
 
             string line;
             while ((line = Console.ReadLine()) != null)
             {
+                if (service.Health.Command(line))
+                    continue;
                 string[] words = line.Trim().Split(new[] { ' ' }, 2);
+                if (words[0] == "password")
+                {
+                    service.MasterPassword = words.Length > 1 ? words[1] : null;
+                    Console.WriteLine(words.Length > 1 ? "Master password set" : "Master password cleared");
+                    continue;
+                }
+                if (words[0] == "dhcp")
+                {
+                    service.PolicyServersFromDHCP = words.Length > 1 ? words[1] : "";
+                    continue;
+                }
                 VPNCommands push;
                 if (PushCommands.TryGetValue(words[0].ToLowerInvariant(), out push))
                 {
@@ -40,7 +55,7 @@ namespace VPNService
                     continue;
                 }
 
-                if (words[0] == "password" && words.Length > 1 && words[1].Trim().Contains(" "))
+                if (words[0] == "user" && words.Length > 1 && words[1].Trim().Contains(" "))
                 {
                     string[] account = words[1].Trim().Split(new[] { ' ' }, 2);
                     service.SetPassword(account[0], account[1].Trim());
