@@ -258,7 +258,7 @@ namespace VPNConnector.ViewModel
 
             ReloadProfileList(false);
             // Without any profile there is nothing to connect: the welcome page helps set one up.
-            if (vpnProfilesMainList.Count == 0)
+            if (!App.VPNProfileProvider.GetAllProfiles().Any())
             {
                 frameNavigationService.NavigateToPage(new Uri("/UI/View/WelcomeView.xaml", UriKind.Relative));
             }
