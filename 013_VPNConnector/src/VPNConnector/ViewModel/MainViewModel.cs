@@ -69,7 +69,12 @@ namespace VPNConnector.ViewModel
                 targetUri = new Uri("/UI/View/PasswordChangeView.xaml", UriKind.Relative);
             }
 
-            frameNavigationService.NavigateToPage(targetUri);
+            // The password page names the profile whose password it changes: the store's active one.
+            PasswordChangeViewModel passwordChangeViewModel = frameNavigationService.NavigateToPage(targetUri).DataContext as PasswordChangeViewModel;
+            if (passwordChangeViewModel != null)
+            {
+                passwordChangeViewModel.VPNProfileName = App.VPNProfileStore.GetCurrentProfile()?.Description;
+            }
         }
 
         public void OpenConnectorPageWithCurrentProfile(Obsavio.NetworkAccessClient.Common.Config.VPNProfileContext context, int profileId)
