@@ -28,6 +28,7 @@ namespace VPNService
             Console.WriteLine("Type showicon or hideicon, or info, warning or error and a text, to push it to the clients.");
             Console.WriteLine("Health state: 'health <file>' or 'health <name>=<value>'; rulesets: 'ruleset <CmdFwGetRuleset* command> <file>'.");
             Console.WriteLine("'password <text>' sets the master password ('password' alone clears it); 'dhcp <addresses>' sets the access-control service addresses from DHCP.");
+            Console.WriteLine("'user <name> <password>' gives a VPN user a password; 'motd <text>' sets and pushes the message of the day.");
 
             string line;
             while ((line = Console.ReadLine()) != null)
@@ -51,6 +52,18 @@ namespace VPNService
                 {
                     service.Broadcast(SystemService.Frame(new VPNIPCMessage { Command = push, StringVal = words.Length > 1 ? words[1] : "" }));
                     Console.WriteLine($"Pushed {push}");
+                    continue;
+                }
+
+                if (words[0] == "user" && words.Length > 1 && words[1].Trim().Contains(" "))
+                {
+                    string[] account = words[1].Trim().Split(new[] { ' ' }, 2);
+                    service.SetPassword(account[0], account[1].Trim());
+                    continue;
+                }
+                if (words[0] == "motd")
+                {
+                    service.SetMessageOfTheDay(words.Length > 1 ? words[1].Trim() : "");
                     continue;
                 }
 

@@ -51,7 +51,7 @@ namespace VPNConnector.ViewModel
 
         private void ConnectionDetailsCommandMethod()
         {
-            frameNavigationService.NavigateToPage(new Uri("/UI/View/ConnectorView.xaml", UriKind.Relative));
+            frameNavigationService.NavigateToPage(new Uri("/UI/View/ConnectionDetailsView.xaml", UriKind.Relative));
         }
 
         private void ChangePasswordCommandMethod()
@@ -69,7 +69,12 @@ namespace VPNConnector.ViewModel
                 targetUri = new Uri("/UI/View/PasswordChangeView.xaml", UriKind.Relative);
             }
 
-            frameNavigationService.NavigateToPage(targetUri);
+            // The password page names the profile whose password it changes: the store's active one.
+            PasswordChangeViewModel passwordChangeViewModel = frameNavigationService.NavigateToPage(targetUri).DataContext as PasswordChangeViewModel;
+            if (passwordChangeViewModel != null)
+            {
+                passwordChangeViewModel.VPNProfileName = App.VPNProfileStore.GetCurrentProfile()?.Description;
+            }
         }
 
         public void OpenConnectorPageWithCurrentProfile(Obsavio.NetworkAccessClient.Common.Config.VPNProfileContext context, int profileId)
@@ -93,13 +98,13 @@ namespace VPNConnector.ViewModel
         }
 
         /// <summary>
-        /// Loads the connector page, then opens a dialog for the same URI. The dialog's DataContext
-        /// is cast to MOTDViewModel, so it must be one.
+        /// Loads the connector page, then opens the message of the day's page as a dialog. The
+        /// dialog's DataContext is cast to MOTDViewModel, so it must be one.
         /// </summary>
         public void OpenConnectorPageWithMOTD(string messageText, bool closeOnConfirmation)
         {
-            Uri motdUri = new Uri("/UI/View/ConnectorView.xaml", UriKind.Relative);
-            frameNavigationService.NavigateToPage(motdUri);
+            frameNavigationService.NavigateToPage(new Uri("/UI/View/ConnectorView.xaml", UriKind.Relative));
+            Uri motdUri = new Uri("/UI/View/MOTDView.xaml", UriKind.Relative);
 
             MOTDViewModel motdViewModel = (MOTDViewModel)frameNavigationService.NavigateForDialog(motdUri).DataContext;
             motdViewModel.SetMOTDProperties(messageText, closeOnConfirmation);
@@ -175,6 +180,7 @@ namespace VPNConnector.ViewModel
             set
             {
                 enableChangePasswordTabItem = value;
+                RaisePropertyChanged(nameof(EnableChangePasswordTabItem));
             }
         }
 
