@@ -7,12 +7,14 @@ using NLog;
 namespace Obsavio.NetworkAccessClient.Common.Config
 {
     /// <summary>
-    /// The profile XML of a VPN client configuration, as far as a VPNProfile takes it.
+    /// The profile XML of a VPN client configuration, as far as a VPNProfile takes it (its name, server and authentication method).
     /// </summary>
     [XmlRoot("VPNProfile")]
     public class XMLVPNProfile
     {
         public string Name { get; set; }
+
+        public string ServerAddress { get; set; }
 
         public XMLVPNProfileAuthenticationMethod AuthenticationMethod { get; set; }
     }
@@ -42,7 +44,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config
                 return null;
             }
 
-            return new VPNProfile { Name = xmlProfile.Name, AuthType = GetAuthType(xmlProfile.AuthenticationMethod), Context = profileContext };
+            return new VPNProfile { Name = xmlProfile.Name, ServerAddress = xmlProfile.ServerAddress, AuthType = GetAuthType(xmlProfile.AuthenticationMethod), Context = profileContext };
         }
 
         /// <summary>

@@ -120,6 +120,7 @@ namespace CloudService
                     : (wan["Gateways"] ?? new JArray()).FirstOrDefault(g => (string)g["Name"] == (string)entry["GatewayName"]);
                 body = new XElement("VPNProfile",
                     new XElement("Name", "cgen:" + gateway?["RegionName"] + "_" + gateway?["HubName"] + "_" + entry["Name"]),
+                    new XElement("ServerAddress", (string)gateway?["ServerAddress"]),
                     new XElement("AuthenticationMethod", (string)gateway?["AuthenticationMethod"] ?? "UserPassword")).ToString();
                 contentType = "application/xml";
                 return HttpStatusCode.OK;

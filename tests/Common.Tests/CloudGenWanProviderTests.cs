@@ -65,6 +65,7 @@ namespace Common.Tests
 
             Assert.Equal("cgen:West Europe_hub-west_gw-ams", fromGateway.Name);
             Assert.Equal("cgen:Germany West Central_hub-central_site-berlin", fromSite.Name);
+            Assert.Equal("gw-fra.germanywestcentral.vpn.example", fromSite.ServerAddress);
         }
 
         [Fact]
