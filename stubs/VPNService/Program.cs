@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using Obsavio.NetworkAccessClient.Common.IPC;
 
 namespace VPNService
 {
@@ -29,6 +28,7 @@ namespace VPNService
             Console.WriteLine("Type showicon or hideicon, or info, warning or error and a text, to push it to the clients.");
             Console.WriteLine("Health state: 'health <file>' or 'health <name>=<value>'; rulesets: 'ruleset <CmdFwGetRuleset* command> <file>'.");
             Console.WriteLine("'password <text>' sets the master password ('password' alone clears it); 'dhcp <addresses>' sets the access-control service addresses from DHCP.");
+            Console.WriteLine("'user <name> <password>' gives a VPN user a password; 'motd <text>' sets and pushes the message of the day.");
 
             string line;
             while ((line = Console.ReadLine()) != null)
@@ -55,10 +55,22 @@ namespace VPNService
                     continue;
                 }
 
+                if (words[0] == "user" && words.Length > 1 && words[1].Trim().Contains(" "))
+                {
+                    string[] account = words[1].Trim().Split(new[] { ' ' }, 2);
+                    service.SetPassword(account[0], account[1].Trim());
+                    continue;
+                }
+                if (words[0] == "motd")
+                {
+                    service.SetMessageOfTheDay(words.Length > 1 ? words[1].Trim() : "");
+                    continue;
+                }
+
                 EVPNConnectState state;
                 if (!Enum.TryParse(line.Trim(), true, out state))
                     continue;
-                service.SetState(state, new SHMVPNData());
+                service.SetState(state);
             }
             Thread.Sleep(Timeout.Infinite);
         }

@@ -18,7 +18,7 @@ using Obsavio.NetworkAccessClient.Common.IPC;
 
 namespace VPNService
 {
-    public class SystemService
+    public partial class SystemService
     {
         private class Client
         {
@@ -34,6 +34,7 @@ namespace VPNService
         private readonly object m_stateLock = new object();
         private MemoryMappedFile m_map;
         private int m_stateSerial;
+        private SHMVPNData m_data;
 
         public EVPNConnectState ConnectState { get; set; }
 
@@ -181,6 +182,12 @@ namespace VPNService
                 case VPNCommands.CmdVpnDisconnect:
                     SetState(EVPNConnectState.ConnectstateDisconnected, new SHMVPNData());
                     return;
+                case VPNCommands.CmdVpnChangePwd:
+                    reply.Int32Val = ChangePassword((VPNProfileContext)request.ProfileContext, request.Int32Val, request.StringVal, request.StringVal2) ? 1 : 0;
+                    break;
+                case VPNCommands.CmdVpnStatconnection:
+                    reply.StringVal = GetConnectionDetails();
+                    break;
                 case VPNCommands.CmdIsMasterPasswordConfigured:
                     reply.Int32Val = string.IsNullOrEmpty(MasterPassword) ? 0 : 1;
                     break;
@@ -223,10 +230,19 @@ namespace VPNService
         }
 
         /// <summary>
+        /// A connect state typed at the console, for the profile of the last change.
+        /// </summary>
+        public void SetState(EVPNConnectState state)
+        {
+            lock (m_stateLock)
+                SetState(state, m_data);
+        }
+
+        /// <summary>
         /// Publishes the state in the shared memory and announces it to the clients; returns the
         /// change's number.
         /// </summary>
-        public int SetState(EVPNConnectState state, SHMVPNData data)
+        private int SetState(EVPNConnectState state, SHMVPNData data)
         {
             lock (m_stateLock)
             {
@@ -234,6 +250,7 @@ namespace VPNService
                     return m_stateSerial;
                 ConnectState = state;
                 data.ConnectState = (int)state;
+                m_data = data;
                 byte[] block = new byte[Marshal.SizeOf(typeof(SHMVPNData))];
                 GCHandle handle = GCHandle.Alloc(block, GCHandleType.Pinned);
                 try
@@ -248,6 +265,7 @@ namespace VPNService
                     view.WriteArray(0, block, 0, block.Length);
                 Broadcast(Frame(new VPNIPCMessage { Ident = VPNIdentities.IdSystemService, Command = VPNCommands.CmdStatus, Int32Val = (int)state }));
                 Console.WriteLine($"Connect state is {state}");
+                OnStateSet(state, data);
                 return ++m_stateSerial;
             }
         }
