@@ -78,6 +78,8 @@ namespace MainApp.ViewModel
             this.AccessControlDialogCommand = new RelayCommand(this.OpenAccessControlDialogWindow);
             this.RulesetDialogCommand = new RelayCommand(this.OpenRulesetDialogWindow);
             Messenger.Default.Register<MainApp.Helpers.MessageBuilder.Message>(this, Messenger_Default_Register);
+            // a status change that the service announces (IPCCommandHandler) refreshes the boxes at once
+            Messenger.Default.Register<VPNIPCMessage>(this, message => { if (message.Command == VPNCommands.CmdStatus) _ = this.GetPostureInformationAsync(false); });
 
             // the boxes show the service's health state at once, then refresh on the timer
             _ = this.GetPostureInformationAsync(false);
