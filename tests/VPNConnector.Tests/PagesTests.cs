@@ -88,10 +88,17 @@ namespace VPNConnector.Tests
                 out msg, out nonAuthFailureLogOnInfo, out debugInfo);
         }
 
-        private F51Client PasswordClient()
+        /// <summary>
+        /// The password client as the password page makes it, over the store whose active profile
+        /// the connect page chose (kept when the list is read again); activeId is what it sends.
+        /// </summary>
+        private F51Client PasswordClient(VPNProfile chosen, out int activeId)
         {
             VPNProfileStore store = new VPNProfileStore(new VPNProfileProvider());
             store.InitActiveProfile();
+            store.SetActiveProfile(store.Profiles.Single(p => p.Context == chosen.Context && p.Id == chosen.ID));
+            store.InitActiveProfile();
+            activeId = store.GetActiveProfileId();
             F51Client client = new F51Client();
             client.LoadConfigFile(store);
             return client;
@@ -159,13 +166,16 @@ namespace VPNConnector.Tests
         [Fact]
         public void PasswordChange_RightOldPassword_ChangesIt()
         {
+            // The machine's profile is listed first; the password page changes the chosen one's.
+            new VPNProfiles().SaveProfile(new VPNProfile { ID = 9211, Context = VPNProfileContext.Machine, Name = "Office 9211", AuthType = VPNAuthType.UserPassword, Username = "mallory" });
             VPNProfile profile = SaveProfile(9207, VPNAuthType.UserPassword, "carol");
             f.Service.SetPassword("carol", "old-secret");
-            F51Client client = PasswordClient();
+            int id;
+            F51Client client = PasswordClient(profile, out id);
 
-            Assert.Equal(PasswordChangeResult.Success, client.ChangePassword(profile.ID, "old-secret".FromUnsecureString(), "new-secret".FromUnsecureString(), "new-secret".FromUnsecureString()));
-            Assert.Equal(PasswordChangeResult.Failed, client.ChangePassword(profile.ID, "old-secret".FromUnsecureString(), "other".FromUnsecureString(), "other".FromUnsecureString()));
-            Assert.Equal(PasswordChangeResult.Success, client.ChangePassword(profile.ID, "new-secret".FromUnsecureString(), "other".FromUnsecureString(), "other".FromUnsecureString()));
+            Assert.Equal(PasswordChangeResult.Success, client.ChangePassword(id, "old-secret".FromUnsecureString(), "new-secret".FromUnsecureString(), "new-secret".FromUnsecureString()));
+            Assert.Equal(PasswordChangeResult.Failed, client.ChangePassword(id, "old-secret".FromUnsecureString(), "other".FromUnsecureString(), "other".FromUnsecureString()));
+            Assert.Equal(PasswordChangeResult.Success, client.ChangePassword(id, "new-secret".FromUnsecureString(), "other".FromUnsecureString(), "other".FromUnsecureString()));
         }
 
         [Fact]
@@ -173,14 +183,15 @@ namespace VPNConnector.Tests
         {
             VPNProfile profile = SaveProfile(9208, VPNAuthType.UserPassword, "dave");
             f.Service.SetPassword("dave", "old-secret");
-            F51Client client = PasswordClient();
+            int id;
+            F51Client client = PasswordClient(profile, out id);
 
-            Assert.Equal(PasswordChangeResult.Failed, client.ChangePassword(profile.ID, "wrong".FromUnsecureString(), "new-secret".FromUnsecureString(), "new-secret".FromUnsecureString()));
-            Assert.Equal(PasswordChangeResult.PasswordsDoNotMatch, client.ChangePassword(profile.ID, "old-secret".FromUnsecureString(), "new-secret".FromUnsecureString(), "new-secreT".FromUnsecureString()));
-            Assert.Equal(PasswordChangeResult.PasswordsDoNotMatch, client.ChangePassword(profile.ID, "old-secret".FromUnsecureString(), "new-secret".FromUnsecureString(), null));
+            Assert.Equal(PasswordChangeResult.Failed, client.ChangePassword(id, "wrong".FromUnsecureString(), "new-secret".FromUnsecureString(), "new-secret".FromUnsecureString()));
+            Assert.Equal(PasswordChangeResult.PasswordsDoNotMatch, client.ChangePassword(id, "old-secret".FromUnsecureString(), "new-secret".FromUnsecureString(), "new-secreT".FromUnsecureString()));
+            Assert.Equal(PasswordChangeResult.PasswordsDoNotMatch, client.ChangePassword(id, "old-secret".FromUnsecureString(), "new-secret".FromUnsecureString(), null));
             Assert.Equal(PasswordChangeResult.Failed, client.ChangePassword(9299, "old-secret".FromUnsecureString(), "new-secret".FromUnsecureString(), "new-secret".FromUnsecureString()));
             // none of these changed it
-            Assert.Equal(PasswordChangeResult.Success, client.ChangePassword(profile.ID, "old-secret".FromUnsecureString(), "new-secret".FromUnsecureString(), "new-secret".FromUnsecureString()));
+            Assert.Equal(PasswordChangeResult.Success, client.ChangePassword(id, "old-secret".FromUnsecureString(), "new-secret".FromUnsecureString(), "new-secret".FromUnsecureString()));
         }
 
         [Fact]

@@ -7,7 +7,8 @@ namespace VPNConnector.Source
 {
     /// <summary>
     /// The profiles that the connect and password change pages choose from, read through the
-    /// profile provider, and the active one among them: the default profile, else the first.
+    /// profile provider, and the active one among them: the one chosen on the connect page, else
+    /// the default profile, else the first.
     /// </summary>
     public class VPNProfileStore
     {
@@ -39,7 +40,16 @@ namespace VPNConnector.Source
             NonLocalProfileList = profileProvider.GetAllProfiles(VPNProfileContext.Machine).ToList();
             LocalProfiles = profileProvider.GetAllProfiles(VPNProfileContext.User).ToList();
             Profiles = NonLocalProfileList.Concat(LocalProfiles).ToList();
-            activeProfile = Profiles.FirstOrDefault(p => p.isDefaultProfile) ?? Profiles.FirstOrDefault();
+            activeProfile = Profiles.FirstOrDefault(p => activeProfile != null && p.Context == activeProfile.Context && p.Id == activeProfile.Id)
+                ?? Profiles.FirstOrDefault(p => p.isDefaultProfile) ?? Profiles.FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The profile chosen on the connect page, which the password change applies to.
+        /// </summary>
+        public void SetActiveProfile(VPNProfileModel profile)
+        {
+            activeProfile = profile;
         }
 
         /// <summary>

@@ -94,6 +94,7 @@ namespace VPNConnector.ViewModel
             if (hasSelectedProfile)
             {
                 UserNameInputText = SelectedVpnProfile.VPNProfileConfig.Username;
+                App.VPNProfileStore.SetActiveProfile(SelectedVpnProfile);
             }
             RaisePropertyChanged(nameof(SelectedVpnProfile));
             RaisePropertyChanged(nameof(SelectedVpnMainProfile));
@@ -218,7 +219,7 @@ namespace VPNConnector.ViewModel
         /// <summary>
         /// An id of -1 rebuilds the list from the context and selects its current profile. Any
         /// other id is looked up in the existing list, and null is selected if no profile matches.
-        /// vpnProfilesMainList must be non-null on entry.
+        /// vpnProfilesMainList must be non-null on entry. The page then shows the selection.
         /// </summary>
         public void SetSelectedProfile(VPNProfileContext profileContext, int selectedProfileId)
         {
@@ -249,6 +250,12 @@ namespace VPNConnector.ViewModel
                     hasSelectedProfile = false;
                 }
 
+            }
+
+            // The page shows the profile, also when it is already open.
+            if (vpnProfilesMainList != null)
+            {
+                NotifyUI(vpnProfilesMainList.ToList());
             }
         }
 
