@@ -51,10 +51,10 @@ namespace VPNConnector.ViewModel
                 Uri startUri = new Uri("/UI/View/OurVpnConnect.xaml", UriKind.Relative);
                 if (frameNavigationService.dr.CanGoBack)
                 {
-                    // A page shown as an object keeps its pack URI as an absolute Source, or none;
-                    // only a relative one can be loaded again.
-                    Uri backUri = frameNavigationService.dr.RemoveBackEntry().Source;
-                    frameNavigationService.NavigateToPage(backUri != null && !backUri.IsAbsoluteUri ? backUri : startUri);
+                    // The frame is given pages as objects, so its back entry need not name the
+                    // page: the navigation service's history does.
+                    frameNavigationService.dr.RemoveBackEntry();
+                    frameNavigationService.GoBack();
                 }
                 else
                 {
