@@ -67,6 +67,7 @@ namespace VPNConnector.ViewModel
             set
             {
                 vpnProfileName = value;
+                RaisePropertyChanged(nameof(VPNProfileName));
             }
         }
 
