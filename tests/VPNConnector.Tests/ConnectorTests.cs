@@ -4,8 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using Common.Tests;
-using Obsavio.NetworkAccessClient.Common.Config;
-using Obsavio.NetworkAccessClient.Common.Helpers;
 using Obsavio.NetworkAccessClient.Common.IPC;
 using Obsavio.NetworkAccessClient.Common.UI;
 using Obsavio.NetworkAccessClient.Common.UI.Model;
@@ -45,17 +43,8 @@ namespace VPNConnector.Tests
                 provider.Start();
                 Assert.True(WaitFor(() => service.HasClient(VPNIdentities.IdVpnConnector), 5));
 
-                VPNProfile profile = new VPNProfile { ID = 9019, Context = VPNProfileContext.User, Name = "Branch", ServerAddress = "vpn.example.com", AuthType = VPNAuthType.X509 };
-                new VPNProfiles().SaveProfile(profile);
-                new VPNConnectionHelper(connection).Connect(profile);
-
-                Assert.True(WaitFor(() => refreshed.Any(s => s.ConnectState == VPNServiceStatusConnectState.Connected), 10));
-                IVPNServiceStatus status = provider.Status;
-                Assert.True(status.IsServiceAvailable);
-                Assert.Equal(VPNServiceStatusProfileContext.User, status.ProfileContext);
-                Assert.Equal(9019, status.ProfileId);
-                Assert.Equal("Branch", status.ProfileName);
-                Assert.Contains(refreshed, s => s.ConnectState == VPNServiceStatusConnectState.Connecting);
+                // A connect's status changes are the connect page's test (PagesTests).
+                Assert.True(WaitFor(() => refreshed.Any(s => s.IsServiceAvailable && s.ConnectState == VPNServiceStatusConnectState.Disconnected), 10));
                 provider.Stop();
             }
             finally
