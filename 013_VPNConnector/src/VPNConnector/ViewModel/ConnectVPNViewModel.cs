@@ -314,10 +314,12 @@ namespace VPNConnector.ViewModel
         /// </summary>
         private void NotifyUI(IList<VPNProfileModel> profileModels)
         {
+            // Taken first: the list's new items may clear the list box's selection.
+            VPNProfileModel selected = SelectedVpnProfile;
             VpnProfilesMainList = new ObservableCollection<VPNProfileModel>(profileModels);
             RaisePropertyChanged(nameof(VpnProfilesMainList));
             // The selection stays on its profile, else goes to the store's active one.
-            SelectedVpnMainProfile = profileModels.FirstOrDefault(p => SelectedVpnProfile != null && p.Context == SelectedVpnProfile.Context && p.Id == SelectedVpnProfile.Id)
+            SelectedVpnMainProfile = profileModels.FirstOrDefault(p => selected != null && p.Context == selected.Context && p.Id == selected.Id)
                 ?? App.VPNProfileStore.GetCurrentProfile();
             ProfileMainSelectionChangedMethod();
         }
