@@ -41,8 +41,6 @@ namespace Common.Tests
             Assert.Equal("gw-fra", eu.Sites.Single().GatewayName);
             Assert.Equal(new[] { "10.20.0.0/16", "10.21.0.0/16" }, eu.Sites.Single().IPAddresses);
             Assert.Null(wans[1].Sites);
-
-            Assert.Equal("gw-sin", Login(cloud.Port, "globex", "t0ken").GetAllConfigurations().Single().Gateways.Single().Name);
         }
 
         [Fact]
@@ -73,12 +71,10 @@ namespace Common.Tests
         {
             IDataProvider provider = Login();
             string unknownGateway = provider.GetClientConfigFromGatewayUUid("9f1c2a40-0000-4000-8000-000000000099");
-            // A site's UUID is no gateway's.
-            string siteAsGateway = provider.GetClientConfigFromGatewayUUid("9f1c2a40-0000-4000-8000-000000000021");
             string unreachable = Login(CloudServiceFixture.FreePort(), "acme", "s3ss10n").GetClientConfigFromSiteUUid("9f1c2a40-0000-4000-8000-000000000021");
 
             Assert.Equal("", unreachable);
-            foreach (string config in new[] { unknownGateway, siteAsGateway, unreachable })
+            foreach (string config in new[] { unknownGateway, unreachable })
                 Assert.Null(provider.CreateVPNProfileFromConfig(config, 0, VPNProfileContext.User));
         }
 

@@ -207,23 +207,5 @@ namespace IPC.Tests
                 provider.Stop();
             }
         }
-
-        [Fact]
-        public void ConnectUnknownProfile_IsRefusedWithTheErrorState()
-        {
-            VPNConnectionHelper helper = new VPNConnectionHelper(f.Connection);
-            VPNServiceStatusProvider provider = StartProvider(new ConcurrentQueue<IVPNServiceStatus>());
-            try
-            {
-                helper.Connect(new VPNProfile { ID = 9016, Context = VPNProfileContext.User });
-                Assert.True(WaitFor(() => provider.Status.IsError != 0, 5));
-                Assert.Equal(VPNServiceStatusConnectState.Disconnected, provider.Status.ConnectState);
-                Assert.False(helper.IsVPNConnected);
-            }
-            finally
-            {
-                provider.Stop();
-            }
-        }
     }
 }

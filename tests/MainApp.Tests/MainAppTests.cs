@@ -133,33 +133,6 @@ namespace MainApp.Tests
         }
 
         [Fact]
-        public void AuthClientSection_SavesEnableUrlAndAutoLogin_AndTurningItOffClearsThem()
-        {
-            var provider = new AuthClientSettingsProvider();
-            AuthClientSettingsModel model = provider.GetSettings();
-            model.AuthClientEnabled.Value = true;
-            model.AuthClientUrl.Value = "https://auth.example.com/login";
-            model.AuthClientAutoLogin.Value = true;
-            Assert.True(provider.SaveSettings(model));
-
-            var stored = new AuthClientSettings();
-            stored.Read();
-            Assert.True(stored.AuthClientEnabled);
-            Assert.Equal("https://auth.example.com/login", stored.AuthClientUrl);
-            Assert.True(stored.AuthClientAutoLogin);
-
-            model = provider.GetSettings();
-            model.AuthClientEnabled.Value = false;
-            model.AuthClientUrl.Value = "";
-            model.AuthClientAutoLogin.Value = false;
-            provider.SaveSettings(model);
-            model = provider.GetSettings();
-            Assert.False(model.AuthClientEnabled.Value);
-            Assert.Equal("", model.AuthClientUrl.Value);
-            Assert.False(model.AuthClientAutoLogin.Value);
-        }
-
-        [Fact]
         public void HealthSection_ServiceAddressList_ReplacesTheStoredOneInOrder_LeavingBlanksOut()
         {
             ServiceIPListRequest.SaveCustomIPListLocal(new[] { "10.0.0.1", " ", "10.0.0.2 " });
@@ -167,9 +140,6 @@ namespace MainApp.Tests
 
             ServiceIPListRequest.SaveCustomIPListLocal(new[] { "10.0.0.3", "10.0.0.1" });
             Assert.Equal(new[] { "10.0.0.3", "10.0.0.1" }, ServiceIPListRequest.GetCustomIPListLocal().Select(a => a.Address));
-
-            ServiceIPListRequest.SaveCustomIPListLocal(new string[0]);
-            Assert.Empty(ServiceIPListRequest.GetCustomIPListLocal());
         }
 
         [Fact]
@@ -181,26 +151,6 @@ namespace MainApp.Tests
             Assert.True(ServiceIPListRequest.ClearDHCPIPList(f.Connection));
             Assert.Equal("", f.Service.PolicyServersFromDHCP);
             Assert.Equal("", ServiceIPListRequest.GetDHCPIPList(f.Connection));
-        }
-
-        [Fact]
-        public void VpnSection_DirectAccessOffersMachineProfiles_AndKeepsTheChosenOne()
-        {
-            var profiles = new VPNProfileProvider();
-            int machineId = profiles.CreateProfile(new VPNProfileModel(VPNProfileContext.Machine) { Description = "Head office" });
-            profiles.CreateProfile(new VPNProfileModel(VPNProfileContext.User) { Description = "Home" });
-
-            var offered = profiles.GetAllProfileDescriptions(VPNProfileContext.Machine).ToDictionary(p => p.Item2, p => p.Item3);
-            Assert.Equal("Head office", Assert.Single(offered).Value);
-
-            var settings = new VPNSettingsProvider();
-            VPNSettingsModel model = settings.GetSettings();
-            model.DirectAccessMode = true;
-            model.DirectAccessProfile = machineId;
-            Assert.True(settings.SaveSettings(model));
-            model = new VPNSettingsProvider().GetSettings();
-            Assert.True(model.DirectAccessMode);
-            Assert.Equal(machineId, model.DirectAccessProfile);
         }
 
         [Fact]

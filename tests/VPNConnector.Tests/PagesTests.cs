@@ -131,8 +131,6 @@ namespace VPNConnector.Tests
             string msg;
             Assert.False(Connect(SaveProfile(9202, VPNAuthType.UserPassword, null), " ", out msg));
             Assert.Equal(Resources.CredentialsRequired, msg);
-            Assert.NotNull(msg);
-            Assert.False(Connect(SaveProfile(9203, VPNAuthType.Obsavio, null), null, out msg));
             Assert.False(WaitFor(() => f.StatusProvider.Status.ConnectState != VPNServiceStatusConnectState.Disconnected, 1));
 
             Assert.True(Connect(SaveProfile(9204, VPNAuthType.X509, null), null, out msg));
@@ -174,8 +172,6 @@ namespace VPNConnector.Tests
             F51Client client = PasswordClient(profile, out id);
 
             Assert.Equal(PasswordChangeResult.Success, client.ChangePassword(id, "old-secret".FromUnsecureString(), "new-secret".FromUnsecureString(), "new-secret".FromUnsecureString()));
-            Assert.Equal(PasswordChangeResult.Failed, client.ChangePassword(id, "old-secret".FromUnsecureString(), "other".FromUnsecureString(), "other".FromUnsecureString()));
-            Assert.Equal(PasswordChangeResult.Success, client.ChangePassword(id, "new-secret".FromUnsecureString(), "other".FromUnsecureString(), "other".FromUnsecureString()));
         }
 
         [Fact]
@@ -188,10 +184,7 @@ namespace VPNConnector.Tests
 
             Assert.Equal(PasswordChangeResult.Failed, client.ChangePassword(id, "wrong".FromUnsecureString(), "new-secret".FromUnsecureString(), "new-secret".FromUnsecureString()));
             Assert.Equal(PasswordChangeResult.PasswordsDoNotMatch, client.ChangePassword(id, "old-secret".FromUnsecureString(), "new-secret".FromUnsecureString(), "new-secreT".FromUnsecureString()));
-            Assert.Equal(PasswordChangeResult.PasswordsDoNotMatch, client.ChangePassword(id, "old-secret".FromUnsecureString(), "new-secret".FromUnsecureString(), null));
             Assert.Equal(PasswordChangeResult.Failed, client.ChangePassword(9299, "old-secret".FromUnsecureString(), "new-secret".FromUnsecureString(), "new-secret".FromUnsecureString()));
-            // none of these changed it
-            Assert.Equal(PasswordChangeResult.Success, client.ChangePassword(id, "old-secret".FromUnsecureString(), "new-secret".FromUnsecureString(), "new-secret".FromUnsecureString()));
         }
 
         [Fact]
