@@ -17,8 +17,6 @@ namespace Obsavio.NetworkAccessClient.Common.WebApi
         string GetClientConfigFromGatewayUUid(string gatewayUUid);
         string GetClientConfigFromSiteUUid(string siteUUid);
 
-        string GetVPNProfileName(string regionName, string hubName, string zName);
-
         VPNProfile CreateVPNProfileFromConfig(string config, int autoconnect, VPNProfileContext profileContext);
     }
 }

@@ -93,7 +93,7 @@ namespace Common.Tests
                 store.SaveProfile(profile);
 
                 VPNProfile saved = store.GetProfileById(context, id);
-                Assert.Equal(provider.GetVPNProfileName(gateway.RegionName, gateway.HubName, gateway.Name), saved.Name);
+                Assert.Equal(((CloudGenWanProvider)provider).GetVPNProfileName(gateway.RegionName, gateway.HubName, gateway.Name), saved.Name);
                 Assert.Equal(expected[gateway.Name], saved.AuthType);
                 Assert.Equal(context, saved.Context);
             }
