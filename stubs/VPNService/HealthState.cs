@@ -79,7 +79,7 @@ namespace VPNService
 
         private static bool IsRuleset(VPNCommands command)
         {
-            return command >= VPNCommands.CmdFwGetRuleset && command <= VPNCommands.CmdFwGetRulesetPolsrvQuarantine;
+            return command == VPNCommands.CmdFwGetRulesetPolsrv || command == VPNCommands.CmdFwGetRulesetPolsrvQuarantine;
         }
 
         /// <summary>Fills the reply to a health or ruleset command.</summary>

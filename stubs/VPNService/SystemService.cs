@@ -170,9 +170,7 @@ namespace VPNService
                 case VPNCommands.CmdGetHealthstateFromFile:
                 case VPNCommands.CmdGetHealthstateFromDownloadFile:
                 case VPNCommands.CmdGetHealthstateParseClientInfo:
-                case VPNCommands.CmdFwGetRuleset:
                 case VPNCommands.CmdFwGetRulesetPolsrv:
-                case VPNCommands.CmdFwGetRulesetPolsrvVpn:
                 case VPNCommands.CmdFwGetRulesetPolsrvQuarantine:
                     Health.Answer(request, reply);
                     break;
