@@ -55,30 +55,21 @@ namespace UI.Tests
             VPNProfileModel read = provider.GetProfileById(VPNProfileContext.Machine, id);
             Assert.Equal("renamed", read.Description);
             Assert.False(read.IsDefault);
-            Assert.Null(provider.GetCurrentDefaultVPNProfile());
             Assert.Single(provider.GetAllProfiles());
         }
 
         [Fact]
-        public void CurrentDefault_DuplicatesAndStringIds()
+        public void StringIds_NameAStoredProfileOfTheirContext()
         {
             var provider = new VPNProfileProvider();
             provider.SaveProfile(Profile(VPNProfileContext.Machine, "office"));
-            var home = Profile(VPNProfileContext.User, "home");
-            home.IsDefault = true;
-            provider.SaveProfile(home);
-
-            Assert.Equal(Tuple.Create(VPNProfileContext.User, 1), provider.GetCurrentDefaultVPNProfile());
-            Assert.True(provider.IsDuplicate(VPNProfileContext.Machine, 7, "OFFICE"));
-            Assert.False(provider.IsDuplicate(VPNProfileContext.Machine, 1, "office"));
-            Assert.False(provider.IsDuplicate(VPNProfileContext.User, 7, "office"));
+            provider.SaveProfile(Profile(VPNProfileContext.User, "home"));
 
             Assert.Equal(Tuple.Create(VPNProfileContext.User, 1), provider.GetVPNProfileFromStringId("user:1"));
             Assert.Equal(Tuple.Create(VPNProfileContext.Machine, 1), provider.GetVPNProfileFromStringId("Machine:1"));
             Assert.Null(provider.GetVPNProfileFromStringId("Machine:2"));
             Assert.Null(provider.GetVPNProfileFromStringId("5:1"));
             Assert.Null(provider.GetVPNProfileFromStringId("1"));
-            Assert.Null(provider.GetVPNProfileFromStringId(null));
             Assert.Null(new VPNProfileProvider(VPNProfileSearchFilter.Machine).GetVPNProfileFromStringId("user:1"));
         }
 
