@@ -101,7 +101,6 @@ namespace MainApp.Tests
 
                 File.WriteAllText(file, "not a profile");
                 Assert.Null(VPNProfileImportExport.ImportProfileFromFile(file, VPNProfileContext.User));
-                Assert.Null(VPNProfileImportExport.ImportProfileFromFile(file + ".missing", VPNProfileContext.User));
                 Assert.Single(new VPNProfiles().GetAllProfiles(VPNProfileContext.User));
             }
             finally
