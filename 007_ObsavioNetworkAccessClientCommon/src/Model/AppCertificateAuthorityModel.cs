@@ -1,4 +1,3 @@
-using System.Security.Cryptography.X509Certificates;
 using Obsavio.NetworkAccessClient.Common.Config;
 
 namespace Obsavio.NetworkAccessClient.Common.UI.Model
@@ -17,14 +16,10 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
         {
             ID = ca.ID;
             CertificateName = ca.CertificateName;
-            IssuerName = ca.IssuerName;
-            Certificate = ca.Certificate;
         }
 
         public int ID { get; set; }
         public string CertificateName { get; set; }
-        public string IssuerName { get; set; }
-        public X509Certificate2 Certificate { get; set; }
         public string Data { get; set; }
         public System.Security.SecureString Password { get; set; }
     }
