@@ -21,12 +21,9 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model.Config
         /// </summary>
         public ConfigProperty(string name, ConfigProperty<T> initial)
         {
-            Name = name;
             if (initial != null)
                 value = initial.Value;
         }
-
-        public string Name { get; }
 
         public T Value
         {
