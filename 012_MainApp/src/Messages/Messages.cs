@@ -83,9 +83,6 @@ namespace MainApp.Messages
     {
         public ShowVPNProfileList(bool refresh)
         {
-            Refresh = refresh;
         }
-
-        public bool Refresh { get; }
     }
 }
