@@ -129,13 +129,11 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
         }
 
         /// <summary>
-        /// True while the profile is open in an edit page.
+        /// Called when the profile is opened in an edit page and when it is closed; nothing reads
+        /// whether it is being edited, so there is nothing to keep.
         /// </summary>
-        public bool IsEditing { get; private set; }
-
         public void SetEditing(bool editing)
         {
-            IsEditing = editing;
         }
 
         /// <summary>
