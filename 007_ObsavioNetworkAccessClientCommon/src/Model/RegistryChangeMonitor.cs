@@ -7,12 +7,6 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
 {
     public class RegistryChangeEventArgs : EventArgs
     {
-        public RegistryChangeEventArgs(string keyPath)
-        {
-            KeyPath = keyPath;
-        }
-
-        public string KeyPath { get; }
     }
 
     /// <summary>
@@ -73,7 +67,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
                     return;
                 lastContent = content;
             }
-            Changed?.Invoke(this, new RegistryChangeEventArgs(keyPath));
+            Changed?.Invoke(this, new RegistryChangeEventArgs());
         }
 
         private string ReadContent()
