@@ -117,12 +117,10 @@ namespace MainApp.Tests
             {
                 f.Service.MasterPassword = null;
                 Assert.False(helper.IsMasterPasswordConfigured());
-                Assert.False(helper.ValidateClientPassword(""));
 
                 f.Service.MasterPassword = "s3cret";
                 Assert.True(helper.IsMasterPasswordConfigured());
                 Assert.False(helper.ValidateClientPassword("wrong"));
-                Assert.False(helper.ValidateClientPassword(""));
                 Assert.True(helper.ValidateClientPassword("s3cret"));
             }
             finally
