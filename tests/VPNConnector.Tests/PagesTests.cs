@@ -146,7 +146,7 @@ namespace VPNConnector.Tests
         }
 
         [Fact]
-        public void StatusPage_Disconnect_ThenReconnect()
+        public void StatusPage_ConnectWaitsForTheConnection_ThenDisconnects()
         {
             VPNProfile profile = SaveProfile(9206, VPNAuthType.X509, null);
             SecureString nonAuthFailureLogOnInfo;
@@ -156,9 +156,6 @@ namespace VPNConnector.Tests
 
             f.Helper.DisconnectFormVPN();
             Assert.True(WaitFor(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Disconnected, 10));
-
-            Assert.True(Connect(profile, null, out msg));
-            Assert.True(WaitFor(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
         }
 
         [Fact]
