@@ -18,7 +18,7 @@ namespace VPNService
         private string m_motd;
 
         /// <summary>
-        /// Gives the VPN server's user a password (the console's "password" line).
+        /// Gives the VPN server's user a password (the console's "user" line).
         /// </summary>
         public void SetPassword(string user, string password)
         {
