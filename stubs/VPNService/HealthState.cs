@@ -2,7 +2,7 @@
 // client's system service evaluates the machine's health and enforces the policy server's
 // rulesets; the stand-in evaluates nothing: it keeps the state and the rulesets it is given, from
 // a health file or its console, and answers the health (CmdGetHealthstate*) and ruleset
-// (CmdFwGetRuleset*) commands from them.
+// (CmdFwGetRulesetPolsrv, ..._Quarantine) commands from them.
 //
 // A health file holds "name=value" lines: state (EHAHealthState), actions (the decimal mask of
 // health actions still required), isolation (EHAIsolationState), origin (EHAClientOrigin),
@@ -53,7 +53,8 @@ namespace VPNService
 
         /// <summary>
         /// Console lines "health &lt;file&gt;", "health &lt;name&gt;=&lt;value&gt;" and
-        /// "ruleset &lt;CmdFwGetRuleset* command&gt; &lt;file&gt;"; false for any other line.
+        /// "ruleset &lt;CmdFwGetRulesetPolsrv or CmdFwGetRulesetPolsrvQuarantine&gt; &lt;file&gt;"; false
+        /// for any other line.
         /// </summary>
         public bool Command(string line)
         {

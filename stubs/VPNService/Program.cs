@@ -26,7 +26,7 @@ namespace VPNService
             Console.WriteLine("VPNService stand-in listening on 127.0.0.1:8132.");
             Console.WriteLine("Type a connect state (name or number of EVPNConnectState) to announce it to the clients.");
             Console.WriteLine("Type showicon or hideicon, or info, warning or error and a text, to push it to the clients.");
-            Console.WriteLine("Health state: 'health <file>' or 'health <name>=<value>'; rulesets: 'ruleset <CmdFwGetRuleset* command> <file>'.");
+            Console.WriteLine("Health state: 'health <file>' or 'health <name>=<value>'; rulesets: 'ruleset <CmdFwGetRulesetPolsrv or CmdFwGetRulesetPolsrvQuarantine> <file>'.");
             Console.WriteLine("'password <text>' sets the master password ('password' alone clears it); 'dhcp <addresses>' sets the access-control service addresses from DHCP.");
             Console.WriteLine("'user <name> <password>' gives a VPN user a password; 'motd <text>' sets and pushes the message of the day.");
 
