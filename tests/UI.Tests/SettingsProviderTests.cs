@@ -1,6 +1,3 @@
-using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using Common.Tests;
 using Obsavio.NetworkAccessClient.Common.Config;
@@ -105,25 +102,11 @@ namespace UI.Tests
         {
             var provider = new AppCertificateAuthorityProvider();
             Assert.False(provider.AddCertificateAuthority(new AppCertificateAuthorityModel { Data = "no certificate" }));
-            string dir = Path.Combine(Path.GetTempPath(), "ui-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            try
-            {
-                var start = new ProcessStartInfo("openssl", "req -x509 -newkey rsa:2048 -nodes -keyout key.pem -out cert.pem -days 2 -subj /CN=UI-CA") { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardError = true };
-                using (Process openssl = Process.Start(start))
-                {
-                    openssl.StandardError.ReadToEnd();
-                    openssl.WaitForExit();
-                }
-                Assert.True(provider.AddCertificateAuthority(new AppCertificateAuthorityModel { Data = Path.Combine(dir, "cert.pem") }));
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            using (var files = new CertificateFiles())
+                Assert.True(provider.AddCertificateAuthority(new AppCertificateAuthorityModel { Data = files["cert.pem"] }));
 
             AppCertificateAuthorityModel ca = provider.GetAllCertificateAuthorities().Single();
-            Assert.Equal("UI-CA", ca.CertificateName);
+            Assert.Equal("Test CA", ca.CertificateName);
             Assert.True(provider.RemoveCertificateAuthority(ca));
             Assert.False(provider.RemoveCertificateAuthority(ca));
             Assert.Empty(provider.GetAllCertificateAuthorities());
