@@ -12,7 +12,6 @@ namespace VPNService
     public partial class SystemService
     {
         private readonly Dictionary<string, string> m_passwords = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        private SHMVPNData m_connected;
         private DateTime m_connectedAt;
         private int m_leases;
         private string m_motd;
@@ -60,7 +59,7 @@ namespace VPNService
             {
                 if (ConnectState != EVPNConnectState.ConnectstateConnected)
                     return "";
-                connected = m_connected;
+                connected = m_data;
                 since = m_connectedAt;
                 lease = m_leases;
             }
@@ -99,14 +98,12 @@ namespace VPNService
         }
 
         /// <summary>
-        /// Keeps the connected profile and the time it connected; pushes the message of the day to
-        /// a new connection.
+        /// Keeps the time a connection came up; pushes the message of the day to it.
         /// </summary>
-        private void OnStateSet(EVPNConnectState state, SHMVPNData data)
+        private void OnStateSet(EVPNConnectState state)
         {
             if (state != EVPNConnectState.ConnectstateConnected)
                 return;
-            m_connected = data;
             m_connectedAt = DateTime.Now;
             m_leases++;
             if (!string.IsNullOrEmpty(m_motd))

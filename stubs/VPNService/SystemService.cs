@@ -263,7 +263,7 @@ namespace VPNService
                     view.WriteArray(0, block, 0, block.Length);
                 Broadcast(Frame(new VPNIPCMessage { Ident = VPNIdentities.IdSystemService, Command = VPNCommands.CmdStatus, Int32Val = (int)state }));
                 Console.WriteLine($"Connect state is {state}");
-                OnStateSet(state, data);
+                OnStateSet(state);
                 return ++m_stateSerial;
             }
         }
