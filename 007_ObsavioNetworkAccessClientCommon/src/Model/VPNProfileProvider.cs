@@ -104,9 +104,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
         public int CreateProfile(VPNProfileModel profile)
         {
             profile.VPNProfileConfig.ID = profiles.GetNextID(profile.Context);
-            profile.VPNProfileConfig.IsDefault = profile.IsDefault;
-            profiles.SaveProfile(profile.VPNProfileConfig);
-            return profile.Id;
+            return SaveProfile(profile);
         }
 
         public bool IsUserContextProfilesEnabled()
