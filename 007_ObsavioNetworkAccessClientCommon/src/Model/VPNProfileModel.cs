@@ -120,7 +120,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
         /// </summary>
         public object Clone()
         {
-            var profile = new VPNProfile { ID = VPNProfileConfig.ID, Context = VPNProfileConfig.Context };
+            var profile = new VPNProfile();
             foreach (var property in typeof(VPNProfile).GetProperties())
                 if (property.CanWrite && property.Name != nameof(VPNProfile.Configuration))
                     property.SetValue(profile, property.GetValue(VPNProfileConfig));
