@@ -1,6 +1,7 @@
 using GalaSoft.MvvmLight;
 using HtmlAgilityPack;
 using mshtml;
+using Obsavio.NetworkAccessClient.Common.Config.Utils;
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -146,7 +147,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
         /// </summary>
         public string? SubmitLoginCredentialsJS()
         {
-            string? password = GetPassword();
+            string? password = userPassword?.ToUnsecureString();
             if (string.IsNullOrEmpty(userName) || password == null)
                 return null;
             return "(function(){var p=document.querySelector('input[type=password]');if(!p)return;var f=p.form||document;"
@@ -161,7 +162,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
         /// </summary>
         public void SubmitLoginCredentialsHTML(IHTMLElementCollection? inputFields)
         {
-            string? password = GetPassword();
+            string? password = userPassword?.ToUnsecureString();
             if (inputFields == null || string.IsNullOrEmpty(userName) || password == null)
                 return;
             bool userNameSet = false;
@@ -200,21 +201,6 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
             catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
             {
                 logger.Warn("No browser session to end: {0}", ex.Message);
-            }
-        }
-
-        private string? GetPassword()
-        {
-            if (userPassword == null)
-                return null;
-            nint buffer = Marshal.SecureStringToGlobalAllocUnicode(userPassword);
-            try
-            {
-                return Marshal.PtrToStringUni(buffer);
-            }
-            finally
-            {
-                Marshal.ZeroFreeGlobalAllocUnicode(buffer);
             }
         }
     }
