@@ -1,8 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Security;
 using HtmlAgilityPack;
 using mshtml;
+using Obsavio.NetworkAccessClient.Common.Config.Utils;
 using Obsavio.NetworkAccessClient.Common.UI.Model;
 using Xunit;
 
@@ -17,14 +17,6 @@ namespace UI.Tests
             var page = new HtmlDocument();
             page.LoadHtml(html);
             return page;
-        }
-
-        private static SecureString Secure(string text)
-        {
-            var secure = new SecureString();
-            foreach (char c in text)
-                secure.AppendChar(c);
-            return secure;
         }
 
         /// <summary>
@@ -47,7 +39,7 @@ namespace UI.Tests
         public void AutoLogin_OnABlankLoginPage_ThenLoggedInOnTheNextPage()
         {
             int loggedIn = 0;
-            var model = new FWAuthDialogModel(() => loggedIn++, false, "jane", Secure("pw"));
+            var model = new FWAuthDialogModel(() => loggedIn++, false, "jane", "pw".FromUnsecureString());
             Assert.True(model.AutoLogin);
             Assert.False(model.IsAutoLoginReady());
 
@@ -66,7 +58,7 @@ namespace UI.Tests
         [Fact]
         public void NoAutoLogin_AfterAFailedLogin_ManualLogout_LogoutDialogOrNoCredentials()
         {
-            var model = new FWAuthDialogModel(() => { }, false, "jane", Secure("pw"));
+            var model = new FWAuthDialogModel(() => { }, false, "jane", "pw".FromUnsecureString());
             model.SetCurrentBrowserState(Page(string.Format(LoginPage, "jane")));
             Assert.False(model.IsAutoLoginReady());
 
@@ -74,7 +66,7 @@ namespace UI.Tests
             model.IsManualLogout = true;
             Assert.False(model.IsAutoLoginReady());
 
-            var logout = new FWAuthDialogModel(() => { }, true, "jane", Secure("pw"));
+            var logout = new FWAuthDialogModel(() => { }, true, "jane", "pw".FromUnsecureString());
             logout.SetCurrentBrowserState(Page(string.Format(LoginPage, "")));
             Assert.False(logout.IsAutoLoginReady());
 
@@ -87,7 +79,7 @@ namespace UI.Tests
         [Fact]
         public void Submit_ByScriptEscapesTheCredentials_ByFormFillsAndClicks()
         {
-            var model = new FWAuthDialogModel(() => { }, false, "o'neil", Secure("p\"w'\\"));
+            var model = new FWAuthDialogModel(() => { }, false, "o'neil", "p\"w'\\".FromUnsecureString());
             string script = model.SubmitLoginCredentialsJS();
             Assert.Contains(@"u.value='o\u0027neil'", script);
             Assert.Contains(@"w\u0027\\';", script);
