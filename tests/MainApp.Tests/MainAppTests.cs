@@ -5,12 +5,11 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xml.Serialization;
+using Common.Tests;
 using GalaSoft.MvvmLight.Messaging;
 using MainApp;
 using MainApp.RestAPI.ServiceIPList;
-using Microsoft.Win32;
 using Obsavio.NetworkAccessClient.Common.Config;
-using Obsavio.NetworkAccessClient.Common.Config.Utils;
 using Obsavio.NetworkAccessClient.Common.IPC;
 using Obsavio.NetworkAccessClient.Common.UI.Model;
 using VPNService;
@@ -46,33 +45,16 @@ namespace MainApp.Tests
     }
 
     /// <summary>
-    /// Each test leaves the client's registry keys (HKLM and HKCU) as it found them.
+    /// Each test leaves the client's registry keys (HKLM and HKCU) as it found them (RegistryTest).
     /// </summary>
     [Collection("MainApp")]
-    public class MainAppTests : IDisposable
+    public class MainAppTests : RegistryTest
     {
-        private const string ClientKey = @"Software\Obsavio";
         private readonly ServiceFixture f;
-        private readonly bool machineKeyExisted = KeyExists(RegUtils.GetNativeLocalMachineBaseKey());
-        private readonly bool userKeyExisted = KeyExists(Registry.CurrentUser);
 
         public MainAppTests(ServiceFixture fixture)
         {
             f = fixture;
-        }
-
-        private static bool KeyExists(RegistryKey hive)
-        {
-            using (RegistryKey key = hive.OpenSubKey(ClientKey))
-                return key != null;
-        }
-
-        public void Dispose()
-        {
-            if (!machineKeyExisted)
-                RegUtils.GetNativeLocalMachineBaseKey().DeleteSubKeyTree(ClientKey, false);
-            if (!userKeyExisted)
-                Registry.CurrentUser.DeleteSubKeyTree(ClientKey, false);
         }
 
         private static bool WaitFor(Func<bool> condition)

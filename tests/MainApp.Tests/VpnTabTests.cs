@@ -3,10 +3,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Common.Tests;
 using MainApp.Common.Helpers;
-using Microsoft.Win32;
 using Obsavio.NetworkAccessClient.Common.Config;
-using Obsavio.NetworkAccessClient.Common.Config.Utils;
 using Obsavio.NetworkAccessClient.Common.Helpers;
 using Obsavio.NetworkAccessClient.Common.UI;
 using Obsavio.NetworkAccessClient.Common.UI.Model;
@@ -18,15 +17,13 @@ namespace MainApp.Tests
     /// <summary>
     /// The VPN tab's jobs through the helpers, providers and service calls that its view model
     /// makes (the view model itself holds WPF types), with the providers that MainViewModel hands
-    /// on through ClientMessaging. Each test leaves the client's registry keys as it found them.
+    /// on through ClientMessaging. Each test leaves the client's registry keys as it found them
+    /// (RegistryTest).
     /// </summary>
     [Collection("MainApp")]
-    public class VpnTabTests : IDisposable
+    public class VpnTabTests : RegistryTest
     {
-        private const string ClientKey = @"Software\Obsavio";
         private readonly ServiceFixture f;
-        private readonly bool machineKeyExisted = KeyExists(RegUtils.GetNativeLocalMachineBaseKey());
-        private readonly bool userKeyExisted = KeyExists(Registry.CurrentUser);
         private readonly VPNProfileProvider profiles = new VPNProfileProvider();
 
         public VpnTabTests(ServiceFixture fixture)
@@ -34,20 +31,6 @@ namespace MainApp.Tests
             f = fixture;
             ClientMessaging.VpnProfileProvider = profiles;
             ClientMessaging.ConnectionHelper = new VPNConnectionHelper(f.Connection);
-        }
-
-        private static bool KeyExists(RegistryKey hive)
-        {
-            using (RegistryKey key = hive.OpenSubKey(ClientKey))
-                return key != null;
-        }
-
-        public void Dispose()
-        {
-            if (!machineKeyExisted)
-                RegUtils.GetNativeLocalMachineBaseKey().DeleteSubKeyTree(ClientKey, false);
-            if (!userKeyExisted)
-                Registry.CurrentUser.DeleteSubKeyTree(ClientKey, false);
         }
 
         private VPNProfileModel Store(VPNProfileContext context, string name, string server)
