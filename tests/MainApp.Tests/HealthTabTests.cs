@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using MainApp.Constants.Health;
 using MainApp.Models;
@@ -147,9 +145,7 @@ namespace MainApp.Tests
             finally
             {
                 f.Service.Start();
-                Stopwatch watch = Stopwatch.StartNew();
-                while (!f.Service.HasClient(VPNIdentities.IdMainApp) && watch.Elapsed.TotalSeconds < 20)
-                    Thread.Sleep(100);
+                ServiceFixture.WaitFor(() => f.Service.HasClient(VPNIdentities.IdMainApp), 20);
             }
             Assert.True(f.Service.HasClient(VPNIdentities.IdMainApp));
         }

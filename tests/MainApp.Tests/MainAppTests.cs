@@ -37,6 +37,17 @@ namespace MainApp.Tests
         {
             Service.Stop();
         }
+
+        /// <summary>
+        /// Whether the condition holds within the given seconds.
+        /// </summary>
+        public static bool WaitFor(Func<bool> condition, int seconds)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed.TotalSeconds < seconds)
+                Thread.Sleep(50);
+            return condition();
+        }
     }
 
     [CollectionDefinition("MainApp", DisableParallelization = true)]
@@ -55,14 +66,6 @@ namespace MainApp.Tests
         public MainAppTests(ServiceFixture fixture)
         {
             f = fixture;
-        }
-
-        private static bool WaitFor(Func<bool> condition)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!condition() && watch.Elapsed.TotalSeconds < 5)
-                Thread.Sleep(50);
-            return condition();
         }
 
         [Fact]
@@ -145,7 +148,7 @@ namespace MainApp.Tests
                 f.Service.Broadcast(SystemService.Frame(new VPNIPCMessage { Command = VPNCommands.CmdKeepalive, Int32Val = 7 }));
                 f.Service.Broadcast(SystemService.Frame(new VPNIPCMessage { Command = VPNCommands.CmdStatus, Int32Val = (int)EVPNConnectState.ConnectstateConnecting }));
 
-                Assert.True(WaitFor(() => received.Any()));
+                Assert.True(ServiceFixture.WaitFor(() => received.Any(), 5));
                 Thread.Sleep(200);
                 VPNIPCMessage message = Assert.Single(received);
                 Assert.Equal(VPNCommands.CmdStatus, message.Command);

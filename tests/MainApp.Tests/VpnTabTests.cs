@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Common.Tests;
 using MainApp.Common.Helpers;
 using Obsavio.NetworkAccessClient.Common.Config;
@@ -132,7 +130,7 @@ namespace MainApp.Tests
                 Assert.False(ClientMessaging.ConnectionHelper.IsVPNConnected);
 
                 ClientMessaging.ConnectionHelper.Connect(model.VPNProfileConfig);
-                Assert.True(WaitFor(() => status.Status.ConnectState == VPNServiceStatusConnectState.Connected));
+                Assert.True(ServiceFixture.WaitFor(() => status.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
                 Assert.Equal("Head office", status.Status.ProfileName);
                 Assert.Equal(VPNServiceStatusProfileContext.Machine, status.Status.ProfileContext);
             }
@@ -141,14 +139,6 @@ namespace MainApp.Tests
                 ClientMessaging.ConnectionHelper.DisconnectFormVPN();
                 status.Stop();
             }
-        }
-
-        private static bool WaitFor(Func<bool> condition)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!condition() && watch.Elapsed.TotalSeconds < 10)
-                Thread.Sleep(50);
-            return condition();
         }
     }
 }
