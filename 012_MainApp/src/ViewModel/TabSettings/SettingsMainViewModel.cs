@@ -35,6 +35,7 @@ namespace MainApp.ViewModel.TabSettings
                 new TabSettingsAuthClientViewModel(),
                 new TabSettingsHealthViewModel()
             };
+            // The first section has read its settings; each other one reads them when it is selected.
             selectedSettingViewModel = settingsViewModels[0];
         }
 
@@ -51,10 +52,11 @@ namespace MainApp.ViewModel.TabSettings
             get { return selectedSettingViewModel; }
             set
             {
+                // the section reads its settings before the view shows it
                 selectedSettingViewModel = value;
-                RaisePropertyChanged(nameof(SelectedSettingViewModel));
                 if (value != null)
                     ReloadSettings();
+                RaisePropertyChanged(nameof(SelectedSettingViewModel));
             }
         }
     }

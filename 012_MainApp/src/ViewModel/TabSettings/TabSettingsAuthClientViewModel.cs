@@ -50,7 +50,6 @@ namespace MainApp.ViewModel.TabSettings
             authClientSettingsProvider = new Obsavio.NetworkAccessClient.Common.UI.Model.AuthClientSettingsProvider();
             SaveAuthClientUrlCommand = new RelayCommand(() => { OnSaveAuthClientSettings(); OnSaveAuthClientUrl(); });
             Messenger.Default.Register<Message>(this, OnMessageReceived);
-            ReloadSettings();
         }
 
         public override void ReloadSettings()

@@ -96,12 +96,11 @@ namespace MainApp.ViewModel.TabSettings
             DeleteServiceAddrCommand = new RelayCommand(DeleteServiceAddress, () => SelectedServiceAddress != null);
             ServiceAddrDHCPClearCommand = new RelayCommand(ClearServiceAddrDHCP);
             Messenger.Default.Register<Message>(this, OnMessageReceived);
-            ReloadSettings();
         }
 
         /// <summary>
         /// Reads the settings, the stored access-control service addresses and those that DHCP gave
-        /// the service; each change of the settings model is saved at once.
+        /// the service (when the section is selected); each change of the settings model is saved at once.
         /// </summary>
         public override void ReloadSettings()
         {
