@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Concurrent;
-using System.Diagnostics;
 using System.Linq;
-using System.Threading;
 using Common.Tests;
 using Obsavio.NetworkAccessClient.Common.IPC;
 using Obsavio.NetworkAccessClient.Common.UI;
@@ -20,14 +18,6 @@ namespace VPNConnector.Tests
     [Collection("Registry")]
     public class ConnectorTests : RegistryTest
     {
-        private static bool WaitFor(Func<bool> condition, int seconds)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!condition() && watch.Elapsed.TotalSeconds < seconds)
-                Thread.Sleep(50);
-            return condition();
-        }
-
         [Fact]
         public void Start_ConnectsAsTheConnector_AndStatusChangesReachTheRefresh()
         {
@@ -41,10 +31,10 @@ namespace VPNConnector.Tests
                 ConcurrentQueue<IVPNServiceStatus> refreshed = new ConcurrentQueue<IVPNServiceStatus>();
                 provider.StatusChanged += refreshed.Enqueue;
                 provider.Start();
-                Assert.True(WaitFor(() => service.HasClient(VPNIdentities.IdVpnConnector), 5));
+                Assert.True(PagesTests.WaitFor(() => service.HasClient(VPNIdentities.IdVpnConnector), 5));
 
                 // A connect's status changes are the connect page's test (PagesTests).
-                Assert.True(WaitFor(() => refreshed.Any(s => s.IsServiceAvailable && s.ConnectState == VPNServiceStatusConnectState.Disconnected), 10));
+                Assert.True(PagesTests.WaitFor(() => refreshed.Any(s => s.IsServiceAvailable && s.ConnectState == VPNServiceStatusConnectState.Disconnected), 10));
                 provider.Stop();
             }
             finally

@@ -65,7 +65,7 @@ namespace VPNConnector.Tests
             WaitFor(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Disconnected, 5);
         }
 
-        private static bool WaitFor(Func<bool> condition, int seconds)
+        internal static bool WaitFor(Func<bool> condition, int seconds)
         {
             Stopwatch watch = Stopwatch.StartNew();
             while (!condition() && watch.Elapsed.TotalSeconds < seconds)
