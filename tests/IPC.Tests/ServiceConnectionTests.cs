@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
+using Common.Tests;
 using Microsoft.Win32;
 using Obsavio.NetworkAccessClient.Common.Config;
 using Obsavio.NetworkAccessClient.Common.Helpers;
@@ -43,23 +44,15 @@ namespace IPC.Tests
             f = fixture;
         }
 
-        private static bool WaitFor(Func<bool> condition, int seconds)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!condition() && watch.Elapsed.TotalSeconds < seconds)
-                Thread.Sleep(50);
-            return condition();
-        }
-
         private bool Unsolicited(int marker)
         {
-            return WaitFor(() => f.Received.Any(m => m.Channel == 0 && m.Int32Val == marker), 5);
+            return Wait.For(() => f.Received.Any(m => m.Channel == 0 && m.Int32Val == marker), 5);
         }
 
         [Fact]
         public void Connect_StandInSeesIdentity()
         {
-            Assert.True(WaitFor(() => f.Service.HasClient(VPNIdentities.IdMainApp), 5));
+            Assert.True(Wait.For(() => f.Service.HasClient(VPNIdentities.IdMainApp), 5));
         }
 
         [Fact]
@@ -105,7 +98,7 @@ namespace IPC.Tests
             f.Service = new SystemService();
             f.Service.Start();
 
-            Assert.True(WaitFor(() => f.Service.HasClient(VPNIdentities.IdMainApp), 30));
+            Assert.True(Wait.For(() => f.Service.HasClient(VPNIdentities.IdMainApp), 30));
             Assert.NotNull(f.Connection.SendMessage(new VPNIPCMessage { Command = VPNCommands.CmdStatus }, 5000));
         }
 
@@ -124,7 +117,7 @@ namespace IPC.Tests
         private VPNServiceStatusProvider StartProvider(ConcurrentQueue<IVPNServiceStatus> raised)
         {
             new VPNConnectionHelper(f.Connection).DisconnectFormVPN();
-            Assert.True(WaitFor(() => f.Service.ConnectState == EVPNConnectState.ConnectstateDisconnected, 5));
+            Assert.True(Wait.For(() => f.Service.ConnectState == EVPNConnectState.ConnectstateDisconnected, 5));
             VPNServiceStatusProvider provider = new VPNServiceStatusProvider();
             provider.StatusChanged += raised.Enqueue;
             provider.Start();
@@ -140,7 +133,7 @@ namespace IPC.Tests
             try
             {
                 helper.Connect(stored.Profile);
-                Assert.True(WaitFor(() => provider.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
+                Assert.True(Wait.For(() => provider.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
                 IVPNServiceStatus status = provider.Status;
                 Assert.True(status.IsServiceAvailable);
                 Assert.Equal(VPNServiceStatusProfileContext.User, status.ProfileContext);
@@ -150,12 +143,12 @@ namespace IPC.Tests
                 Assert.Equal(VPNServiceStatusProfileAuthType.X509, status.ProfileAuthType);
 
                 f.Service.Stop();
-                Assert.True(WaitFor(() => !provider.Status.IsServiceAvailable, 5));
+                Assert.True(Wait.For(() => !provider.Status.IsServiceAvailable, 5));
                 f.Service = new SystemService();
                 f.Service.Start();
-                Assert.True(WaitFor(() => provider.Status.IsServiceAvailable, 5));
+                Assert.True(Wait.For(() => provider.Status.IsServiceAvailable, 5));
                 Assert.Equal(VPNServiceStatusConnectState.Disconnected, provider.Status.ConnectState);
-                Assert.True(WaitFor(() => f.Service.HasClient(VPNIdentities.IdMainApp), 30));
+                Assert.True(Wait.For(() => f.Service.HasClient(VPNIdentities.IdMainApp), 30));
             }
             finally
             {
@@ -173,7 +166,7 @@ namespace IPC.Tests
             try
             {
                 helper.Connect(stored.Profile);
-                Assert.True(WaitFor(() => raised.Any(s => s.ConnectState == VPNServiceStatusConnectState.Connected), 10));
+                Assert.True(Wait.For(() => raised.Any(s => s.ConnectState == VPNServiceStatusConnectState.Connected), 10));
                 Assert.Equal(new[] { VPNServiceStatusConnectState.Connecting, VPNServiceStatusConnectState.Connected },
                     raised.Select(s => s.ConnectState).SkipWhile(s => s != VPNServiceStatusConnectState.Connecting).ToArray());
                 Assert.Equal("Office", provider.Status.ProfileName);
@@ -196,9 +189,9 @@ namespace IPC.Tests
             try
             {
                 helper.Connect(stored.Profile);
-                Assert.True(WaitFor(() => provider.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
+                Assert.True(Wait.For(() => provider.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
                 helper.DisconnectFormVPN();
-                Assert.True(WaitFor(() => provider.Status.ConnectState == VPNServiceStatusConnectState.Disconnected, 5));
+                Assert.True(Wait.For(() => provider.Status.ConnectState == VPNServiceStatusConnectState.Disconnected, 5));
                 Assert.Null(provider.Status.ProfileName);
                 Assert.False(helper.IsVPNConnected);
             }

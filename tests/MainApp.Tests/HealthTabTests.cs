@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Common.Tests;
 using MainApp.Constants.Health;
 using MainApp.Models;
 using Obsavio.NetworkAccessClient.Common.IPC;
@@ -145,7 +146,7 @@ namespace MainApp.Tests
             finally
             {
                 f.Service.Start();
-                ServiceFixture.WaitFor(() => f.Service.HasClient(VPNIdentities.IdMainApp), 20);
+                Wait.For(() => f.Service.HasClient(VPNIdentities.IdMainApp), 20);
             }
             Assert.True(f.Service.HasClient(VPNIdentities.IdMainApp));
         }

@@ -37,17 +37,6 @@ namespace MainApp.Tests
         {
             Service.Stop();
         }
-
-        /// <summary>
-        /// Whether the condition holds within the given seconds.
-        /// </summary>
-        public static bool WaitFor(Func<bool> condition, int seconds)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!condition() && watch.Elapsed.TotalSeconds < seconds)
-                Thread.Sleep(50);
-            return condition();
-        }
     }
 
     [CollectionDefinition("MainApp", DisableParallelization = true)]
@@ -148,7 +137,7 @@ namespace MainApp.Tests
                 f.Service.Broadcast(SystemService.Frame(new VPNIPCMessage { Command = VPNCommands.CmdKeepalive, Int32Val = 7 }));
                 f.Service.Broadcast(SystemService.Frame(new VPNIPCMessage { Command = VPNCommands.CmdStatus, Int32Val = (int)EVPNConnectState.ConnectstateConnecting }));
 
-                Assert.True(ServiceFixture.WaitFor(() => received.Any(), 5));
+                Assert.True(Wait.For(() => received.Any(), 5));
                 Thread.Sleep(200);
                 VPNIPCMessage message = Assert.Single(received);
                 Assert.Equal(VPNCommands.CmdStatus, message.Command);

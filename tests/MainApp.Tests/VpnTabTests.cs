@@ -130,7 +130,7 @@ namespace MainApp.Tests
                 Assert.False(ClientMessaging.ConnectionHelper.IsVPNConnected);
 
                 ClientMessaging.ConnectionHelper.Connect(model.VPNProfileConfig);
-                Assert.True(ServiceFixture.WaitFor(() => status.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
+                Assert.True(Wait.For(() => status.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
                 Assert.Equal("Head office", status.Status.ProfileName);
                 Assert.Equal(VPNServiceStatusProfileContext.Machine, status.Status.ProfileContext);
             }

@@ -31,10 +31,10 @@ namespace VPNConnector.Tests
                 ConcurrentQueue<IVPNServiceStatus> refreshed = new ConcurrentQueue<IVPNServiceStatus>();
                 provider.StatusChanged += refreshed.Enqueue;
                 provider.Start();
-                Assert.True(PagesTests.WaitFor(() => service.HasClient(VPNIdentities.IdVpnConnector), 5));
+                Assert.True(Wait.For(() => service.HasClient(VPNIdentities.IdVpnConnector), 5));
 
                 // A connect's status changes are the connect page's test (PagesTests).
-                Assert.True(PagesTests.WaitFor(() => refreshed.Any(s => s.IsServiceAvailable && s.ConnectState == VPNServiceStatusConnectState.Disconnected), 10));
+                Assert.True(Wait.For(() => refreshed.Any(s => s.IsServiceAvailable && s.ConnectState == VPNServiceStatusConnectState.Disconnected), 10));
                 provider.Stop();
             }
             finally

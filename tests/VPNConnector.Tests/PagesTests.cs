@@ -62,15 +62,7 @@ namespace VPNConnector.Tests
         {
             f = fixture;
             f.Helper.DisconnectFormVPN();
-            WaitFor(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Disconnected, 5);
-        }
-
-        internal static bool WaitFor(Func<bool> condition, int seconds)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!condition() && watch.Elapsed.TotalSeconds < seconds)
-                Thread.Sleep(50);
-            return condition();
+            Wait.For(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Disconnected, 5);
         }
 
         private static VPNProfile SaveProfile(int id, VPNAuthType authType, string userName)
@@ -115,7 +107,7 @@ namespace VPNConnector.Tests
             {
                 string msg;
                 Assert.True(Connect(profile, "alice", out msg));
-                Assert.True(WaitFor(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
+                Assert.True(Wait.For(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
                 Assert.Contains(seen, s => s.ConnectState == VPNServiceStatusConnectState.Connecting);
                 Assert.Equal("Office 9201", f.StatusProvider.Status.ProfileName);
             }
@@ -131,10 +123,10 @@ namespace VPNConnector.Tests
             string msg;
             Assert.False(Connect(SaveProfile(9202, VPNAuthType.UserPassword, null), " ", out msg));
             Assert.Equal(Resources.CredentialsRequired, msg);
-            Assert.False(WaitFor(() => f.StatusProvider.Status.ConnectState != VPNServiceStatusConnectState.Disconnected, 1));
+            Assert.False(Wait.For(() => f.StatusProvider.Status.ConnectState != VPNServiceStatusConnectState.Disconnected, 1));
 
             Assert.True(Connect(SaveProfile(9204, VPNAuthType.X509, null), null, out msg));
-            Assert.True(WaitFor(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
+            Assert.True(Wait.For(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
         }
 
         [Fact]
@@ -155,7 +147,7 @@ namespace VPNConnector.Tests
                 out msg, out nonAuthFailureLogOnInfo, out debugInfo));
 
             f.Helper.DisconnectFormVPN();
-            Assert.True(WaitFor(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Disconnected, 10));
+            Assert.True(Wait.For(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Disconnected, 10));
         }
 
         [Fact]
@@ -191,7 +183,7 @@ namespace VPNConnector.Tests
 
             string msg;
             Assert.True(Connect(SaveProfile(9209, VPNAuthType.UserPassword, "erin"), "erin", out msg));
-            Assert.True(WaitFor(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
+            Assert.True(Wait.For(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
 
             VPNConnectionStatusMessage details = f.Helper.GetConnectionStatus();
             Assert.Equal("Office 9209", details.ProfileName);
@@ -206,11 +198,11 @@ namespace VPNConnector.Tests
         public void MessageOfTheDay_PushedNow_AndAfterTheNextConnect()
         {
             f.Service.SetMessageOfTheDay("Maintenance at 22:00");
-            Assert.True(WaitFor(() => f.Pushed.Any(m => m.Command == VPNCommands.CmdMotd && m.StringVal == "Maintenance at 22:00"), 5));
+            Assert.True(Wait.For(() => f.Pushed.Any(m => m.Command == VPNCommands.CmdMotd && m.StringVal == "Maintenance at 22:00"), 5));
 
             string msg;
             Assert.True(Connect(SaveProfile(9210, VPNAuthType.X509, null), null, out msg));
-            Assert.True(WaitFor(() => f.Pushed.Any(m => m.Command == VPNCommands.CmdMotd2 && m.StringVal == "Maintenance at 22:00"), 10));
+            Assert.True(Wait.For(() => f.Pushed.Any(m => m.Command == VPNCommands.CmdMotd2 && m.StringVal == "Maintenance at 22:00"), 10));
             f.Service.SetMessageOfTheDay("");
         }
     }
