@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Common.Tests;
+using GalaSoft.MvvmLight.Messaging;
 using MainApp.Common.Helpers;
+using MainApp.Messages;
 using Obsavio.NetworkAccessClient.Common.Config;
 using Obsavio.NetworkAccessClient.Common.Helpers;
 using Obsavio.NetworkAccessClient.Common.UI;
@@ -139,6 +143,35 @@ namespace MainApp.Tests
                 ClientMessaging.ConnectionHelper.DisconnectFormVPN();
                 status.Stop();
             }
+        }
+
+        [Fact]
+        public void TabListeners_HearTheirMessages_AfterAGarbageCollection()
+        {
+            var tab = new Listener();
+            Attach(tab);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+
+            ClientMessaging.SendMessage(new ProfilesLoaded());
+            ClientMessaging.SendMessage(new ConnectToProfileById { Id = -4 });
+            Messenger.Default.Unregister(tab);
+            Assert.Equal(new object[] { "loaded", -4 }, tab.Heard);
+        }
+
+        // Attached as TabVPNViewModel attaches its own, outside the test's frame.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void Attach(Listener tab)
+        {
+            ClientMessaging.AttachListener<ProfilesLoaded>(tab, tab.Loaded);
+            ClientMessaging.AttachListener<ConnectToProfileById>(tab, tab.ConnectById);
+        }
+
+        private class Listener
+        {
+            public readonly List<object> Heard = new List<object>();
+            public void Loaded() => Heard.Add("loaded");
+            public void ConnectById(int id) => Heard.Add(id);
         }
     }
 }

@@ -36,14 +36,16 @@ namespace MainApp.Common.Helpers
             Messenger.Default.Send(message);
         }
 
+        // The Messenger holds an action's target only weakly unless it is kept alive, and nothing
+        // else holds the wrappers below: kept alive, they hear their messages after a collection.
         public static void AttachListener<T>(object recipient, MessageReceivedHandler handler)
         {
-            Messenger.Default.Register<T>(recipient, message => handler(recipient, message));
+            Messenger.Default.Register<T>(recipient, message => handler(recipient, message), true);
         }
 
         public static void AttachListener<T>(object recipient, Action handler)
         {
-            Messenger.Default.Register<T>(recipient, message => handler());
+            Messenger.Default.Register<T>(recipient, message => handler(), true);
         }
 
         public static void AttachListener<T>(object recipient, Action<T> handler)
@@ -53,7 +55,7 @@ namespace MainApp.Common.Helpers
 
         public static void AttachListener<T>(object recipient, Action<int> handler) where T : ConnectToProfileById
         {
-            Messenger.Default.Register<T>(recipient, message => handler(message.Id));
+            Messenger.Default.Register<T>(recipient, message => handler(message.Id), true);
         }
 
         public static void DisplayClientErrorMessageAsync(StatusCode code, string message)
