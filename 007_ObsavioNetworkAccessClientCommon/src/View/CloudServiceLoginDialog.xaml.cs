@@ -173,9 +173,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.View
         {
             try
             {
-                string userDataFolder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Obsavio", "WebView2");
-                var environment = await CoreWebView2Environment.CreateAsync(null, userDataFolder, new CoreWebView2EnvironmentOptions { AllowSingleSignOnUsingOSPrimaryAccount = activateSSO });
-                await webView_.EnsureCoreWebView2Async(environment);
+                await webView_.EnsureCoreWebView2Async(await CreateWebView2EnvironmentAsync(activateSSO));
                 if (Obsavio.NetworkAccessClient.Common.Config.VPNMisc.WebView2DeleteAllCookiesEnabled)
                     webView_.CoreWebView2.CookieManager.DeleteAllCookies();
                 webView_.Source = GetCloudServiceLoginDialog().AuthURL;
@@ -185,6 +183,16 @@ namespace Obsavio.NetworkAccessClient.Common.UI.View
                 logger.Error(ex, "WebView2 could not be started");
                 Close();
             }
+        }
+
+        /// <summary>
+        /// The WebView2 environment of the library's dialogs: its user data in a folder under the
+        /// user's local application data, which the user can write wherever the app is installed.
+        /// </summary>
+        internal static System.Threading.Tasks.Task<CoreWebView2Environment> CreateWebView2EnvironmentAsync(bool activateSSO)
+        {
+            string userDataFolder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Obsavio", "WebView2");
+            return CoreWebView2Environment.CreateAsync(null, userDataFolder, new CoreWebView2EnvironmentOptions { AllowSingleSignOnUsingOSPrimaryAccount = activateSSO });
         }
 
         private CloudServiceLoginDialogViewModel GetCloudServiceLoginDialog()

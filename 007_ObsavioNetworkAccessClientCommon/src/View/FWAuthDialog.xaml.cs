@@ -38,7 +38,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.View
                 MainGrid.Children.Add(webView);
                 try
                 {
-                    await webView.EnsureCoreWebView2Async();
+                    await webView.EnsureCoreWebView2Async(await CloudServiceLoginDialog.CreateWebView2EnvironmentAsync(false));
                     webView.Source = ViewModel.WebsiteURL;
                 }
                 catch (Exception ex)

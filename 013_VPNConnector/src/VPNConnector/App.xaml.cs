@@ -253,7 +253,9 @@ namespace VPNConnector
                     Logger.Info(Bootstrapper.vk(3132));
                     FWAuthHelper.ReloadAndCheckSiteAutoDiscovery();
                     FWAuthHelper.DoAutoLoginOnStartup();
-                    app.Run(mainWindow);
+                    // Run(window) would show the window after the startup has hidden it: a hidden
+                    // start runs without it, until ShowVPNConnector shows it.
+                    app.Run(StartWithHiddenMainWindow ? null : mainWindow);
                 }
             }
             catch (TimeoutException)

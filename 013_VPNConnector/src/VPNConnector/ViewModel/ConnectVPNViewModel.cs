@@ -264,10 +264,17 @@ namespace VPNConnector.ViewModel
             logger.Debug("Loaded");
 
             ReloadProfileList(false);
+            VPNServiceStatusConnectState state = App.VPNStatusProvider.Status.ConnectState;
             // Without any profile there is nothing to connect: the welcome page helps set one up.
             if (!App.VPNProfileProvider.GetAllProfiles().Any())
             {
                 frameNavigationService.NavigateToPage(new Uri("/UI/View/WelcomeView.xaml", UriKind.Relative));
+            }
+            // A connection that is up or coming up (such as at start, when the first status came
+            // before this page) shows on the status page.
+            else if (state == VPNServiceStatusConnectState.Connected || state == VPNServiceStatusConnectState.Connecting)
+            {
+                GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<MainViewModel>().SwitchFromConnectToStatusPageIfRequired();
             }
         }
 

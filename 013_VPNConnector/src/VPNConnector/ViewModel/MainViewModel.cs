@@ -1,5 +1,6 @@
 using Obsavio.NetworkAccessClient.Common.UI;
 using VPNConnector.Source;
+using VPNConnector.UI.View;
 using System;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight;
@@ -81,16 +82,16 @@ namespace VPNConnector.ViewModel
         {
             Uri connectorUri = new Uri("/UI/View/ConnectorView.xaml", UriKind.Relative);
 
-            // If the current item is the connector page, the profile is pushed into its view model
-            // without navigating. Otherwise the connector page is loaded first and then given the
-            // profile.
+            // If the current item is a connect page, the profile is pushed into its form's view
+            // model without navigating. Otherwise the connector page is loaded first and then
+            // given the profile.
             Page page = frameNavigationService.ds as Page;
-            if (page == null || !(page.DataContext is ConnectVPNViewModel))
+            if (page == null || !(page.Content is ConnectVPNControl))
             {
                 page = frameNavigationService.NavigateToPage(connectorUri);
             }
 
-            ConnectVPNViewModel connectViewModel = page.DataContext as ConnectVPNViewModel;
+            ConnectVPNViewModel connectViewModel = ((ConnectVPNControl)page.Content).DataContext as ConnectVPNViewModel;
             if (connectViewModel != null)
             {
                 connectViewModel.SetSelectedProfile(context, profileId);
@@ -111,7 +112,8 @@ namespace VPNConnector.ViewModel
         }
         /// <summary>
         /// These Switch methods navigate only when the current page has no DataContext. A page that
-        /// already has a view model is left in place.
+        /// already has a view model is left in place; the connect pages have none (their form,
+        /// ConnectVPNControl, holds it).
         /// </summary>
         public void SwitchFromConnectToStatusPageIfRequired()
         {
