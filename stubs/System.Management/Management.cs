@@ -161,11 +161,14 @@ namespace System.Management
     }
   }
 
-  public class ManagementObjectCollection : List<ManagementObject>
+  public class ManagementObjectCollection : List<ManagementObject>, IDisposable
   {
+    public void Dispose()
+    {
+    }
   }
 
-  public class ManagementObjectSearcher
+  public class ManagementObjectSearcher : IDisposable
   {
     readonly ManagementScope _scope;
     readonly ObjectQuery _query;
@@ -195,6 +198,10 @@ namespace System.Management
         }
       }
       return result;
+    }
+
+    public void Dispose()
+    {
     }
   }
 

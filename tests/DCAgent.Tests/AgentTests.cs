@@ -182,6 +182,23 @@ namespace DCAgent.Tests
           Assert.Contains("alice", json);
           appliance.Ok();
         }
+        // A legacy count holds at most 65535: that many are told and sent, then the session ends.
+        for (int i = 0; i < 65536; i++) GlobalService.LogonsGroups.AddNewLogon(NewLogon("u" + i, "10.1." + (i / 256) + "." + (i % 256)));
+        using (var appliance = new Appliance(Port))
+        {
+          appliance.ReadText();
+          appliance.Send(0x00);
+          Assert.Equal(65535, BitConverter.ToUInt16(appliance.ReadPacket(), 2));
+          int users = 0;
+          while (users < 65535)
+          {
+            byte[] data = appliance.ReadPacket();
+            for (int at = 0; at < data.Length; users++) at = Array.IndexOf(data, (byte)0, at + 4) + 3;
+          }
+          Assert.Equal(65535, users);
+          appliance.Ok();
+          Assert.Equal("", appliance.ReadText());
+        }
       }
       finally
       {
@@ -222,7 +239,7 @@ namespace DCAgent.Tests
       try
       {
         var binding = new NetTcpBinding();
-        binding.Security.Mode = SecurityMode.None;
+        binding.Security.Mode = SecurityMode.Transport;
         var factory = new ChannelFactory<ServiceCommand>(binding, "net.tcp://127.0.0.1:32388/GetADProfiles");
         ServiceCommand channel = factory.CreateChannel();
         Assert.Empty(channel.GetADProfiles());

@@ -130,13 +130,14 @@ namespace DCAgent.Tests
       Start("IN2401.log");
       Append("IN2401.log", Row(4, @"EXAMPLE\alice", "10.0.0.5"));
       Append("notes.log");
-      Append("IN2402.log"); // read only once the rest of IN2401.log is
+      // Read only once the rest of IN2401.log is, from its first row on.
+      Append("IN2402.log", Row(4, @"EXAMPLE\erin", "10.0.0.7"));
       WaitUntilWatching("IN2402.log");
       Append("notes.log", Row(4, @"EXAMPLE\carl", "10.0.0.9"));
       Append("IN2401.log", Row(4, @"EXAMPLE\dave", "10.0.0.9"));
       Append("IN2402.log", Row(4, @"EXAMPLE\bob", "10.0.0.6"));
 
-      Assert.Equal(new[] { "alice@10.0.0.5", "bob@10.0.0.6" }, Take(2));
+      Assert.Equal(new[] { "alice@10.0.0.5", "erin@10.0.0.7", "bob@10.0.0.6" }, Take(3));
     }
 
     [Fact]

@@ -134,7 +134,7 @@ namespace DCAgent.Tests
       new Settings { APListeningPort = 15001, ADProfiles = WithHost(new Settings(), "dc9.example.com").ADProfiles }.Save();
       _controller.Start();
       var binding = new NetTcpBinding();
-      binding.Security.Mode = SecurityMode.None;
+      binding.Security.Mode = SecurityMode.Transport;
       var factory = new ChannelFactory<ServiceCommand>(binding, "net.tcp://127.0.0.1:32388/GetADProfiles");
       ServiceCommand channel = factory.CreateChannel();
       WaitFor(() => channel.GetADProfiles()[0].CurrentStatus == ADProfile.Status.Error);

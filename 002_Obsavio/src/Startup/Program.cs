@@ -34,13 +34,13 @@ namespace Startup
             if (Environment.UserInteractive)
             {
                 DirectoryAgent agent = new DirectoryAgent();
-                // Returning true reports every console control signal as handled, so Ctrl+C and
-                // Ctrl+Break do not end the process through the default handler.
-                consoleCtrlHandler = CtrlType => true;
+                // A console control signal such as Ctrl+C stops the agent, and returning false
+                // hands the signal on to the default handler, which ends the process.
+                consoleCtrlHandler = CtrlType => { agent.Stop(); return false; };
                 SetConsoleCtrlHandler(consoleCtrlHandler, true);
                 agent.Start();
-                // A timeout of -1 blocks the main thread indefinitely, so the interactive process
-                // stays up after Start returns.
+                // A timeout of -1 blocks the main thread, so the interactive process stays up
+                // after Start returns, until a console control signal ends it.
                 Thread.Sleep(-1);
                 return;
             }

@@ -168,6 +168,9 @@ namespace Obsavio.DCAgent
             
             do
             { 
+              // Only a version request is followed by another request
+              isDone = false;
+
               // Read request
               byte[] requestBytes = new byte[1024];
               if (clientStream.Read(requestBytes, 0, requestBytes.Length) == 0)
@@ -306,15 +309,15 @@ namespace Obsavio.DCAgent
 
       List<byte> packet = new List<byte>();
 
-      // Send response header
-      UInt16 numberOfUsers = (UInt16)logons.Count;
+      // Send response header; the count field holds at most UInt16.MaxValue, and only that many are sent
+      UInt16 numberOfUsers = (UInt16)Math.Min(logons.Count, UInt16.MaxValue);
       packet.Add(commandByte);
       packet.Add(NULL_BYTE);
       packet.AddRange(BitConverter.GetBytes(numberOfUsers));
 
       SendAPPacket(packet, PacketFormat.Legacy, clientStream);
 
-      for (int i = 0; i < logons.Count; i++)
+      for (int i = 0; i < numberOfUsers; i++)
       {
         Logon logon = logons[i];
 

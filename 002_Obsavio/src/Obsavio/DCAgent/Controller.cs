@@ -180,16 +180,17 @@ namespace Obsavio.DCAgent
       // Now create and launch our service to listen
       try
       {
+        // Transport security with Windows credentials: only an authenticated caller is served.
         NetTcpBinding netTcpBinding = new NetTcpBinding();
-        netTcpBinding.Security.Mode = SecurityMode.None;
+        netTcpBinding.Security.Mode = SecurityMode.Transport;
 
         _host = new ServiceHost(typeof(Controller), new Uri[] { });
         _host.AddServiceEndpoint(typeof(ServiceCommand), netTcpBinding, "net.tcp://127.0.0.1:" + myPort.ToString() + "/GetADProfiles");
         _host.AddServiceEndpoint(typeof(ServiceCommand), netTcpBinding, "net.tcp://127.0.0.1:" + myPort.ToString() + "/GetAPProfiles");
         _host.AddServiceEndpoint(typeof(ServiceCommand), netTcpBinding, "net.tcp://127.0.0.1:" + myPort.ToString() + "/SettingsChanged");
 
-        // Show us, the developers, what's happening
-        _host.Description.Behaviors.Find<ServiceDebugBehavior>().IncludeExceptionDetailInFaults = true;
+        // A fault tells the caller only that the call failed, not why
+        _host.Description.Behaviors.Find<ServiceDebugBehavior>().IncludeExceptionDetailInFaults = false;
         _host.Open();
       }
       catch (Exception ex)

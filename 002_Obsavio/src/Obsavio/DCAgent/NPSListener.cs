@@ -131,29 +131,31 @@ namespace Obsavio.DCAgent
                 npsShowInfo.RedirectStandardOutput = true;
                 var lines = new List<String>();
 
-                var process = new System.Diagnostics.Process();
-                process.StartInfo = npsShowInfo;
-                // At the end of output Data is null, so lines may end with a null entry.
-                // String.Join writes it as empty.
-                process.OutputDataReceived += (sender, args) => lines.Add(args.Data);
-
-                _log.Debug("Invoking {0} {1}", process.StartInfo.FileName, process.StartInfo.Arguments);
-                process.Start();
-                process.BeginOutputReadLine();
-                process.WaitForExit();
-
-                // A failure is only logged, and monitoring goes on without the configuration
-                // output.
-                if (process.ExitCode != 0)
+                using (var process = new System.Diagnostics.Process())
                 {
-                    throw new Exception(String.Format("{0} {1} failed: {2} ({3})",
-                        process.StartInfo.FileName,
-                        process.StartInfo.Arguments,
-                        String.Join("\r\n", lines),
-                        process.ExitCode));
-                }
+                    process.StartInfo = npsShowInfo;
+                    // At the end of output Data is null, so lines may end with a null entry.
+                    // String.Join writes it as empty.
+                    process.OutputDataReceived += (sender, args) => lines.Add(args.Data);
 
-                _log.Info("`netsh nps show filelog` output:\r\n{0}", String.Join("\r\n", lines));
+                    _log.Debug("Invoking {0} {1}", process.StartInfo.FileName, process.StartInfo.Arguments);
+                    process.Start();
+                    process.BeginOutputReadLine();
+                    process.WaitForExit();
+
+                    // A failure is only logged, and monitoring goes on without the configuration
+                    // output.
+                    if (process.ExitCode != 0)
+                    {
+                        throw new Exception(String.Format("{0} {1} failed: {2} ({3})",
+                            process.StartInfo.FileName,
+                            process.StartInfo.Arguments,
+                            String.Join("\r\n", lines),
+                            process.ExitCode));
+                    }
+
+                    _log.Info("`netsh nps show filelog` output:\r\n{0}", String.Join("\r\n", lines));
+                }
             }
             catch (Exception e)
             {
@@ -399,8 +401,12 @@ namespace Obsavio.DCAgent
                     PollCurrentNPSLog();
                 }
 
-                // Start tailing the new log
-                SetCurrentNPSLog(e.FullPath);
+                // Start tailing the new log from its beginning: NPS may already have written rows
+                // to it
+                if (SetCurrentNPSLog(e.FullPath))
+                {
+                    _currentNPSLog.BaseStream.Seek(0, SeekOrigin.Begin);
+                }
             }
         }
 
@@ -409,6 +415,7 @@ namespace Obsavio.DCAgent
             try
             {
                 _log.Info("Watching current NPS log: " + path);
+                CloseCurrentNPSLog();
                 // ReadWrite and Delete sharing let NPS keep appending to the file, and let it be
                 // rotated or removed while this handle stays open.
                 var fs = new FileStream(
@@ -418,8 +425,8 @@ namespace Obsavio.DCAgent
                     FileShare.ReadWrite | FileShare.Delete);
                 _currentNPSLog = new StreamReader(fs, Encoding.UTF8);
                 // Reading starts at the current end, so entries already in the file when it is
-                // opened are never reported. At startup only sign-ins after the agent starts
-                // count.
+                // opened are not reported: at startup only sign-ins after the agent starts count.
+                // A log created by rotation is read from its beginning (OnLogCreated).
                 _currentNPSLog.BaseStream.Seek(0, SeekOrigin.End);
                 return true;
             }
@@ -433,6 +440,10 @@ namespace Obsavio.DCAgent
 
         private void CloseCurrentNPSLog()
         {
+            if (_currentNPSLog != null)
+            {
+                _currentNPSLog.Dispose();
+            }
             _currentNPSLog = null;
         }
 

@@ -15,6 +15,12 @@ namespace Obsavio.DCAgent
         public delegate bool HandlerRoutine(int CtrlType);
 
         /// <summary>
+        /// Kept in a static field so the delegate is not garbage-collected while the native console
+        /// still holds a pointer to it.
+        /// </summary>
+        private static HandlerRoutine consoleCtrlHandler;
+
+        /// <summary>
         /// Interactive runs use the console, and the Controller is stopped on a console control
         /// event such as Ctrl+C. Otherwise the process runs as a Windows service.
         /// </summary>
@@ -24,13 +30,17 @@ namespace Obsavio.DCAgent
             {
                 // Run in interactive mode (i.e. from console, not started as a service)
                 var dca = new Controller();
-                SetConsoleCtrlHandler((int CtrlType) =>
+                // Returning false hands the event on to the default handler, which ends the
+                // process once the Controller has stopped.
+                consoleCtrlHandler = (int CtrlType) =>
                 {
                     dca.Stop();
-                    return true;
-                }, true);
+                    return false;
+                };
+                SetConsoleCtrlHandler(consoleCtrlHandler, true);
                 dca.Start();
-                // Blocks the main thread for good. Work continues on the listener threads.
+                // Blocks the main thread. Work continues on the listener threads until a console
+                // control event ends the process.
                 Thread.Sleep(-1);
                 return;
             }

@@ -100,22 +100,22 @@ namespace Obsavio.DCAgent
         }
 
         /// <summary>
-        /// Looks at the exception and one level of InnerException only. A Win32Exception with
-        /// ErrorCode 0 is skipped. Anything else yields -1.
+        /// Looks at the exception and one level of InnerException only. A Win32Exception gives its
+        /// native error code, unless that is 0. Anything else yields -1.
         /// </summary>
         static public int GetExitCodeFromException(Exception e)
         {
             Win32Exception win32Exception = e as Win32Exception;
-            if (win32Exception != null && win32Exception.ErrorCode != 0)
+            if (win32Exception != null && win32Exception.NativeErrorCode != 0)
             {
-                return win32Exception.ErrorCode;
+                return win32Exception.NativeErrorCode;
             }
             if (e.InnerException != null)
             {
                 win32Exception = e.InnerException as Win32Exception;
-                if (win32Exception != null && win32Exception.ErrorCode != 0)
+                if (win32Exception != null && win32Exception.NativeErrorCode != 0)
                 {
-                    return win32Exception.ErrorCode;
+                    return win32Exception.NativeErrorCode;
                 }
             }
             return -1;

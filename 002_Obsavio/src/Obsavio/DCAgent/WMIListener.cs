@@ -152,8 +152,9 @@ namespace Obsavio.DCAgent
 
             // Check the OS the Remote Server is running.
             ObjectQuery osVersion = new ObjectQuery("Select Name from Win32_OperatingSystem");
-            ManagementObjectSearcher osVersionSearcher = new ManagementObjectSearcher(netScope, osVersion);
-            foreach (ManagementObject obj in osVersionSearcher.Get())
+            using (ManagementObjectSearcher osVersionSearcher = new ManagementObjectSearcher(netScope, osVersion))
+            using (ManagementObjectCollection osVersions = osVersionSearcher.Get())
+            foreach (ManagementObject obj in osVersions)
             {
                 string os = obj["Name"].ToString();
                 _log.Debug("OS Version is " + os);
