@@ -54,12 +54,12 @@ namespace Obsavio.NetworkAccessClient.Common.WebApi
         }
 
         /// <summary>
-        /// Joins account id and session token with a space, e.g. "a1" and "t9" give "a1 t9"; this
-        /// string is placed directly into request paths.
+        /// Joins account id and session token as two path segments, e.g. "a1" and "t9" give
+        /// "a1/t9"; this string is placed directly into request paths.
         /// </summary>
         private string GetClientAuthString()
         {
-            return _session.AuthToken.AccountId + " " + _session.AuthToken.SessionToken;
+            return _session.AuthToken.AccountId + "/" + _session.AuthToken.SessionToken;
         }
 
         private IRestResponse GetResponseFromRequest(IRestRequest request)

@@ -1,9 +1,9 @@
 // Stand-in for the cloud service that CloudGenWanProvider (008) asks, a server that is not in this
 // code base. It listens on http://127.0.0.1:<port>/ and answers the provider's three GET paths from
 // its data file (accounts with their session tokens, virtual WANs with gateways and sites):
-//   azadmin/cloudgen-wan/config/<account> <token>                the account's virtual WANs (JSON)
-//   vpnapi/azwan/vpnclient/gateway/<account> <token>/<uuid>      a gateway's client configuration
-//   vpnapi/azwan/vpnclient/site/<account> <token>/<uuid>         a site's client configuration
+//   azadmin/cloudgen-wan/config/<account>/<token>                the account's virtual WANs (JSON)
+//   vpnapi/azwan/vpnclient/gateway/<account>/<token>/<uuid>      a gateway's client configuration
+//   vpnapi/azwan/vpnclient/site/<account>/<token>/<uuid>         a site's client configuration
 // A client configuration is profile XML, named as the client names its cloud profiles
 // (cgen:<region>_<hub>_<gateway or site>); a site takes region, hub and authentication method
 // from its gateway. An unknown account or token gets 401, an unknown UUID or path 404.
@@ -79,11 +79,11 @@ namespace CloudService
         }
 
         /// <summary>
-        /// The account whose id and token the path's "<account> <token>" part names, or null.
+        /// The account whose id and token the path's "<account>/<token>" part names, or null.
         /// </summary>
         private JToken FindAccount(string auth)
         {
-            string[] parts = auth.Split(new[] { ' ' }, 2);
+            string[] parts = auth.Split(new[] { '/' }, 2);
             return parts.Length == 2
                 ? m_accounts.FirstOrDefault(a => (string)a["AccountId"] == parts[0] && (string)a["SessionToken"] == parts[1])
                 : null;
@@ -103,17 +103,17 @@ namespace CloudService
             if (!path.StartsWith(ClientPath))
                 return Error(HttpStatusCode.NotFound, out body);
 
-            // <kind>/<account> <token>/<uuid>
+            // <kind>/<account>/<token>/<uuid>
             string[] parts = path.Substring(ClientPath.Length).Split('/');
-            if (parts.Length != 3 || (parts[0] != "gateway" && parts[0] != "site"))
+            if (parts.Length != 4 || (parts[0] != "gateway" && parts[0] != "site"))
                 return Error(HttpStatusCode.NotFound, out body);
-            JToken found = FindAccount(parts[1]);
+            JToken found = FindAccount(parts[1] + "/" + parts[2]);
             if (found == null)
                 return Error(HttpStatusCode.Unauthorized, out body);
 
             foreach (JToken wan in found["VirtualWANs"] ?? new JArray())
             {
-                JToken entry = (wan[parts[0] == "gateway" ? "Gateways" : "Sites"] ?? new JArray()).FirstOrDefault(e => (string)e["UUid"] == parts[2]);
+                JToken entry = (wan[parts[0] == "gateway" ? "Gateways" : "Sites"] ?? new JArray()).FirstOrDefault(e => (string)e["UUid"] == parts[3]);
                 if (entry == null)
                     continue;
                 JToken gateway = parts[0] == "gateway" ? entry

@@ -3,8 +3,8 @@ using System.Runtime.CompilerServices;
 namespace Obsavio.NetworkAccessClient.Common.Config.Generic
 {
     /// <summary>
-    /// Subclasses supply the storage steps; Read and Write only fix the order in which the hooks
-    /// run around them.
+    /// Subclasses supply the storage steps; Read and Write fix the order in which the hooks run
+    /// around them and return what the storage step returned.
     /// </summary>
     public abstract class CustomConfigEntity
     {
@@ -18,10 +18,11 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Generic
         {
             bool success = true;
 
-            // OnPostRead runs after OnRead, so it sees the values just loaded.
-            OnRead();
+            // OnPostRead runs after a successful OnRead, so it sees the values just loaded.
+            success = OnRead();
 
-            OnPostRead();
+            if (success)
+                OnPostRead();
 
             return success;
         }
@@ -34,7 +35,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Generic
             // OnPreWrite runs before OnWrite, so its adjustments are what get stored.
             OnPreWrite();
 
-            OnWrite();
+            success = OnWrite();
 
             return success;
         }

@@ -68,9 +68,9 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Generic
                 //only on Windows (x64 platforms) - native 64-bit applications (such as boot-time drivers) that want to access 64-bit registry - 
                 //https://docs.microsoft.com/en-us/windows/win32/winprog64/registry-redirector
                 fwKey = RegUtils.GetNativeLocalMachineBaseKey();
-                // The key is opened writable, and a missing key is created, so reading a list that
-                // never existed leaves an empty key behind.
-                fwKey = fwKey.OpenSubKey(_regPath, true);
+                // The key is opened for reading only. A missing key is created, so reading a list
+                // that never existed leaves an empty key behind.
+                fwKey = fwKey.OpenSubKey(_regPath, false);
                 if (fwKey == null)
                     fwKey = RegUtils.GetNativeLocalMachineBaseKey().CreateSubKey(_regPath);
 

@@ -143,10 +143,9 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Utils
                 x509Store.Open(OpenFlags.ReadOnly);
                 foreach (X509Certificate2 cert in x509Store.Certificates)
                 {
-                    // Case-insensitive substring match, so a partial thumbprint returns the first
-                    // certificate containing it, in store order. An empty thumbprint matches the
-                    // first certificate.
-                    if (cert.Thumbprint.ToLower().Contains(sThumbprint.ToLower()))
+                    // Case-insensitive match of the whole thumbprint, so a partial or empty
+                    // thumbprint matches no certificate.
+                    if (cert.Thumbprint.Equals(sThumbprint, StringComparison.OrdinalIgnoreCase))
                     {
                         return cert;
                     }
