@@ -52,7 +52,7 @@ namespace MainApp
         [STAThread]
         private static void Main(string[] args)
         {
-            logger.Info(String.Format("Logging App Start ========================= APP_START", Process.GetCurrentProcess().Id, Assembly.GetExecutingAssembly().GetName().Version));
+            logger.Info(String.Format("Logging App Start ========================= APP_START (process {0}, version {1})", Process.GetCurrentProcess().Id, Assembly.GetExecutingAssembly().GetName().Version));
 
             // Ref: https://stackoverflow.com/a/2854801
             // Reference: https://learn.microsoft.com/en-us/dotnet/api/system.appdomain.unhandledexception

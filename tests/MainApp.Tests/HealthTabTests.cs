@@ -58,10 +58,10 @@ namespace MainApp.Tests
             Assert.Equal("Enabled", model.UACText);
             Assert.Equal("", model.UACActionText);
             Assert.Equal("Enabled", model.OverVPNText);
-            // each box is a source; the firewall's action is enforced (critical), the others inform
+            // each box is a source; each box's action, the security center's own included, is a
+            // firewall action and so enforced (critical)
             Assert.Equal(2, model.SourceResults.Count(s => s.Source.Result == Result.Fail));
-            Assert.All(model.SourceResults.Where(s => s.Source.Result == Result.Fail), s => Assert.Equal(ResultMode.Critical, s.Source.RequiredMode));
-            Assert.Contains(model.SourceResults, s => s.Source.RequiredMode == ResultMode.Info);
+            Assert.All(model.SourceResults, s => Assert.Equal(ResultMode.Critical, s.Source.RequiredMode));
 
             f.Service.ConnectState = EVPNConnectState.ConnectstateConnecting;
             Assert.Equal("Disabled", (await provider.UpdatePostureInformationFromDSProxy()).OverVPNText);

@@ -69,6 +69,7 @@ namespace MainApp.Models
                 case PfwActions.HEALTH_ACTION_PFW_ENABLE_MANUAL:
                 case PfwActions.HEALTH_ACTION_PFW_ENABLE_AUTO:
                 case PfwActions.HEALTH_ACTION_PFW_RULESET_UPDATE:
+                case WscActions.HEALTH_ACTION_WSC_WSC_ENABLE_MANUAL:
                 case WscActions.HEALTH_ACTION_WSC_FW_ENABLE_MANUAL:
                 case WscActions.HEALTH_ACTION_WSC_UPDATE_ENABLE_MANUAL:
                 case WscActions.HEALTH_ACTION_WSC_AV_ENABLE_MANUAL:

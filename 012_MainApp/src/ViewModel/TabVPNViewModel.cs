@@ -114,11 +114,15 @@ namespace MainApp.ViewModel
                 ClientMessaging.ConnectionAttempted -= this.VPNStatusChanged;
                 this.vpnStatusProvider.StatusChanged -= VPNStatusChanged;
                 ((INotifyCollectionChanged)VpnProfilesList).CollectionChanged -= TabVPNViewModel_CollectionChanged;
-                this.VpnProfilesList.Clear();
-                ClientMessaging.VpnProfileProvider.GetAllProfiles().ToList().ForEach(delegate (VPNProfileModel model)
+                // Under the lock that the list is registered with, so WPF does not read it meanwhile.
+                lock (this.VpnProfilesList)
                 {
-                    this.VpnProfilesList.Add(model);
-                });
+                    this.VpnProfilesList.Clear();
+                    ClientMessaging.VpnProfileProvider.GetAllProfiles().ToList().ForEach(delegate (VPNProfileModel model)
+                    {
+                        this.VpnProfilesList.Add(model);
+                    });
+                }
 
                 ClientMessaging.ConnectionAttempted += new ClientMessaging.VPNConnection(this.VPNStatusChanged);
                 //Start listening for VPN Status Changes.
@@ -478,6 +482,8 @@ namespace MainApp.ViewModel
                     // The shortcut argument carries the numeric handle of this process's mutex.
                     // The finally block runs even if taking the mutex failed.
                     ShortCutHelpers.CreateShortcuts(iconDir, dir, "" + " /mutex_handle:" + mutex.Handle.ToInt32());
+                    if (IsRunning)
+                        mutex.ReleaseMutex();
                     mutex.Close();
                 }
             };
@@ -528,6 +534,8 @@ namespace MainApp.ViewModel
                 finally
                 {
                     ShortCutHelpers.CreateShortcuts(iconDir, dir, "" + " /mutex_handle:" + mutex.Handle.ToInt32());
+                    if (IsRunning)
+                        mutex.ReleaseMutex();
                     mutex.Close();
                 }
             };

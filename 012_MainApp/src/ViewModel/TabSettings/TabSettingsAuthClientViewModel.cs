@@ -113,7 +113,7 @@ namespace MainApp.ViewModel.TabSettings
             {
                 // Only the pending field changes here; the model value the getter returns stays as
                 // it was until OnSaveAuthClientSettings copies it across.
-                if (value != AuthClientSettingsModel.AuthClientUrl.Value)
+                if (value != authClientUrl)
                 {
                     // User is currently typing into the textbox, so don't save anything to the settings model
 
