@@ -136,7 +136,7 @@ namespace VPNConnector.ViewModel
 
         private bool CanConnectCommand(object arg)
         {
-            return true;
+            return SelectedVpnProfile != null;
         }
 
         private void SwitchToConnectClicked()
