@@ -91,6 +91,15 @@ namespace IPC.Tests
         }
 
         [Fact]
+        public void Unsolicited_MalformedMessage_IsSkipped_AndLaterMessagesReachCallback()
+        {
+            f.Service.Broadcast("!!!\r\n.\r\n" + SystemService.Frame(new VPNIPCMessage { Command = VPNCommands.CmdStatus, Int32Val = 3001 }));
+            Assert.True(Unsolicited(3001));
+            f.Service.Broadcast(SystemService.Frame(new VPNIPCMessage { Command = VPNCommands.CmdStatus, Int32Val = 3002 }));
+            Assert.True(Unsolicited(3002));
+        }
+
+        [Fact]
         public void ServiceRestarted_ConnectionConnectsAgain()
         {
             f.Service.Stop();

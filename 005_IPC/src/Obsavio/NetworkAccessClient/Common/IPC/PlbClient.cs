@@ -83,6 +83,7 @@ namespace Obsavio.NetworkAccessClient.Common.IPC
                 // make sure that from a previous connect instance the
                 // socket is closed so that a new socket can be connected
                 ShutdownSocket();
+                m_tcpClient?.Close();
 
                 m_doTerminate = false;
                 m_doReset = false;
@@ -213,31 +214,44 @@ namespace Obsavio.NetworkAccessClient.Common.IPC
  
                             foreach (string pbString in recvPBList)
                             {
-                                byte[] pbBytes = Convert.FromBase64String(pbString.Replace("\r\n", ""));
-
-                                VPNIPCMessage msg = VPNIPCMessage.Parser.ParseFrom(pbBytes);
-                                // Channel 0 marks a fire-and-forget message; only a positive
-                                // channel can match a waiting SendMessage.
-                                if (msg.Channel > 0)
+                                // A message that fails to decode, parse or be handled is reported
+                                // and skipped; the messages after it are still delivered.
+                                try
                                 {
-                                    if (m_queue.ContainsKey(msg.Channel) && m_queue[msg.Channel] != null)
-                                    {
-                                        m_queue[msg.Channel].SetResponse(msg);
-                                        m_queue[msg.Channel].Notify();
-                                    }
-                                }
+                                    byte[] pbBytes = Convert.FromBase64String(pbString.Replace("\r\n", ""));
 
-                                // Every message, including replies already handed to a waiter,
-                                // also goes to the callback.
-                                m_dataReceivedMethod?.Invoke(msg);
+                                    VPNIPCMessage msg = VPNIPCMessage.Parser.ParseFrom(pbBytes);
+                                    // Channel 0 marks a fire-and-forget message; only a positive
+                                    // channel can match a waiting SendMessage.
+                                    if (msg.Channel > 0)
+                                    {
+                                        // The waiter may time out and remove its entry at any moment.
+                                        WaitBuffer waitBuffer;
+                                        if (m_queue.TryGetValue(msg.Channel, out waitBuffer) && waitBuffer != null)
+                                        {
+                                            waitBuffer.SetResponse(msg);
+                                            waitBuffer.Notify();
+                                        }
+                                    }
+
+                                    // Every message, including replies already handed to a waiter,
+                                    // also goes to the callback.
+                                    m_dataReceivedMethod?.Invoke(msg);
+                                }
+                                catch (Exception e)
+                                {
+                                    logger.Error(e, "Dispatch: a received message was dropped");
+                                }
                             }
 
-                            // A decode or parse failure jumps to the empty catch and skips this
-                            // Clear, so the list still holds those entries on the next read.
                             recvPBList.Clear();
                         }
-                        catch (Exception)
+                        catch (Exception e)
                         {
+                            // A failed read: what was collected of it is dropped, and the
+                            // connection's keepalive connects again if the connection is gone.
+                            logger.Error(e, "Dispatch: reading from the service failed");
+                            recvPBList.Clear();
                         }
                     }
                 }
@@ -257,7 +271,10 @@ namespace Obsavio.NetworkAccessClient.Common.IPC
             // therefore we implement an own test with a return code (VPNIPCMessage->Int32Val); 
             // this requires to call SendMessage manually
 
-            int val = random.Next(0, Int32.MaxValue);
+            int val;
+            // Random is not thread-safe: every caller takes its numbers under its lock.
+            lock (random)
+                val = random.Next(0, Int32.MaxValue);
             VPNIPCMessage request = new VPNIPCMessage { Command = VPNCommands.CmdKeepalive, Int32Val = val };
             VPNIPCMessage response = SendMessage(request, 5000);
             // The peer proves it is alive by returning the value plus one. val is below
@@ -277,7 +294,9 @@ namespace Obsavio.NetworkAccessClient.Common.IPC
                 {
                     // the channel is chosen on a random step instead of
                     // incrementing it on every message request
-                    int ch = 1 + random.Next();
+                    int ch;
+                    lock (random)
+                        ch = 1 + random.Next();
                     msg.Channel = ch;
 
                     WaitBuffer wb = new WaitBuffer(msg.Channel);
@@ -311,6 +330,9 @@ namespace Obsavio.NetworkAccessClient.Common.IPC
             }
             catch (Exception)
             {
+                // A failed write leaves no wait buffer behind.
+                WaitBuffer wbTmp;
+                m_queue.TryRemove(msg.Channel, out wbTmp);
             }
 
 
