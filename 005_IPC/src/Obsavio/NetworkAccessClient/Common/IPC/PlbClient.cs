@@ -294,10 +294,8 @@ namespace Obsavio.NetworkAccessClient.Common.IPC
                 {
                     // the channel is chosen on a random step instead of
                     // incrementing it on every message request
-                    int ch;
                     lock (random)
-                        ch = 1 + random.Next();
-                    msg.Channel = ch;
+                        msg.Channel = 1 + random.Next();
 
                     WaitBuffer wb = new WaitBuffer(msg.Channel);
                     // The buffer is registered before the write so a fast reply from the dispatch
@@ -319,7 +317,7 @@ namespace Obsavio.NetworkAccessClient.Common.IPC
                     if (m_queue[msg.Channel] != null)
                     {
                         if (m_queue[msg.Channel].Response != null)
-                            retVal = (VPNIPCMessage)m_queue[msg.Channel].Response.Clone();
+                            retVal = m_queue[msg.Channel].Response.Clone();
 
                         WaitBuffer wbTmp;
                         // The entry is removed whether or not a reply arrived, keeping the queue
