@@ -164,12 +164,12 @@ namespace Obsavio.DCAgent
             _log.Debug("Send welcome");
             clientStreamWriter.Write(AP_WELCOME);
 
-            bool isDone = false;
+            bool readNextRequest = false;
             
             do
             { 
               // Only a version request is followed by another request
-              isDone = false;
+              readNextRequest = false;
 
               // Read request
               byte[] requestBytes = new byte[1024];
@@ -214,7 +214,7 @@ namespace Obsavio.DCAgent
                   // Version info is asked for first; another request follows
                   _log.Debug("Version info requested");
                   SendVersionInfo(clientStream);
-                  isDone = true;
+                  readNextRequest = true;
                   break;
 
                 case (byte)ApCommand.AllJsonLogons:
@@ -233,7 +233,7 @@ namespace Obsavio.DCAgent
                   _log.Error("Request not understood: " + requestByte);
                   throw new APException("Request not understood");
               }
-            } while (isDone);
+            } while (readNextRequest);
           }
           catch (APException ex)
           {

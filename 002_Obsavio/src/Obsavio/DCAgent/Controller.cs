@@ -209,9 +209,9 @@ namespace Obsavio.DCAgent
       GlobalService.LogonsGroups.AddNewLogon(newLogon);
     }
 
-    void wmiListener_WMIListenerError(string _host, string message)
+    void wmiListener_WMIListenerError(string host, string message)
     {
-      ADProfile adProfile = GlobalService.Settings.GetADProfileByHost(_host);
+      ADProfile adProfile = GlobalService.Settings.GetADProfileByHost(host);
       adProfile.CurrentStatus = ADProfile.Status.Error;
       adProfile.LastErrorMessage = message;
     }

@@ -46,9 +46,9 @@ namespace Obsavio.DCAgent
         #endregion Properties
 
         #region Methods / Functions
-        private static void AddTarget(TargetWithLayout target, string prefix, LogLevel ruleLevel, LoggingConfiguration configuration)
+        private static void AddTarget(TargetWithLayout target, string name, LogLevel ruleLevel, LoggingConfiguration configuration)
         {
-            target.Name = prefix;
+            target.Name = name;
             target.Layout = "${longdate} ${level:uppercase=true:padding=-5} ${mdc:item=LogPrefix} ${logger:shortName=true}: ${message}";
             configuration.AddTarget(target);
             NLog.LogLevel minLevel = ruleLevel == LogLevel.Debug ? NLog.LogLevel.Debug
