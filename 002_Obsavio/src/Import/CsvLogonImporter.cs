@@ -28,7 +28,7 @@ namespace Import
             public string UserName;
             public DateTime LastSeen;
 
-            public ProfileEntry(Logon o) { }
+            public ProfileEntry(Logon logon) { }
         } // class
 
         /// <summary>

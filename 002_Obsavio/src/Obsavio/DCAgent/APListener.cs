@@ -536,9 +536,9 @@ namespace Obsavio.DCAgent
     /// <returns>Response from client.</returns>
     string ReadResponse(NetworkStream clientStream)
     {
-      byte[] resposeBuffer = new byte[255];
-      int count = clientStream.Read(resposeBuffer, 0, 255);
-      string response = _encoding.GetString(resposeBuffer, 0, count);
+      byte[] responseBuffer = new byte[255];
+      int count = clientStream.Read(responseBuffer, 0, 255);
+      string response = _encoding.GetString(responseBuffer, 0, count);
       return response;
     }
 

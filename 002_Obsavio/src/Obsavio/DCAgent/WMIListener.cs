@@ -154,9 +154,9 @@ namespace Obsavio.DCAgent
             ObjectQuery osVersion = new ObjectQuery("Select Name from Win32_OperatingSystem");
             using (ManagementObjectSearcher osVersionSearcher = new ManagementObjectSearcher(netScope, osVersion))
             using (ManagementObjectCollection osVersions = osVersionSearcher.Get())
-            foreach (ManagementObject obj in osVersions)
+            foreach (ManagementObject operatingSystem in osVersions)
             {
-                string os = obj["Name"].ToString();
+                string os = operatingSystem["Name"].ToString();
                 _log.Debug("OS Version is " + os);
                 // The check is by substring of the OS name. A match throws into the 60-second
                 // retry loop, so such a host is retried again and again.
