@@ -538,8 +538,7 @@ namespace Obsavio.DCAgent
     {
       byte[] responseBuffer = new byte[255];
       int count = clientStream.Read(responseBuffer, 0, 255);
-      string response = _encoding.GetString(responseBuffer, 0, count);
-      return response;
+      return _encoding.GetString(responseBuffer, 0, count);
     }
 
     /// <summary>

@@ -58,7 +58,7 @@ namespace Obsavio.DCAgent
         StringBuilder message = new StringBuilder();
         message.AppendLine(string.Format("{0} ({1})", Global.ApplicationPath, Global.ApplicationVersion));
         message.AppendLine(string.Format("{0} ({1}) ({2} ({3}))", System.Environment.OSVersion.VersionString, System.Environment.Is64BitOperatingSystem ? "x64" : "x86", CultureInfo.CurrentUICulture.DisplayName, CultureInfo.CurrentUICulture.LCID));
-        message.AppendFormat(string.Format("Host IP address: {0}", Global.GetLocalIPAddress()));
+        message.AppendFormat("Host IP address: {0}", Global.GetLocalIPAddress());
         return message.ToString();
       }
       catch (Exception ex)

@@ -336,7 +336,7 @@ namespace Obsavio.DCAgent
                 var userName = insertionString[IS_USERNAME];
                 if (String.IsNullOrEmpty(userName))
                 {
-                    throw new Exception(String.Format("User name is empty"));
+                    throw new Exception("User name is empty");
                 }
 
                 // Extract the IP address from the InsertionStrings
@@ -379,7 +379,7 @@ namespace Obsavio.DCAgent
                     computerName = "Unknown";
                 }
 
-                var logon = new Logon()
+                return new Logon()
                 {
                     UserName = userName,
                     IPAddress = ipAddress,
@@ -387,7 +387,6 @@ namespace Obsavio.DCAgent
                     Domain = _profile.Domain,
                     LogonDate = DateTime.Now,
                 };
-                return logon;
             }
             catch (Exception excp)
             {
