@@ -73,7 +73,7 @@ namespace Obsavio.DCAgent
     /// <returns>Headers in string form.</returns>
     string FormatLogHeaders()
     {
-      return FormatDiagnosticInfo() + Environment.NewLine + "_______________________________________________________________________________";
+      return FormatDiagnosticInfo() + Environment.NewLine + Logging.HorizontalRule;
     }
 
     /// <summary>
