@@ -122,7 +122,7 @@ namespace MainApp.Models
         private static readonly Logger logger = LogManager.GetLogger("HealthDataProvider");
 
         /// <summary>
-        /// Both fields are only initialised in the shown code. They keep their defaults, false and
+        /// Both fields are only initialised. They keep their defaults, false and
         /// null.
         /// </summary>
         private bool dbusOK = false; // indicates to the UI at startup whether the D-BUS is busy, or not.

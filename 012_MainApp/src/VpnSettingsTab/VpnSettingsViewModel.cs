@@ -30,7 +30,7 @@ namespace VpnSettingsTab
         public string TabName => MainApp.Globalization.Instance.GetString("IDS_SETTINGS_SECTION_VPN");
 
         /// <summary>
-        /// Both commands have private setters and are not assigned in the shown code, so they stay
+        /// Both commands have private setters and are not assigned, so they stay
         /// null until something sets them.
         /// </summary>
         public RelayCommand CreateSystemReportCommand { get; private set; } // RelayCommands are bound to the buttons.

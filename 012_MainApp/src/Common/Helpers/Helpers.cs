@@ -16,7 +16,7 @@ using Message = MainApp.Helpers.MessageBuilder.Message;
 
 namespace MainApp.Common.Helpers
 {
-    // Helpers that the VPN tab calls (issue 17 gives them their jobs).
+    // Helpers that the VPN tab calls.
 
     public static class StringCipher
     {
