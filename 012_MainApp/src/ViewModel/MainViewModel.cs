@@ -224,7 +224,7 @@ namespace MainApp.ViewModel
 
         private void Messenger_Default_Register(Message obj)
         {
-            if (obj.Event == eventName.DoAuthentication)
+            if (obj.Event == MessageEvent.DoAuthentication)
             {
                 // The handler unregisters itself on the first DoAuthentication message, so the
                 // status tab is selected only once.

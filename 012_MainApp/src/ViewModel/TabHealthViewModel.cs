@@ -236,7 +236,7 @@ namespace MainApp.ViewModel
             // The flag is cleared for every message, so it stays set only after a
             // PostureInformationResult.
             CaActivationRequired = false;
-            if (message.Event == MainApp.Events.eventName.PostureInformationResult)
+            if (message.Event == MainApp.Events.MessageEvent.PostureInformationResult)
             {
                 // With validate false, isValidationRequired is always set true, so the check below
                 // always records the button state as disabled.
@@ -249,7 +249,7 @@ namespace MainApp.ViewModel
                     this.RecordButtonEnable();
                 }
             }
-            if (message.Event == MainApp.Events.eventName.CaInfoResult)
+            if (message.Event == MainApp.Events.MessageEvent.CaInfoResult)
             {
                 HealthModel = await this.GetPostureInformationAsync(false);
                 if (isValidationRequired)

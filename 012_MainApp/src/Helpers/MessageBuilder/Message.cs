@@ -24,12 +24,12 @@ namespace MainApp.Helpers.MessageBuilder
         {
         }
 
-        public Message(eventName e)
+        public Message(MessageEvent e)
         {
             Event = e;
         }
 
-        public eventName Event { get; }
+        public MessageEvent Event { get; }
 
         /// <summary>
         /// The message's id and the values that its text is formatted with.

@@ -8,7 +8,7 @@ namespace MainApp.Models.Events
     /// </summary>
     public class PostureInformationResult : Message
     {
-        public PostureInformationResult(bool caInstallationRequired) : base(eventName.PostureInformationResult)
+        public PostureInformationResult(bool caInstallationRequired) : base(MessageEvent.PostureInformationResult)
         {
             CAInstallationRequired = caInstallationRequired;
         }

@@ -3,7 +3,7 @@ namespace MainApp.Events
     /// <summary>
     /// What a Message that the app's parts send each other tells of.
     /// </summary>
-    public enum eventName
+    public enum MessageEvent
     {
         None,
         DoAuthentication,
