@@ -122,7 +122,7 @@ namespace MainApp.ViewModel
                 new TabSettingsViewModel(App.IsProcessElevated)
             };
             SelectedTabViewModel = tabViewModels[0];
-            Messenger.Default.Register<Message>(this, Messenger_Default_Register);
+            Messenger.Default.Register<Message>(this, OnMessageReceived);
             // What the VPN tab asks of the window: toasts, messages with buttons, the log and the
             // status view.
             ClientMessaging.AttachListener<ShowToastMessage>(this, toast => DispatcherHelper.CheckBeginInvokeOnUI(() => Dialogs.ShowToast(toast)));
@@ -222,13 +222,13 @@ namespace MainApp.ViewModel
             this.OnCloseApp();
         }
 
-        private void Messenger_Default_Register(Message obj)
+        private void OnMessageReceived(Message message)
         {
-            if (obj.Event == MessageEvent.DoAuthentication)
+            if (message.Event == MessageEvent.DoAuthentication)
             {
                 // The handler unregisters itself on the first DoAuthentication message, so the
                 // status tab is selected only once.
-                Messenger.Default.Unregister<Message>(this, Messenger_Default_Register);
+                Messenger.Default.Unregister<Message>(this, OnMessageReceived);
                 SelectedTabViewModel = tabViewModels.Where(x => x.GetType() == typeof(TabStatusViewModel)).SingleOrDefault();
             }
         }

@@ -77,7 +77,7 @@ namespace MainApp.ViewModel
             this.HealthValidateCommand = new AsyncCommand(this.ValidateAsync);
             this.AccessControlDialogCommand = new RelayCommand(this.OpenAccessControlDialogWindow);
             this.RulesetDialogCommand = new RelayCommand(this.OpenRulesetDialogWindow);
-            Messenger.Default.Register<MainApp.Helpers.MessageBuilder.Message>(this, Messenger_Default_Register);
+            Messenger.Default.Register<MainApp.Helpers.MessageBuilder.Message>(this, OnMessageReceived);
             // a status change that the service announces (IPCCommandHandler) refreshes the boxes at once
             Messenger.Default.Register<VPNIPCMessage>(this, message => { if (message.Command == VPNCommands.CmdStatus) _ = this.GetPostureInformationAsync(false); });
 
@@ -231,7 +231,7 @@ namespace MainApp.ViewModel
             ovm.ShowDialog();
         }
 
-        private async void Messenger_Default_Register(MainApp.Helpers.MessageBuilder.Message message)
+        private async void OnMessageReceived(MainApp.Helpers.MessageBuilder.Message message)
         {
             // The flag is cleared for every message, so it stays set only after a
             // PostureInformationResult.
