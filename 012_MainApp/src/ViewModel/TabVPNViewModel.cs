@@ -1026,7 +1026,7 @@ namespace MainApp.ViewModel
         {
             // While the filter is locked the filter is reinstalled. When it is unlocked only the
             // update call runs and the filter is not replaced.
-            if (!this.UpdateProfileFilterIfLocked())
+            if (!this.UpdateProfileFilterIfUnlocked())
                 this.VpnProfileCollection.Filter = item => this.IsMatchingVpnProfileFilter(item as VPNProfileModel);
         }
 
@@ -1037,7 +1037,7 @@ namespace MainApp.ViewModel
             return profileModel != null && this.ProfileFilter != null && (profileModel.VPNProfileConfig.ID == this.ConnectedVPNProfileID || this.CollectionViewListener.FilterHelper.IsMatchingFilter(profileModel.VPNProfileConfig, this.ProfileFilter));
         }
 
-        private bool UpdateProfileFilterIfLocked()
+        private bool UpdateProfileFilterIfUnlocked()
         {
             if (this.IsFilterLocked)
                 return false;
