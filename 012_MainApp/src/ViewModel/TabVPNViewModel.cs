@@ -458,10 +458,10 @@ namespace MainApp.ViewModel
                 // A named mutex is shared across processes. WaitOne(0) tries to take it without
                 // blocking.
                 var mutex = new System.Threading.Mutex(false, MainApp.ViewModel.MainViewModel.MUTEX_NAME);
-                bool IsRunning = false;
+                bool mutexTaken = false;
                 try
                 {
-                    IsRunning = mutex.WaitOne(0);
+                    mutexTaken = mutex.WaitOne(0);
                 }
                 catch (System.Threading.AbandonedMutexException abandonedMutexEception)
                 {
@@ -471,7 +471,7 @@ namespace MainApp.ViewModel
 
                     mutex.Close();
                     mutex = new System.Threading.Mutex(false, MainApp.ViewModel.MainViewModel.MUTEX_NAME);
-                    IsRunning = mutex.WaitOne(0);
+                    mutexTaken = mutex.WaitOne(0);
                 }
                 catch (Exception ex)
                 {
@@ -482,7 +482,7 @@ namespace MainApp.ViewModel
                     // The shortcut argument carries the numeric handle of this process's mutex.
                     // The finally block runs even if taking the mutex failed.
                     ShortCutHelpers.CreateShortcuts(iconDir, dir, "" + " /mutex_handle:" + mutex.Handle.ToInt32());
-                    if (IsRunning)
+                    if (mutexTaken)
                         mutex.ReleaseMutex();
                     mutex.Close();
                 }
@@ -512,10 +512,10 @@ namespace MainApp.ViewModel
             Action action = delegate ()
             {
                 var mutex = new System.Threading.Mutex(false, MainApp.ViewModel.MainViewModel.MUTEX_NAME);
-                bool IsRunning = false;
+                bool mutexTaken = false;
                 try
                 {
-                    IsRunning = mutex.WaitOne(0);
+                    mutexTaken = mutex.WaitOne(0);
                 }
                 catch (System.Threading.AbandonedMutexException abandonedMutexEception)
                 {
@@ -525,7 +525,7 @@ namespace MainApp.ViewModel
 
                     mutex.Close();
                     mutex = new System.Threading.Mutex(false, MainApp.ViewModel.MainViewModel.MUTEX_NAME);
-                    IsRunning = mutex.WaitOne(0);
+                    mutexTaken = mutex.WaitOne(0);
                 }
                 catch (Exception ex)
                 {
@@ -534,7 +534,7 @@ namespace MainApp.ViewModel
                 finally
                 {
                     ShortCutHelpers.CreateShortcuts(iconDir, dir, "" + " /mutex_handle:" + mutex.Handle.ToInt32());
-                    if (IsRunning)
+                    if (mutexTaken)
                         mutex.ReleaseMutex();
                     mutex.Close();
                 }
