@@ -268,7 +268,7 @@ namespace MainApp.ViewModel
             {
                 if (ClientConfigurationHelper2.Config.User.UserLevel != UserLevel.NetworkAdmin)
                 {
-                    User2 user = Common.Helpers.ClientMessaging.Users.Where(u => u.Name == ClientConfigurationHelper2.Config.User.Username).FirstOrDefault();
+                    User user = Common.Helpers.ClientMessaging.Users.Where(u => u.Name == ClientConfigurationHelper2.Config.User.Username).FirstOrDefault();
 
                     // If the current user is not found in the user list, no access check is made
                     // and editing goes ahead.

@@ -49,7 +49,7 @@ namespace MainApp.Common.Helpers
         NetworkAdmin
     }
 
-    public class User2
+    public class User
     {
         public string Name { get; set; }
 

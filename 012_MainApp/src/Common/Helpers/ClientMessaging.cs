@@ -29,7 +29,7 @@ namespace MainApp.Common.Helpers
 
         public static bool ManualVPNDisconnectRequested { get; set; }
 
-        public static IEnumerable<User2> Users { get; set; } = new List<User2>();
+        public static IEnumerable<User> Users { get; set; } = new List<User>();
 
         public static void SendMessage<T>(T message)
         {
