@@ -33,7 +33,7 @@ namespace MainApp
 
         public static bool IsProcessRunningAsDifferentUser => !CurrentProcessUserName.Equals(CurrentLogonUserName, StringComparison.OrdinalIgnoreCase);
 
-        private static SecurityHelper sHelper = null;
+        private static SecurityHelper securityHelper = null;
 
         public enum AppInvocationType
         {
@@ -111,7 +111,7 @@ namespace MainApp
                     SvcConnection.Connect();
 
                     IsProcessElevated = ElevationHelper.IsProcessElevated();
-                    sHelper = new SecurityHelper(SvcConnection);
+                    securityHelper = new SecurityHelper(SvcConnection);
 
                     logger.Info(String.Format("Running in elevated mode: {0}", IsProcessElevated));
 
@@ -121,13 +121,13 @@ namespace MainApp
                         {
 
                             bool perUserEnabled = ((IVPNProfileProvider)new VPNProfileProvider()).IsUserContextProfilesEnabled();
-                            var ProfileContext = perUserEnabled ? VPNProfileContext.User : VPNProfileContext.Machine;
+                            var profileContext = perUserEnabled ? VPNProfileContext.User : VPNProfileContext.Machine;
 
-                            logger.Info($"Importing '{args[1]}' as profile (per user setting: {perUserEnabled}, context: {ProfileContext.ToString()})");
-                            if (ProfileContext == VPNProfileContext.User || IsProcessElevated)
+                            logger.Info($"Importing '{args[1]}' as profile (per user setting: {perUserEnabled}, context: {profileContext.ToString()})");
+                            if (profileContext == VPNProfileContext.User || IsProcessElevated)
                             {
                                 logger.Info("Elevation satisifed, attempting to import from file");
-                                var newProfile = VPNProfileImportExport.ImportProfileFromFile(args[1], ProfileContext);
+                                var newProfile = VPNProfileImportExport.ImportProfileFromFile(args[1], profileContext);
                                 logger.Info("Completed importing from file.");
                                 if (newProfile != null)
                                 {
@@ -319,13 +319,13 @@ namespace MainApp
         /// </summary>
         public static bool CheckMasterPassword()
         {
-            if (!sHelper.IsMasterPasswordConfigured())
+            if (!securityHelper.IsMasterPasswordConfigured())
                 return true;
 
             string password = Dialogs.AskMasterPassword(null);
             if (password == null)
                 return false;
-            if (sHelper.ValidateClientPassword(password))
+            if (securityHelper.ValidateClientPassword(password))
                 return true;
 
             logger.Warn("Wrong master password given");

@@ -36,9 +36,9 @@ namespace MainApp.CustomUserControls
             InitializeComponent();
         }
 
-        private void onClick(object e, RoutedEventArgs o)
+        private void onClick(object sender, RoutedEventArgs e)
         {
-            Click?.Invoke(this, o);
+            Click?.Invoke(this, e);
         }
 
 

@@ -51,10 +51,10 @@ namespace MainApp.Models
 
 
         // Only instantiable internally
-        private MonitorState(int v, string t)
+        private MonitorState(int value, string text)
         {
-            this.Value = v; // Is a public int, maps to int SUCCESS, WARNING, OFF, FAIL.
-            this.Text = t; // Is a public string, the text to be dispalyed
+            this.Value = value; // Is a public int, maps to int SUCCESS, WARNING, OFF, FAIL.
+            this.Text = text; // Is a public string, the text to be dispalyed
         }
 
         // Matches any possible combination of Healthcheck bit masks.

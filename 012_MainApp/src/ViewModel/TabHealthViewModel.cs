@@ -219,7 +219,7 @@ namespace MainApp.ViewModel
         {
             // The dialog is modal and centred on the main window, so the health tab is blocked
             // until it closes.
-            var ovm = new RulesetInfoDialog
+            var dialog = new RulesetInfoDialog
             {
                 Owner = Application.Current.MainWindow,
                 DataContext = HealthModel,
@@ -228,7 +228,7 @@ namespace MainApp.ViewModel
                 WindowStartupLocation = WindowStartupLocation.CenterOwner
             };
 
-            ovm.ShowDialog();
+            dialog.ShowDialog();
         }
 
         private async void OnMessageReceived(MainApp.Helpers.MessageBuilder.Message message)
