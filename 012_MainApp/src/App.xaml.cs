@@ -120,7 +120,7 @@ namespace MainApp
                         if (appInvocation == AppInvocationType.ProfileImport)
                         {
 
-                            bool perUserEnabled = ((IVPNProfileProvider)new VPNProfileProvider()).IsUserContextProfilesEnabled();
+                            bool perUserEnabled = new VPNProfileProvider().IsUserContextProfilesEnabled();
                             var profileContext = perUserEnabled ? VPNProfileContext.User : VPNProfileContext.Machine;
 
                             logger.Info($"Importing '{args[1]}' as profile (per user setting: {perUserEnabled}, context: {profileContext.ToString()})");
@@ -189,8 +189,7 @@ namespace MainApp
                         }
                         else if (args.Count() >= 1 && args[0].Equals("status"))
                         {
-                            var selectTabViewModel = mainViewModel.TabViewModels[0];
-                            mainViewModel.SelectedTabViewModel = selectTabViewModel;
+                            mainViewModel.SelectedTabViewModel = mainViewModel.TabViewModels[0];
                         }
                         else if (args.Count() >= 2 && args[0].Equals(ShortCutHelpers.ConnectArgument))
                         {

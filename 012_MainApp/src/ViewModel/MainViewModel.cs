@@ -191,20 +191,17 @@ namespace MainApp.ViewModel
         /// </summary>
         private void CloseSettingsTab()
         {
-            ObservableCollection<ViewModelBase> tempTabViewModels = this.tabViewModels;
             ButtonCloseSettingsVisibility = !ButtonCloseSettingsVisibility;
 
             if (ButtonCloseSettingsVisibility)
             {
-                foreach (ViewModelBase tmodel in tempTabViewModels)
+                foreach (ViewModelBase tmodel in this.tabViewModels)
                 {
                     if (tmodel.GetType() == typeof(TabSettingsViewModel))
                     {
-                        ViewModelBase test = null;
                         // First() throws if every tab is a settings tab, so at least one other tab
                         // must exist.
-                        test = tabViewModels.Where(x => x.GetType() != typeof(TabSettingsViewModel)).First();
-                        SelectedTabViewModel = test;                       
+                        SelectedTabViewModel = tabViewModels.Where(x => x.GetType() != typeof(TabSettingsViewModel)).First();
                     }
                 }
             }

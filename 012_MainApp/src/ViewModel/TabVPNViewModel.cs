@@ -794,7 +794,7 @@ namespace MainApp.ViewModel
                 // Any other ID shows a warning that a connection already exists.
                 if (id_p.Equals(DNSHelper.SHARED_CONFIG_VPN_PROFILE_ID) == false)
                 {
-                    MessageBoxResult result = System.Windows.MessageBox.Show((string)System.Windows.Application.Current.FindResource("VPN_ProfileMissingEventTriggered_Message"), Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.ProgramTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+                    System.Windows.MessageBox.Show((string)System.Windows.Application.Current.FindResource("VPN_ProfileMissingEventTriggered_Message"), Obsavio.NetworkAccessClient.Common.Styling.Languages.Resources.ProgramTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
         }

@@ -89,7 +89,7 @@ namespace MainApp.Views.Subviews.Settings
         private static DataGridCell GetDataGridCell(DataGrid grid, DataGridRow row, int columnIndex)
         {
             if (row == null) return null;
-            DataGridCellsPresenter cellsPresenter = VisualTreeHelperExtensions.FindInVisualTreeDown<DataGridCellsPresenter>(row as Visual);
+            DataGridCellsPresenter cellsPresenter = VisualTreeHelperExtensions.FindInVisualTreeDown<DataGridCellsPresenter>(row);
             if (cellsPresenter == null) return null;
             DataGridCell cell = cellsPresenter.ItemContainerGenerator.ContainerFromIndex(columnIndex) as DataGridCell;
             if (cell == null)
