@@ -41,10 +41,10 @@ namespace MainApp.Models
         /// <summary>
         /// UNKNOWN and DISABLED both carry Value 0 (DEFAULT), so only Text tells them apart.
         /// </summary>
-        public static MonitorState UNKNOWN { get { return new MonitorState(0, "-"); } }
+        public static MonitorState UNKNOWN { get { return new MonitorState(DEFAULT, "-"); } }
 
         public static MonitorState ENABLED { get { return new MonitorState(SUCCESS, "Enabled"); } }
-        public static MonitorState DISABLED { get { return new MonitorState(0, "Disabled"); } }
+        public static MonitorState DISABLED { get { return new MonitorState(DEFAULT, "Disabled"); } }
 
         public static MonitorState SECURE { get { return new MonitorState(SUCCESS, "Secure"); } }
         public static MonitorState NOT_SECURE { get { return new MonitorState(WARNING, "Not Secure"); } }
