@@ -65,12 +65,12 @@ namespace VPNConnector.Source
         /// <Summary>
         /// The main window's frame, found by its name "MainFrame" once.
         /// </Summary>
-        public Frame dr
+        public Frame MainFrame
         {
             get
             {
                 if (App.currentMainFrame == null)
-                    App.currentMainFrame = FindVpnPanelFromSiblings(App.AppMainWindow, "MainFrame") as Frame;
+                    App.currentMainFrame = FindElementByName(App.AppMainWindow, "MainFrame") as Frame;
                 return App.currentMainFrame;
             }
         }
@@ -78,9 +78,9 @@ namespace VPNConnector.Source
         /// <Summary>
         /// The content that the frame shows now.
         /// </Summary>
-        public object ds
+        public object CurrentContent
         {
-            get { return dr.Content; }
+            get { return MainFrame.Content; }
         }
         #endregion
 
@@ -160,7 +160,7 @@ namespace VPNConnector.Source
         public Page NavigateToPage(Uri pageUri)
         {
             Page page = (Page)Application.LoadComponent(pageUri);
-            dr.Navigate(page);
+            MainFrame.Navigate(page);
             string pageKey = GetPageKey(pageUri);
             _historic.Add(pageKey);
             CurrentPageKey = pageKey;
@@ -211,7 +211,7 @@ namespace VPNConnector.Source
         /// This method is static and uses no instance state.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static FrameworkElement FindVpnPanelFromSiblings(DependencyObject depObj, string name)
+        private static FrameworkElement FindElementByName(DependencyObject depObj, string name)
         {
             if (depObj == null)
                 return null;
@@ -222,7 +222,7 @@ namespace VPNConnector.Source
                 if (element != null && element.Name == name)
                     return element;
 
-                FrameworkElement found = child is DependencyObject ? FindVpnPanelFromSiblings((DependencyObject)child, name) : null;
+                FrameworkElement found = child is DependencyObject ? FindElementByName((DependencyObject)child, name) : null;
                 if (found != null)
                     return found;
             }

@@ -13,12 +13,12 @@ namespace VPNConnector.Source
         /// <summary>
         /// The content that the frame shows now.
         /// </summary>
-        object ds { get; }
+        object CurrentContent { get; }
 
         /// <summary>
         /// The main window's frame that the pages are shown in.
         /// </summary>
-        Frame dr { get; }
+        Frame MainFrame { get; }
 
         /// <summary>
         /// Shows the page at pageUri in the frame and returns it.

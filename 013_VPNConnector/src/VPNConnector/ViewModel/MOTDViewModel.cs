@@ -49,11 +49,11 @@ namespace VPNConnector.ViewModel
             if (closeOnConfirmation)
             {
                 Uri startUri = new Uri("/UI/View/OurVpnConnect.xaml", UriKind.Relative);
-                if (frameNavigationService.dr.CanGoBack)
+                if (frameNavigationService.MainFrame.CanGoBack)
                 {
                     // The frame is given pages as objects, so its back entry need not name the
                     // page: the navigation service's history does.
-                    frameNavigationService.dr.RemoveBackEntry();
+                    frameNavigationService.MainFrame.RemoveBackEntry();
                     frameNavigationService.GoBack();
                 }
                 else

@@ -85,7 +85,7 @@ namespace VPNConnector.ViewModel
             // If the current item is a connect page, the profile is pushed into its form's view
             // model without navigating. Otherwise the connector page is loaded first and then
             // given the profile.
-            Page page = frameNavigationService.ds as Page;
+            Page page = frameNavigationService.CurrentContent as Page;
             if (page == null || !(page.Content is ConnectVPNControl))
             {
                 page = frameNavigationService.NavigateToPage(connectorUri);
@@ -117,9 +117,9 @@ namespace VPNConnector.ViewModel
         /// </summary>
         public void SwitchFromConnectToStatusPageIfRequired()
         {
-            if (frameNavigationService.ds is Page)
+            if (frameNavigationService.CurrentContent is Page)
             {
-                if (((Page)frameNavigationService.ds).DataContext == null)
+                if (((Page)frameNavigationService.CurrentContent).DataContext == null)
                 {
                     frameNavigationService.NavigateToPage(new Uri("/UI/View/VPNStatusView.xaml", UriKind.Relative));
                 }
@@ -128,9 +128,9 @@ namespace VPNConnector.ViewModel
 
         public void SwitchFromStatusToConnectPageIfRequired()
         {
-            if (frameNavigationService.ds is Page)
+            if (frameNavigationService.CurrentContent is Page)
             {
-                if (((Page)frameNavigationService.ds).DataContext == null)
+                if (((Page)frameNavigationService.CurrentContent).DataContext == null)
                 {
                     frameNavigationService.NavigateToPage(new Uri("/UI/View/ConnectorView.xaml", UriKind.Relative));
                 }
@@ -139,9 +139,9 @@ namespace VPNConnector.ViewModel
 
         public void SwitchToWelcomePageIfRequired()
         {
-            if (frameNavigationService.ds is Page)
+            if (frameNavigationService.CurrentContent is Page)
             {
-                if (((Page)frameNavigationService.ds).DataContext == null)
+                if (((Page)frameNavigationService.CurrentContent).DataContext == null)
                 {
                     frameNavigationService.NavigateToPage(new Uri("/UI/View/WelcomeView.xaml", UriKind.Relative));
                 }
@@ -150,9 +150,9 @@ namespace VPNConnector.ViewModel
 
         public void SwitchToConnectPageIfRequired()
         {
-            if (frameNavigationService.ds is Page)
+            if (frameNavigationService.CurrentContent is Page)
             {
-                if (((Page)frameNavigationService.ds).DataContext == null)
+                if (((Page)frameNavigationService.CurrentContent).DataContext == null)
                 {
                     frameNavigationService.NavigateToPage(new Uri("/UI/View/ConnectVPNView.xaml", UriKind.Relative));
                 }
