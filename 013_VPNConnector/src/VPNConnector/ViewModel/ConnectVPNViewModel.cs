@@ -280,9 +280,9 @@ namespace VPNConnector.ViewModel
 
         public void ReloadProfileList(bool isEdited)
         {
-            VPNProfileStore profileContext = App.VPNProfileStore;
+            VPNProfileStore profileStore = App.VPNProfileStore;
             IList<VPNProfileModel> profileModels = null;
-            if (null != profileContext)
+            if (null != profileStore)
             {
                 // While connected or connecting, the list is only re-published and
                 // InitActiveProfile is skipped.
@@ -297,13 +297,13 @@ namespace VPNConnector.ViewModel
                     LockMainThreadSelectionManeuver();
 
                     // Must run before GetActiveProfileId is read below.
-                    profileContext.InitActiveProfile();
-                    profileModels = profileContext.Profiles;
+                    profileStore.InitActiveProfile();
+                    profileModels = profileStore.Profiles;
                     // Subscribers are told whether the active profile uses SAML. Nothing fires if
                     // no listed profile has the active id.
                     if (null != PasswordTrigger)
                     {
-                        VPNProfileModel activeProfile = profileModels.SingleOrDefault(p => p.Id == profileContext.GetActiveProfileId());
+                        VPNProfileModel activeProfile = profileModels.SingleOrDefault(p => p.Id == profileStore.GetActiveProfileId());
                         if (activeProfile != null)
                         {
                             PasswordTrigger(activeProfile.SAMLSelected);

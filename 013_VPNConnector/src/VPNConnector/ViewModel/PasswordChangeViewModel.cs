@@ -96,11 +96,11 @@ namespace VPNConnector.ViewModel
         private void ChangePasswordCommandMethod()
         {
             PasswordChangeResult result;
-            VPNProfileStore profileContext = App.VPNProfileStore;
+            VPNProfileStore profileStore = App.VPNProfileStore;
             F51Client client = new F51Client();
-            client.LoadConfigFile(profileContext);
+            client.LoadConfigFile(profileStore);
            
-            result = client.ChangePassword(profileContext.GetActiveProfileId(), OldPassword, NewPassword, ConfirmPassword);
+            result = client.ChangePassword(profileStore.GetActiveProfileId(), OldPassword, NewPassword, ConfirmPassword);
             
             // On failure the matching profile is saved, removed from both lists, and the active
             // profile is re-initialised. If no profile has the active id, only the failure label
@@ -114,15 +114,15 @@ namespace VPNConnector.ViewModel
                 VPNProfileModel profile;
                 // The local list is checked first. SingleOrDefault throws if two profiles share
                 // the id.
-                profile = profileContext.LocalProfiles.SingleOrDefault(p => p.Id == profileContext.GetActiveProfileId());
+                profile = profileStore.LocalProfiles.SingleOrDefault(p => p.Id == profileStore.GetActiveProfileId());
                 if (profile == null)
-                    profile = profileContext.NonLocalProfileList.SingleOrDefault(p => p.Id == profileContext.GetActiveProfileId());
+                    profile = profileStore.NonLocalProfileList.SingleOrDefault(p => p.Id == profileStore.GetActiveProfileId());
 
                 if (profile != null)
                 {
-                    profileContext.SaveConfig(profile);
-                    profileContext.LocalProfiles.Remove(profile);
-                    profileContext.NonLocalProfileList.Remove(profile);
+                    profileStore.SaveConfig(profile);
+                    profileStore.LocalProfiles.Remove(profile);
+                    profileStore.NonLocalProfileList.Remove(profile);
                     App.VPNProfileStore.InitActiveProfile();
                 }
 
