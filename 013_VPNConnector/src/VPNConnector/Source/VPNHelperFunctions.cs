@@ -71,8 +71,7 @@ namespace VPNConnector.Source
             TemporaryCredentialStore.UserPassword = userPassword ?? new SecureString();
             TemporaryCredentialStore.CertificateOrLicensePassword = CertificateOrLicensePassword ?? new SecureString();
             SimpleIoc.Default.GetInstance<VPNConnectionHelper>().Connect(profile);
-            bool retval = true;
-            return retval;
+            return true;
         }
 
         /// <summary>

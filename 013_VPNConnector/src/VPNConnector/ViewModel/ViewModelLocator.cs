@@ -55,8 +55,7 @@ namespace VPNConnector.ViewModel
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                MainViewModel retval = SimpleIoc.Default.GetInstance<MainViewModel>();
-                return retval;
+                return SimpleIoc.Default.GetInstance<MainViewModel>();
             }
         }
         /// <summary>
@@ -67,8 +66,7 @@ namespace VPNConnector.ViewModel
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                ConnectVPNViewModel retval = SimpleIoc.Default.GetInstance<ConnectVPNViewModel>();
-                return retval;
+                return SimpleIoc.Default.GetInstance<ConnectVPNViewModel>();
             }
         }
 
@@ -80,8 +78,7 @@ namespace VPNConnector.ViewModel
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                WelcomeViewModel retval = SimpleIoc.Default.GetInstance<WelcomeViewModel>();
-                return retval;
+                return SimpleIoc.Default.GetInstance<WelcomeViewModel>();
             }
         }
 
@@ -93,8 +90,7 @@ namespace VPNConnector.ViewModel
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                VPNStatusViewModel retval = SimpleIoc.Default.GetInstance<VPNStatusViewModel>();
-                return retval;
+                return SimpleIoc.Default.GetInstance<VPNStatusViewModel>();
             }
         }
 
@@ -106,8 +102,7 @@ namespace VPNConnector.ViewModel
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                ConnectionDetailsViewModel retval = SimpleIoc.Default.GetInstance<ConnectionDetailsViewModel>();
-                return retval;
+                return SimpleIoc.Default.GetInstance<ConnectionDetailsViewModel>();
             }
         }
 
@@ -119,8 +114,7 @@ namespace VPNConnector.ViewModel
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                MOTDViewModel retval = SimpleIoc.Default.GetInstance<MOTDViewModel>();
-                return retval;
+                return SimpleIoc.Default.GetInstance<MOTDViewModel>();
             }
         }
 
@@ -132,8 +126,7 @@ namespace VPNConnector.ViewModel
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                PasswordChangeViewModel retval = SimpleIoc.Default.GetInstance<PasswordChangeViewModel>();
-                return retval;
+                return SimpleIoc.Default.GetInstance<PasswordChangeViewModel>();
             }
         }
 
