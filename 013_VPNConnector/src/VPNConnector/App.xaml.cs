@@ -179,7 +179,7 @@ namespace VPNConnector
             }
         }
 
-        private static void OnAppDomainUnhandedException(object sender, UnhandledExceptionEventArgs e)
+        private static void OnAppDomainUnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
             AFToast.ShowErrorMessage();
         }
@@ -213,7 +213,7 @@ namespace VPNConnector
         private static void Main(string[] args)
         {
             Logger.Info(string.Format(Bootstrapper.vk(2770), Process.GetCurrentProcess().Id, Assembly.GetExecutingAssembly().GetName().Version));
-            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(OnAppDomainUnhandedException);
+            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(OnAppDomainUnhandledException);
             Logger.Info(Bootstrapper.vk(2880));
 
             // With this argument the process exits before taking the single-instance mutex, so no

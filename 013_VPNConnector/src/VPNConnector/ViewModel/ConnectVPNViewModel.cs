@@ -311,7 +311,7 @@ namespace VPNConnector.ViewModel
                     }
 
                     NotifyUI(profileModels);
-                    UnlockUserSelectionManeuver();
+                    UnlockMainThreadSelectionManeuver();
                 }
             }
         }
@@ -339,7 +339,7 @@ namespace VPNConnector.ViewModel
         public delegate void ProfileListEventUpdate(bool isSAMLProfileSelected);
         public event ProfileListEventUpdate PasswordTrigger;
 
-        private void UnlockUserSelectionManeuver()
+        private void UnlockMainThreadSelectionManeuver()
         {
             logger.Debug("UnlockMainThreadSelectionManeuver");
         }

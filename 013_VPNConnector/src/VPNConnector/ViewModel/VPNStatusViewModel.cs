@@ -38,7 +38,7 @@ namespace VPNConnector.ViewModel
         {
             _navigationService = navigationService;
             LoadedCommand = new RelayCommand(LoadedCommandMethod);
-            ReconnectCommand = new RelayCommand(() => ReconectCommandExecute(null), () => ReconectCommandCan(null));
+            ReconnectCommand = new RelayCommand(() => ReconnectCommandExecute(null), () => ReconnectCommandCan(null));
             DisconnectAndCancelCommand = new RelayCommand<object>(DisconnectAndCancelCommandExecute, DisconnectAndCancelCommandCan);
         }
 
@@ -69,7 +69,7 @@ namespace VPNConnector.ViewModel
         /// </summary>
         public RelayCommand ReconnectCommand { get; private set; }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ReconectCommandExecute(object variable)
+        private void ReconnectCommandExecute(object variable)
         {
             // Only a profile that this page connected can be connected again.
             if (SelectedVpnProfile != null)
@@ -178,7 +178,7 @@ namespace VPNConnector.ViewModel
         /// Like DisconnectAndCancelCommandCan, any argument leaves reconnect enabled.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        bool ReconectCommandCan(object variable)
+        bool ReconnectCommandCan(object variable)
         {
             return true;
         }
