@@ -310,14 +310,14 @@ namespace VPNConnector
         /// <summary>
         /// Handles VPN service status updates.
         /// </summary>
-        /// <param name="obj">Service event's argument.</param>
-        public static void RefreshServiceStatus(IVPNServiceStatus obj)
+        /// <param name="status">Service event's argument.</param>
+        public static void RefreshServiceStatus(IVPNServiceStatus status)
         {
-            if (obj == null || Current == null)
+            if (status == null || Current == null)
             {
                 return;
             }
-            Current.Dispatcher.BeginInvoke(new Action(() => notifyViewAboutNewServiceStatus(obj)));
+            Current.Dispatcher.BeginInvoke(new Action(() => notifyViewAboutNewServiceStatus(status)));
         }
 
         /// <summary>
@@ -427,7 +427,7 @@ namespace VPNConnector
             }
         }
 
-        public static void ShowVPNConnector(Tuple<VPNProfileContext, int> tuple_data = null)
+        public static void ShowVPNConnector(Tuple<VPNProfileContext, int> profile = null)
         {
             mainWindow.Dispatcher.Invoke(() =>
             {
@@ -437,9 +437,9 @@ namespace VPNConnector
                     mainWindow.WindowState = WindowState.Normal;
                 }
                 mainWindow.Activate();
-                if (tuple_data != null)
+                if (profile != null)
                 {
-                    ((ViewModelLocator)Current.Resources["Locator"]).Main.OpenConnectorPageWithCurrentProfile(tuple_data.Item1, tuple_data.Item2);
+                    ((ViewModelLocator)Current.Resources["Locator"]).Main.OpenConnectorPageWithCurrentProfile(profile.Item1, profile.Item2);
                 }
             });
         }
