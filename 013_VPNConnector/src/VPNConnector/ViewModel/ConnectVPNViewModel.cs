@@ -191,7 +191,7 @@ namespace VPNConnector.ViewModel
         {
             get
             {
-                return true; ;
+                return true;
             }
         }
 
