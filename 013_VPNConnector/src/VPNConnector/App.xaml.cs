@@ -282,7 +282,7 @@ namespace VPNConnector
 
                     // The receiving window has to handle this exact message number; profileId
                     // travels in the wParam.
-                    UITools.SendMessage(windowHandle, 1025, profileId, IntPtr.Zero);
+                    UITools.SendMessage(windowHandle, VPNConnector.MainWindow.WM_SHOW_VPN_CONNECTOR, profileId, IntPtr.Zero);
                 }
             }
             catch (Exception ex)

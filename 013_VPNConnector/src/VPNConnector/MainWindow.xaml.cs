@@ -14,7 +14,7 @@ namespace VPNConnector
         /// <summary>
         /// The message that a second start sends (App.Main) with a profile id in wParam.
         /// </summary>
-        private const int WM_SHOW_VPN_CONNECTOR = 1025;
+        internal const int WM_SHOW_VPN_CONNECTOR = 1025;
 
         public MainWindow()
         {
