@@ -157,9 +157,9 @@ namespace Obsavio.NetworkAccessClient.Common.WebApi
         /// Example: "west", "hub1", "s2" gives "cgen:west_hub1_s2"; a null part becomes an empty
         /// segment, as in "cgen:west__s2".
         /// </summary>
-        public string GetVPNProfileName(string regionName, string hubName, string zName)
+        public string GetVPNProfileName(string regionName, string hubName, string entryName)
         {
-            var parts = new[] {regionName, hubName, zName};
+            var parts = new[] {regionName, hubName, entryName};
             var profileName = "cgen:" + String.Join("_", parts);
 
             return profileName;
