@@ -133,24 +133,20 @@ namespace Obsavio.NetworkAccessClient.Common.WebApi
             var response   = GetResponseObjectFromUrlString(resource, Method.GET);
             // A direct cast, so it throws InvalidCastException unless the response object really
             // is a List<VirtualWANEntry>.
-            var wanEntries = (List<VirtualWANEntry>)response;
-
-            return wanEntries;
+            return (List<VirtualWANEntry>)response;
         }
 
         public string GetClientConfigFromGatewayUUid(string gatewayUUid)
         {
             var resource   = "vpnapi/azwan/vpnclient/gateway/" + GetClientAuthString() + "/" + gatewayUUid;
-            var response   = GetResponseContentFromUrl(resource, Method.GET);
             
-            return response;
+            return GetResponseContentFromUrl(resource, Method.GET);
         }
         public string GetClientConfigFromSiteUUid(string siteUUid)
         {
             var resource   = "vpnapi/azwan/vpnclient/site/" + GetClientAuthString() + "/" + siteUUid;
-            var response   = GetResponseContentFromUrl(resource, Method.GET);
             
-            return response;
+            return GetResponseContentFromUrl(resource, Method.GET);
         }
 
         /// <summary>
@@ -160,9 +156,8 @@ namespace Obsavio.NetworkAccessClient.Common.WebApi
         public string GetVPNProfileName(string regionName, string hubName, string entryName)
         {
             var parts = new[] {regionName, hubName, entryName};
-            var profileName = "cgen:" + String.Join("_", parts);
 
-            return profileName;
+            return "cgen:" + String.Join("_", parts);
         }
 
         /// <summary>
