@@ -9,15 +9,15 @@ namespace Obsavio.DCAgent.ConfigExport
             if (args.Length != 1)
                 return OnInvalidParameter("Please enter the path to which to export the current configuration");
 
-            string dirname = args[0];
+            string path = args[0];
             // Only an existing directory is rejected; any other path, including one that does not
             // exist yet, goes on to the export.
-            if (System.IO.Directory.Exists(dirname))
+            if (System.IO.Directory.Exists(path))
                 return OnInvalidParameter("Please enter the path to a file, not a directory");
 
-            Console.WriteLine("Exporting configuration: " + dirname);
+            Console.WriteLine("Exporting configuration: " + path);
 
-            Settings.Decrypt(Global.SettingsPath, dirname);
+            Settings.Decrypt(Global.SettingsPath, path);
 
             Console.WriteLine("Current configuration exported");
 
