@@ -131,7 +131,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
                 // A match at index 0 is not taken; the key must be preceded by something.
                 if(startTokenIndex > 0)
                 {
-                    int endTokenIndex = 0;
+                    int tokenLength = 0;
                     // Skips the 12-character key plus the 3-character "%3d". Example:
                     // "a=refreshToken%3dabc%26b" finds the key at 2, so the value starts at 17.
                     startTokenIndex += (REFRESH_TOKEN.Length + 3);
@@ -139,21 +139,21 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
                     {
                         // Yields a length, not an end position: in the example "%26" sits at 20,
                         // so the length is 3 and the token is "abc".
-                        endTokenIndex = urlParam.IndexOf("%26", startTokenIndex) - startTokenIndex;
+                        tokenLength = urlParam.IndexOf("%26", startTokenIndex) - startTokenIndex;
                     }
                     else
                     {
-                        endTokenIndex = urlParam.IndexOf('&', startTokenIndex) - startTokenIndex;
+                        tokenLength = urlParam.IndexOf('&', startTokenIndex) - startTokenIndex;
                     }
 
                     // No terminator after the value leaves a negative length, so the token runs to
                     // the end of the string.
-                    if(endTokenIndex < 0)
+                    if(tokenLength < 0)
                     {
-                        endTokenIndex = urlParam.Length - startTokenIndex;
+                        tokenLength = urlParam.Length - startTokenIndex;
                     }
 
-                    _RefreshToken = urlParam.Substring(startTokenIndex, endTokenIndex);
+                    _RefreshToken = urlParam.Substring(startTokenIndex, tokenLength);
                     continue;
                 }
             }
@@ -163,9 +163,9 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
         /// ParseQueryString URL-decodes the value. A query without the key, or with it empty,
         /// leaves any earlier token in place.
         /// </summary>
-        public void ProcessCookies(Uri strURL)
+        public void ProcessCookies(Uri url)
         {
-            var query = HttpUtility.ParseQueryString(strURL.Query);
+            var query = HttpUtility.ParseQueryString(url.Query);
             if (query != null && query.Count > 0)
             {
                 if (!string.IsNullOrEmpty(query[REFRESH_TOKEN]))

@@ -15,12 +15,12 @@ namespace Obsavio.NetworkAccessClient.Common.UI.ViewModel
         private string _windowTitle;
         private Uri _authURL;
 
-        public CloudServiceLoginDialogViewModel(string containerName)
+        public CloudServiceLoginDialogViewModel(string serviceName)
         {
             _loginDialogModel = new Model.CloudServiceLoginDialogModel();
-            // A null containerName still yields " Sign-In", since string concatenation treats null
+            // A null serviceName still yields " Sign-In", since string concatenation treats null
             // as empty.
-            WindowTitle = _windowTitle = containerName + " Sign-In";
+            WindowTitle = _windowTitle = serviceName + " Sign-In";
             _authURL = _loginDialogModel.AuthURL;
         }
 
@@ -69,11 +69,11 @@ namespace Obsavio.NetworkAccessClient.Common.UI.ViewModel
         }
 
         /// <summary>
-        /// strURL must not be null, because the model reads its Query directly.
+        /// url must not be null, because the model reads its Query directly.
         /// </summary>
-        public void ProcessCookies(Uri strURL)
+        public void ProcessCookies(Uri url)
         {
-            _loginDialogModel.ProcessCookies(strURL);
+            _loginDialogModel.ProcessCookies(url);
         }
 
         public bool IsCookiesValid
