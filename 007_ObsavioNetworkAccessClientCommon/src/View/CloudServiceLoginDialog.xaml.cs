@@ -104,10 +104,10 @@ namespace Obsavio.NetworkAccessClient.Common.UI.View
             if (new Model.WebView2SettingProvider().IsWebView2Enabled())
             {
                 webView_ = new Microsoft.Web.WebView2.Wpf.WebView2();
-                webView_.NavigationStarting += WebView_ContentLoadingAsync;
+                webView_.NavigationStarting += WebView_NavigationStarting;
                 webView_.NavigationCompleted += WebView_NavigationCompletedAsync;
                 MainGrid.Children.Add(webView_);
-                WebView2_SourceChangedAsync(_sso);
+                StartWebView2Async(_sso);
             }
             else
             {
@@ -127,7 +127,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.View
         {
             if (e.Uri == null || !IsGatewayListPage(e.Uri))
                 return;
-            var viewModel = GetCloudServiceLoginDialog();
+            var viewModel = GetViewModel();
             List<string> cookies = viewModel.GetBrowserCookies(e.Uri);
             _numberOfCookiesFound = cookies.Count;
             viewModel.ProcessCookies(cookies);
@@ -138,7 +138,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.View
 
         private void WebBrowser_Loaded()
         {
-            webBrowser_.Navigate(GetCloudServiceLoginDialog().AuthURL);
+            webBrowser_.Navigate(GetViewModel().AuthURL);
         }
 
         private void webBrowser_Navigated(object sender, System.Windows.Navigation.NavigationEventArgs e)
@@ -146,10 +146,10 @@ namespace Obsavio.NetworkAccessClient.Common.UI.View
             logger.Debug("Navigated to {0}", e.Uri?.GetLeftPart(UriPartial.Path));
         }
 
-        private void WebView_ContentLoadingAsync(object sender, CoreWebView2NavigationStartingEventArgs nav)
+        private void WebView_NavigationStarting(object sender, CoreWebView2NavigationStartingEventArgs nav)
         {
             if (Uri.TryCreate(nav.Uri, UriKind.Absolute, out Uri uri) && IsGatewayListPage(uri))
-                GetCloudServiceLoginDialog().ProcessCookies(uri);
+                GetViewModel().ProcessCookies(uri);
         }
 
         private async void WebView_NavigationCompletedAsync(object sender, CoreWebView2NavigationCompletedEventArgs nav)
@@ -161,7 +161,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.View
             foreach (CoreWebView2Cookie cookie in await webView_.CoreWebView2.CookieManager.GetCookiesAsync(uri.AbsoluteUri))
                 cookies.Add(new HttpCookie { Name = cookie.Name, Value = cookie.Value }.ToString());
             _numberOfCookiesFound = cookies.Count;
-            GetCloudServiceLoginDialog().ProcessCookies(cookies);
+            GetViewModel().ProcessCookies(cookies);
             CompleteLogin();
         }
 
@@ -169,14 +169,14 @@ namespace Obsavio.NetworkAccessClient.Common.UI.View
         /// Starts WebView2 (with single sign-on when activateSSO is set), drops the cookies of an
         /// earlier sign-in where that is enabled, and opens the sign-in page.
         /// </summary>
-        private async void WebView2_SourceChangedAsync(bool activateSSO)
+        private async void StartWebView2Async(bool activateSSO)
         {
             try
             {
                 await webView_.EnsureCoreWebView2Async(await CreateWebView2EnvironmentAsync(activateSSO));
                 if (Obsavio.NetworkAccessClient.Common.Config.VPNMisc.WebView2DeleteAllCookiesEnabled)
                     webView_.CoreWebView2.CookieManager.DeleteAllCookies();
-                webView_.Source = GetCloudServiceLoginDialog().AuthURL;
+                webView_.Source = GetViewModel().AuthURL;
             }
             catch (Exception ex)
             {
@@ -195,7 +195,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.View
             return CoreWebView2Environment.CreateAsync(null, userDataFolder, new CoreWebView2EnvironmentOptions { AllowSingleSignOnUsingOSPrimaryAccount = activateSSO });
         }
 
-        private CloudServiceLoginDialogViewModel GetCloudServiceLoginDialog()
+        private CloudServiceLoginDialogViewModel GetViewModel()
         {
             return DataContext as CloudServiceLoginDialogViewModel;
         }
@@ -211,7 +211,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.View
         /// </summary>
         private bool CompleteLogin()
         {
-            var viewModel = GetCloudServiceLoginDialog();
+            var viewModel = GetViewModel();
             _isLoginSuccessful = viewModel.IsCookiesValid;
             logger.Info("Sign-in page left with {0} cookies, signed in: {1}", _numberOfCookiesFound, _isLoginSuccessful);
             if (!_isLoginSuccessful)
@@ -225,7 +225,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.View
 
         private void HandleCancelButtonClick(object sender, RoutedEventArgs e)
         {
-            var viewModel = GetCloudServiceLoginDialog();
+            var viewModel = GetViewModel();
             viewModel.ResetCookies();
             viewModel.EndBrowserSession();
             HasCanceled = true;
