@@ -304,7 +304,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.ViewModel
         /// Imports the chosen gateways and sites into the chosen context once the user confirms
         /// their number; false when the user does not, or a profile could not be imported.
         /// </summary>
-        private bool SaveVPNProfileButtonCommand(Window window)
+        private bool ImportSelectedProfiles(Window window)
         {
             int numberOfProfiles = SelectedGateways.Count + SelectedSites.Count;
             var confirmation = new VPNProfileCloudServiceImportConfirmationDialogViewModel(false, false, numberOfProfiles);
@@ -414,7 +414,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.ViewModel
                     SelectedTabIndex++;
                 return;
             }
-            if (GetCountOfTabsUserCanProceedTo() == 3 && (IsMachineProfile || IsUserProfile) && SaveVPNProfileButtonCommand(window))
+            if (GetCountOfTabsUserCanProceedTo() == 3 && (IsMachineProfile || IsUserProfile) && ImportSelectedProfiles(window))
             {
                 HasCanceled = false;
                 window.Close();

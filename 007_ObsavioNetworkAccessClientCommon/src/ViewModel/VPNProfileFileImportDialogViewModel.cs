@@ -24,7 +24,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.ViewModel
         {
             _okButtonCommand = new RelayCommand<Window>(OKButtonClick);
             _cancelButtonCommand = new RelayCommand<Window>(CancelButtonClick);
-            _pickVPNProfileFileCommand = new RelayCommand<Window>(ImportVPNProfileClick);
+            _pickVPNProfileFileCommand = new RelayCommand<Window>(PickVPNProfileFileClick);
             _canModifyMachineProfiles = canModifyMachineProfiles;
             _canModifyUserProfiles = canModifyUserProfiles;
         }
@@ -143,7 +143,7 @@ namespace Obsavio.NetworkAccessClient.Common.UI.ViewModel
         /// <summary>
         /// The window parameter is not used; the file dialog opens without an owner.
         /// </summary>
-        private void ImportVPNProfileClick(Window window)
+        private void PickVPNProfileFileClick(Window window)
         {
             // The first filter is All Files, so it is selected by default.
             OpenFileDialog ofd = new OpenFileDialog
