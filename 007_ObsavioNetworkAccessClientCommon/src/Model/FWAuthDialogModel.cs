@@ -94,11 +94,11 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
         }
 
         /// <summary>
-        /// True when no node has a non-blank value in the attribute that values names.
+        /// True when no node has a non-blank value in the attribute that attributeName names.
         /// </summary>
-        private bool AllInputNodesBlank(HtmlNodeCollection inputNodes, string values)
+        private bool AllInputNodesBlank(HtmlNodeCollection inputNodes, string attributeName)
         {
-            return inputNodes.All(node => string.IsNullOrWhiteSpace(node.GetAttributeValue(values, "")));
+            return inputNodes.All(node => string.IsNullOrWhiteSpace(node.GetAttributeValue(attributeName, "")));
         }
 
         private bool AllInputDataBlank(HtmlNodeCollection inputNodes)

@@ -20,9 +20,9 @@ namespace Obsavio.NetworkAccessClient.Common.UI.Model
         private CloudServiceSession _CloudServiceSession;
         private VPNProfiles _VPNProfiles;
 
-        public VPNProfileCloudServiceImportDialogModel(CloudServiceSession _CloudServiceSession)
+        public VPNProfileCloudServiceImportDialogModel(CloudServiceSession cloudServiceSession)
         {
-            this._CloudServiceSession = _CloudServiceSession;
+            _CloudServiceSession = cloudServiceSession;
             _VPNProfiles = new VPNProfiles();
         }
 

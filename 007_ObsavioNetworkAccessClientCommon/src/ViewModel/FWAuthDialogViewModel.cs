@@ -100,9 +100,9 @@ namespace Obsavio.NetworkAccessClient.Common.UI.ViewModel
             _fwAuthDialogModel.SetCurrentBrowserState(browserContent);
         }
 
-        public void SubmitLoginCredentials(IHTMLElementCollection htmlFormButtonObjectCollection)
+        public void SubmitLoginCredentials(IHTMLElementCollection inputFields)
         {
-            _fwAuthDialogModel.SubmitLoginCredentialsHTML(htmlFormButtonObjectCollection);
+            _fwAuthDialogModel.SubmitLoginCredentialsHTML(inputFields);
         }
 
         public void EndBrowserSession()
