@@ -22,9 +22,9 @@ namespace Obsavio.NetworkAccessClient.Common.Config
             public VPNProfileSortOrder SortOrder { get; set; }
         }
 
-        public static void SetVPNProfileSorting(VPNProfileSortType e, VPNProfileSortOrder o)
+        public static void SetVPNProfileSorting(VPNProfileSortType sortType, VPNProfileSortOrder sortOrder)
         {
-            RegistryMapping.Write(new ProfileSorting { SortType = e, SortOrder = o });
+            RegistryMapping.Write(new ProfileSorting { SortType = sortType, SortOrder = sortOrder });
         }
 
         public static Tuple<VPNProfileSortType, VPNProfileSortOrder> GetVPNProfileSorting()

@@ -9,18 +9,18 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Utils
 	public partial class IPUtils
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static string ParseCIDRNetworkAddress(string e)
+		public static string ParseCIDRNetworkAddress(string cidr)
 		{
 			char[] separator = new char[] {
 				'/'
 			};
-			string[] array = e.Split(separator);
+			string[] parts = cidr.Split(separator);
 			// Input without a '/' throws IndexOutOfRangeException here, and anything after a
 			// second '/' is ignored.
-			int prefixLength = int.Parse(array[1]);
-			IPAddress address = IPAddress.Parse(array[0]);
-			IPAddress ipaddress = IPUtils.GenerateNetmask(prefixLength);
-			return IPUtils.GenerateNetworkAddress(address, ipaddress).ToString();
+			int prefixLength = int.Parse(parts[1]);
+			IPAddress address = IPAddress.Parse(parts[0]);
+			IPAddress netmask = IPUtils.GenerateNetmask(prefixLength);
+			return IPUtils.GenerateNetworkAddress(address, netmask).ToString();
 		}
 	}
 }

@@ -21,19 +21,19 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Utils
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static OSType GetOSType()
         {
-            OSType oSType = OSType.Unknown;
+            OSType osType = OSType.Unknown;
             try
             {
                 // ProductType 1 is a workstation; 2 (domain controller) and 3 are servers.
                 using (var searcher = new ManagementObjectSearcher("SELECT ProductType FROM Win32_OperatingSystem"))
                     foreach (ManagementBaseObject os in searcher.Get())
-                        oSType = Convert.ToUInt32(os["ProductType"]) == 1 ? OSType.Workstation : OSType.Server;
+                        osType = Convert.ToUInt32(os["ProductType"]) == 1 ? OSType.Workstation : OSType.Server;
             }
             catch (Exception)
             {
                 // No WMI on this host.
             }
-            return oSType;
+            return osType;
         }
 
 
