@@ -30,14 +30,10 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Generic
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool Write()
         {
-            bool success = true;
-
             // OnPreWrite runs before OnWrite, so its adjustments are what get stored.
             OnPreWrite();
 
-            success = OnWrite();
-
-            return success;
+            return OnWrite();
         }
     }
 }

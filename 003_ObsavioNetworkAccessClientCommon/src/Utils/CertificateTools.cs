@@ -67,8 +67,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Utils
                 // PKCS#12 file with a password. A CryptographicException, such as a wrong
                 // password, becomes SecurityException, and a bad or missing path becomes
                 // IOException.
-                var cert = new X509Certificate2(path, pw);
-                return cert;
+                return new X509Certificate2(path, pw);
             }
             catch (CryptographicException)
             {

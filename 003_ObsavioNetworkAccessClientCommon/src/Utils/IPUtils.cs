@@ -11,10 +11,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Utils
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static string ParseCIDRNetworkAddress(string cidr)
 		{
-			char[] separator = new char[] {
-				'/'
-			};
-			string[] parts = cidr.Split(separator);
+			string[] parts = cidr.Split('/');
 			// Input without a '/' throws IndexOutOfRangeException here, and anything after a
 			// second '/' is ignored.
 			int prefixLength = int.Parse(parts[1]);
