@@ -43,7 +43,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Generic
         /// Returns null when the value is absent. It also returns null when the value is not a
         /// string, such as a DWORD, because the failed cast is caught.
         /// </summary>
-        private static string GetKeyNameForID(RegistryKey _fwKey, RegistryListElement _fwElement)
+        private static string GetElementValue(RegistryKey _fwKey, RegistryListElement _fwElement)
         {
             try
             {
@@ -86,7 +86,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Generic
                 foreach (int ID in IDs)
                 {
                     RegistryListElement fwElem = new RegistryListElement(ID, null, _IDPrefix);
-                    string regEntry = GetKeyNameForID(fwKey, fwElem);
+                    string regEntry = GetElementValue(fwKey, fwElem);
                     if (regEntry != null)
                     {
                         fwElem.Value = regEntry;
