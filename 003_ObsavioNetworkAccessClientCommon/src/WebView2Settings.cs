@@ -25,20 +25,20 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         [RegMap(RegKeyName.VPNSettings, "WebView2ActivateSSO", RegValueType.DWORD, true)]
         public bool WebView2ActivateSSO { get => _WebView2ActivateSSO; set => _WebView2ActivateSSO = value; }
         
-        private string _WebView2MinSupportedVersion;
+        private string _WebView2MinSupportedVersionString;
         /// <summary>
         /// The minimum version is stored as a string, so only this private property is mapped to
         /// the registry. The public Version property below exposes its value.
         /// </summary>
         [RegMap(RegKeyName.VPNSettings, "WebView2MinSupportedVersion", RegValueType.String, "86.0.616.0")]
-        private string WebView2MinSupportedVersionString { get => _WebView2MinSupportedVersion; set => _WebView2MinSupportedVersion = value; }
+        private string WebView2MinSupportedVersionString { get => _WebView2MinSupportedVersionString; set => _WebView2MinSupportedVersionString = value; }
 
         /// <summary>
         /// Read-only. Change the minimum version through the mapped string property.
         /// </summary>
-        public Version WebView2MinSupportedVersion { get => _WebView2MinSupportedVersionParsed; }
+        public Version WebView2MinSupportedVersion { get => _WebView2MinSupportedVersion; }
 
-        private Version _WebView2MinSupportedVersionParsed;
+        private Version _WebView2MinSupportedVersion;
 
         /// <summary>
         /// Client key of the WebView2 Runtime under HKLM, where its installer keeps the version
@@ -131,7 +131,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config
 
         protected override void OnPostRead()
         {
-            Version.TryParse(_WebView2MinSupportedVersion, out _WebView2MinSupportedVersionParsed);
+            Version.TryParse(_WebView2MinSupportedVersionString, out _WebView2MinSupportedVersion);
         }
 
         protected override void OnPreWrite()
