@@ -125,7 +125,7 @@ namespace IPC.Tests
         /// <summary>Starts a provider as the apps do, once the service is disconnected; it records each status that it raises.</summary>
         private VPNServiceStatusProvider StartProvider(ConcurrentQueue<IVPNServiceStatus> raised)
         {
-            new VPNConnectionHelper(f.Connection).DisconnectFormVPN();
+            new VPNConnectionHelper(f.Connection).DisconnectFromVPN();
             Assert.True(Wait.For(() => f.Service.ConnectState == EVPNConnectState.ConnectstateDisconnected, 5));
             VPNServiceStatusProvider provider = new VPNServiceStatusProvider();
             provider.StatusChanged += raised.Enqueue;
@@ -199,7 +199,7 @@ namespace IPC.Tests
             {
                 helper.Connect(stored.Profile);
                 Assert.True(Wait.For(() => provider.Status.ConnectState == VPNServiceStatusConnectState.Connected, 10));
-                helper.DisconnectFormVPN();
+                helper.DisconnectFromVPN();
                 Assert.True(Wait.For(() => provider.Status.ConnectState == VPNServiceStatusConnectState.Disconnected, 5));
                 Assert.Null(provider.Status.ProfileName);
                 Assert.False(helper.IsVPNConnected);

@@ -140,7 +140,7 @@ namespace MainApp.Tests
             }
             finally
             {
-                ClientMessaging.ConnectionHelper.DisconnectFormVPN();
+                ClientMessaging.ConnectionHelper.DisconnectFromVPN();
                 status.Stop();
             }
         }

@@ -61,7 +61,7 @@ namespace VPNConnector.Tests
         public PagesTests(ConnectorServiceFixture fixture)
         {
             f = fixture;
-            f.Helper.DisconnectFormVPN();
+            f.Helper.DisconnectFromVPN();
             Wait.For(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Disconnected, 5);
         }
 
@@ -146,7 +146,7 @@ namespace VPNConnector.Tests
             Assert.True(VPNHelperFunctions.ConnectVPNWait(profile.Context, profile.ID, null, null, null, null, null, true, 100,
                 out msg, out nonAuthFailureLogOnInfo, out debugInfo));
 
-            f.Helper.DisconnectFormVPN();
+            f.Helper.DisconnectFromVPN();
             Assert.True(Wait.For(() => f.StatusProvider.Status.ConnectState == VPNServiceStatusConnectState.Disconnected, 10));
         }
 

@@ -61,7 +61,7 @@ namespace Obsavio.NetworkAccessClient.Common.Helpers
         /// <summary>
         /// Asks the service to end the VPN connection.
         /// </summary>
-        public void DisconnectFormVPN()
+        public void DisconnectFromVPN()
         {
             m_connection.SendMessage(new VPNIPCMessage { Command = VPNCommands.CmdVpnDisconnect }, 0);
         }

@@ -881,7 +881,7 @@ namespace MainApp.ViewModel
                 ClientMessaging.ManualVPNDisconnectRequested = true;
                 //Back to the vpn profile list.
                 ClientMessaging.SendMessage(new ShowVPNProfileList(true));
-                 ClientMessaging.ConnectionHelper.DisconnectFormVPN();
+                 ClientMessaging.ConnectionHelper.DisconnectFromVPN();
             }
             else
             {

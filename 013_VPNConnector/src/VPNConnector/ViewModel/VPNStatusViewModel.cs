@@ -86,7 +86,7 @@ namespace VPNConnector.ViewModel
         void DisconnectAndCancelCommandExecute(object variable)
         {
             // Ends the connection, or the connect under way, and returns to the connect page.
-            App.VPNConnectionHelper.DisconnectFormVPN();
+            App.VPNConnectionHelper.DisconnectFromVPN();
             if (cancelAction != null)
             {
                 cancelAction();
